@@ -1,0 +1,10 @@
+namespace Zensano.Tenant
+{
+    public partial class ButterflyKeychainTemplate : CTGrid
+    {
+        public ButterflyKeychainTemplate()
+        {
+            InitializeComponent();
+        }
+    }
+}

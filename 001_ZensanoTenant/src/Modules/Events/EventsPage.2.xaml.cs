@@ -1,0 +1,11 @@
+namespace Zensano.Tenant
+{
+    using Zensano.Tenant.Data.Enumerations;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class EventsPage : BindableNavigablePage<EventsViewModel>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Zensano.Tenant
+{
+    public partial class EventsPage : BindableNavigablePage<EventsViewModel>
+    {
+    }
+}

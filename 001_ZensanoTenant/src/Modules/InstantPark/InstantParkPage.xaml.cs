@@ -1,0 +1,15 @@
+using Zensano.Tenant.Abstractions;
+using Zensano.Tenant.Helpers;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Zensano.Tenant
+{
+    public partial class InstantParkPage : BindableNavigablePage<InstantParkViewModel>
+    {
+        public InstantParkPage(InstantParkViewModel vm) : base(vm)
+        {
+            InitializeComponent();
+        }
+    }
+}

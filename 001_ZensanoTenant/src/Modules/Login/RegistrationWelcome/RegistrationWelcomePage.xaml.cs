@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Zensano.Tenant
+{
+    public partial class RegistrationWelcomePage : BindableNavigablePage<RegistrationWelcomeViewModel>
+    {
+        public RegistrationWelcomePage(RegistrationWelcomeViewModel vm) : base(vm)
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Zensano.Tenant
+{
+	public partial class ReceivedMessageTemplate : ViewCell
+	{
+		public ReceivedMessageTemplate ()
+		{
+			InitializeComponent ();
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace Zensano.Tenant
+{
+    public enum DocumentTypes
+    {
+        png,
+        jpg,
+        jpeg,
+        doc,
+        docx,
+        xls,
+        xlsx,
+        pdf
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zensano.Tenant.Controls.Compound
+{
+    public partial class CTImageSourceChoosingPopup : BindableRgPluginsPopupPage<CTImageSourceChoosingPopupViewModel>
+    {
+        public CTImageSourceChoosingPopup(CTImageSourceChoosingPopupViewModel vm) : base(vm)
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Autofac;
+using Zensano.Data;
+
+namespace Zensano.Tenant
+{
+    public static class DIContainerExtensions
+    {
+        public static Autofac.Core.Parameter ToDIParameter(this object obj)
+        {
+            return new TypedParameter(obj.GetType(), obj);
+        }
+    }
+}

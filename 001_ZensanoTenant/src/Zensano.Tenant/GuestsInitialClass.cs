@@ -1,0 +1,23 @@
+using System;
+
+namespace Zensano.Tenant
+{
+    public class GuestInitial
+    {
+        public GuestInitial()
+        {
+        }
+
+        public GuestInitial(Zensano.Data.EventGuest eg)
+        {
+            Initials = eg.FirstName.Substring(0, 1) + eg.LastName.Substring(0, 1);
+            HasProfilePic = false;
+        }
+
+        public string Initials { get; set; }
+
+        public Uri ProfilePhotoUri { get; set; }
+
+        public bool HasProfilePic { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using Zensano.Tenant.Domain.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Zensano.Tenant
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ChatHistorySentMessageTemplate : ViewCell
+    {
+        public ChatHistorySentMessageTemplate()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zensano.Tenant {
+	public partial class CalendarHeader : global::Xamarin.Forms.DataTemplate {
+		public CalendarHeader() {
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using Zensano.Tenant.Controls.Animated;
+using Zensano.Tenant.Controls.Skeleton;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Zensano.Tenant
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MaintenancePageSkeletonView : BindableContentView<MaintenancePageViewModel>
+    {
+        public MaintenancePageSkeletonView()
+        {
+            InitializeComponent();
+        }
+    }
+}

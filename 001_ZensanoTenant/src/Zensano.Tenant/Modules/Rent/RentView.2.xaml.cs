@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Zensano.Tenant
+{
+    public partial class RentView : BindableContentView<RentViewModel>
+    {
+    }
+}

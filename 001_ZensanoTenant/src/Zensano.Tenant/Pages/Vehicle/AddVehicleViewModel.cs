@@ -1,0 +1,31 @@
+using Zensano.Tenant.Domain;
+using Zensano.Tenant.I18N;
+using System;
+using System.Threading.Tasks;
+
+namespace Zensano.Tenant
+{
+    public class AddVehicleViewModel : BaseVehicleViewModel
+    {
+        private Action _reloadVehicles;
+
+        public AddVehicleViewModel(
+            IInstantParkService instantParkService,
+            Action reloadVehicles
+        ):base(instantParkService)
+        {
+            _reloadVehicles = reloadVehicles;
+        }
+
+        protected override async Task OnSaveAsync()
+        {
+             await NavPage.PopPageAsync(true, false);
+             await _instantParkService.CreateVehicleAsync(UserLicencePlateInput, UserDescriptionInput);
+
+             _reloadVehicles();
+        }
+
+        [LocalizedString]
+        public override string PageTitle => LocalizedString("AddNewVehicle");
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zensano.Tenant;
+
+public partial class ButterflyVirtualKeysPage : BindableNavigablePage<ButterflyVirtualKeysViewModel>
+{
+    public ButterflyVirtualKeysPage(ButterflyVirtualKeysViewModel vm) : base(vm)
+    {
+        InitializeComponent();
+    }
+
+}

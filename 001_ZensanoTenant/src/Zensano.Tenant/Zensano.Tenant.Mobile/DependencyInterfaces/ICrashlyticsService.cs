@@ -1,0 +1,7 @@
+namespace Zensano.Tenant
+{
+    public interface ICrashlyticsService
+    {
+        void Log(string message = "");
+    }
+}

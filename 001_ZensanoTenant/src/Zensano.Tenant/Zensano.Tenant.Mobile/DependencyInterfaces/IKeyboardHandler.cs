@@ -1,0 +1,7 @@
+namespace Zensano.Tenant
+{
+    public interface IKeyboardHandler
+    {
+        void OnKeyboardEvent(double keyboardHeight, bool keyboardOpen);
+    }
+}

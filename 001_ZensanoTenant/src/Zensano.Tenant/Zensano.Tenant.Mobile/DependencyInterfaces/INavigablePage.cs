@@ -1,0 +1,7 @@
+namespace Zensano.Tenant
+{
+    public interface INavigablePage
+    {
+        bool EmptyNavBar { get; }
+    }
+}

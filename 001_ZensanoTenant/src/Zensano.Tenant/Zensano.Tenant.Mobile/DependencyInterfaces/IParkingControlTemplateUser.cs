@@ -1,0 +1,7 @@
+namespace Zensano.Tenant
+{
+    public interface IParkingControlTemplateUser : IDefaultControlTemplateUser
+    {
+        bool ParkingIconFrameIsVisible { get; }
+    }
+}

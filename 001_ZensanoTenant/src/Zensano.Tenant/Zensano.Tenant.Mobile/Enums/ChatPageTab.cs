@@ -1,0 +1,9 @@
+namespace Zensano.Tenant
+{
+    public enum ChatPageTab
+    {
+        None,
+        Chat,
+        Notifications
+    }
+}

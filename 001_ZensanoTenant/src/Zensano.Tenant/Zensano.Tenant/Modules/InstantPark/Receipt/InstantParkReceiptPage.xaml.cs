@@ -1,0 +1,18 @@
+using Zensano.Tenant.Domain.Common;
+using Zensano.Tenant.Properties;
+using Plugin.XamarinFormsSaveOpenPDFPackage;
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Essentials;
+
+namespace Zensano.Tenant
+{
+    public partial class InstantParkReceiptPage : BindableNavigablePage<InstantParkReceiptViewModel>
+    {
+        public InstantParkReceiptPage(InstantParkReceiptViewModel vm) : base(vm)
+        {
+            InitializeComponent();
+
+            
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Zensano.Tenant.Common;
+using Zensano.Tenant.Settings.Constants;
+
+using Xamarin.Forms;
+
+namespace Zensano.Tenant
+{
+    public partial class LogOutPage : BindableNavigablePage<LogOutViewModel>
+    {
+        public LogOutPage(LogOutViewModel vm) : base(vm)
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Zensano.Tenant.Utilities;
+using Xamarin.Forms.Xaml;
+
+namespace Zensano.Tenant
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LeaseDetailsPartialView : BindableContentView<BaseLeaseViewModel>
+    {
+        public LeaseDetailsPartialView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using Xamarin.Forms;
+
+namespace Zensano.Tenant
+{
+    public class ChatHistoryTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate DaySeparatorTemplate { get; set; }
+        public DataTemplate NotificationTemplate { get; set; }
+        public DataTemplate ReceivedMessageTemplate { get; set; }
+        public DataTemplate SentMessageTemplate { get; set; }
+
+        protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+        {
+            var viewModel = item as BindableChatHistoryItem;
+            if (viewModel != null)
+            {
+                switch (viewModel.Type)
+                {
+                    case Data.ChatItemType.DaySeparator:
+                        return DaySeparatorTemplate;
+                        
+                    case Data.ChatItemType.Message:
+                        return ((BindableChatMessage)viewModel).IsIncomingMessage ? ReceivedMessageTemplate : SentMessageTemplate;
+
+                    case Data.ChatItemType.Notification:
+                        return NotificationTemplate;
+                }
+            }
+
+            throw new System.InvalidOperationException("item not bound to any template");
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using Zensano.Data;
+using System;
+using System.Collections.Generic;
+
+namespace Zensano.Data
+{
+    public class Attributes
+    {
+        [Newtonsoft.Json.JsonProperty("end_date")]
+        public string EndDate { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("ends_at")]
+        public string EndsAt { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("kind")]
+        public string Kind { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("name")]
+        public string Name { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("start_date")]
+        public string StartDate { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("starts_at")]
+        public string StartsAt { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("time_from")]
+        public string TimeFrom { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("time_to")]
+        public string TimeTo { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("weekdays")]
+        public List<string> Weekdays { get; set; }
+    }
+
+    public class ButterflyKeychain
+    {
+        [Newtonsoft.Json.JsonProperty("data")]
+        public List<ButterflyKeychainData> Data { get; set; }
+    }
+
+    public class Relationships
+    {
+        [Newtonsoft.Json.JsonProperty("virtual_keys")]
+        public VirtualKeys VirtualKeys { get; set; }
+    }
+
+    public class VirtualKeyAttributes
+    {
+        [Newtonsoft.Json.JsonProperty("instructions_url")]
+        public string InstructionsUrl { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("name")]
+        public string Name { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("one_time_key_used_at")]
+        public string OneTimeKeyUsedAt { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("pin")]
+        public string Pin { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("qr_code_image_url")]
+        public string QrCodeImageUrl { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("sent_at")]
+        public string SentAt { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("sms_number")]
+        public string SmsNumber { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("synced_with_remote_lock")]
+        public bool SyncedWithRemoteLock { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("used_at")]
+        public string UsedAt { get; set; }
+    }
+
+    public class VirtualKeyData
+    {
+        [Newtonsoft.Json.JsonProperty("id")]
+        public int Id { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("type")]
+        public string Type { get; set; }
+    }
+
+    public class VirtualKeys
+    {
+        [Newtonsoft.Json.JsonProperty("data")]
+        public List<VirtualKeyData> Data { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Zensano.Data
+{
+    public class FindRentTransactionResponse: BaseResponse<RentTransactionDto>
+    {
+    }
+}

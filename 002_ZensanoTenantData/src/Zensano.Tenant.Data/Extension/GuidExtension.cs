@@ -1,0 +1,17 @@
+using System;
+
+namespace Zensano.Data
+{
+    public static class GuidExtension
+    {
+        public static bool IsNullOrEmpty(Guid value)
+        {
+            return value == Guid.Empty;
+        }
+
+        public static bool IsNullOrEmpty(Guid? value)
+        {
+            return (value ?? Guid.Empty) == Guid.Empty;
+        }
+    }
+}

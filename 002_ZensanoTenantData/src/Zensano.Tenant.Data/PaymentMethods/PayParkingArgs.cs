@@ -1,0 +1,7 @@
+namespace Zensano.Data
+{
+    public class PayParkingArgs
+    {
+        public decimal TotalAmount { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Zensano.Data
+{
+    public class TenantInstantParkInvoiceArgs
+    {
+        public TenantInstantParkInvoice TenantInstantParkInvoice { get; set; }
+        public Guid TenantInstantParkReservationId { get; set; }
+    }
+}

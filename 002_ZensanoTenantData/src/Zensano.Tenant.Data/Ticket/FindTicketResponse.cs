@@ -1,0 +1,6 @@
+namespace Zensano.Data
+{
+    public class FindTicketResponse : BaseResponse<TicketShortDto>
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zensano.Tenant.Domain
+{
+    public enum EventType
+    {
+        All,
+        Upcoming,
+        Past,
+        Attending
+    }
+}

@@ -1,0 +1,9 @@
+using Zensano.Data;
+
+namespace Zensano.Tenant.Domain
+{
+    public class TenantVehicleHttpResponse<T> : TenantHttpResponse<T>
+    {
+        public VehicleServiceResultType ResponseType { get; set; }
+    }
+}
