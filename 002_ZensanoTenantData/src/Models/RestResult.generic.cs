@@ -24,6 +24,11 @@ namespace Zensano.Data
             return new RestResult<T>(ex, code);
         }
 
+        public static new RestResult<T> Failure(Exception ex)
+        {
+            return new RestResult<T>(ex, default);
+        }
+
         public static RestResult<T> Failure(HttpStatusCode code)
         {
             return new RestResult<T>(false, default, code);

@@ -37,6 +37,10 @@ namespace Zensano.Data
         public PropertyRest Property { get; set; }
     }
 
+    public class TenantAppAdFile
+    {
+    }
+
     public class PropertyRest
     {
         public Guid Id { get; set; }

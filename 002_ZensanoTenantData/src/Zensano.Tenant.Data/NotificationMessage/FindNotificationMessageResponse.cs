@@ -1,6 +1,5 @@
 using System;
 using System.Net.Http;
-using Zensano.Data.Dto.NotificationMessage;
 
 namespace Zensano.Data
 {

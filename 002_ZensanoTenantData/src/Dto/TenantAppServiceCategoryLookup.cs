@@ -1,0 +1,6 @@
+namespace Zensano.Data.Dto.MyServices
+{
+    public class TenantAppServiceCategoryLookup : BaseLookup
+    {
+    }
+}

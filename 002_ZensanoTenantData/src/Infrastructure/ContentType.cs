@@ -1,0 +1,9 @@
+namespace Zensano.Data
+{
+    public enum ContentType
+    {
+        Json,
+        UrlEncoded,
+        MultipartFiles
+    }
+}

@@ -1,0 +1,9 @@
+using System.Net.Http;
+
+namespace Zensano.Data
+{
+    public interface IHttpClientService
+    {
+        HttpClient GetHttpClient();
+    }
+}
