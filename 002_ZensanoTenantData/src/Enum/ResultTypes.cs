@@ -6,13 +6,6 @@ namespace Zensano.Data.Enum
         MissingConfiguration
     }
 
-    public enum MaintenanceRequestStatus
-    {
-        Success,
-        Error,
-        InvalidRequest
-    }
-
     public enum InvalidReturnedData
     {
         PropertyInfo_MissingUnits

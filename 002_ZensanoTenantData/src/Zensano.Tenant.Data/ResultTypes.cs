@@ -20,6 +20,13 @@ namespace Zensano.Data
         UpdatePaymentMethodUnsuccessful
     }
 
+    public enum MaintenanceRequestStatus
+    {
+        Success,
+        Error,
+        InvalidRequest
+    }
+
     public enum StoreFileResultType
     {
         Success,

@@ -44,7 +44,7 @@ namespace Zensano.Tenant.Domain.Services
 
             if (containsInvalidData)
             {
-                await _toastProvider.ShowErrorToastAsync(displayReportIssueText: false, toastType: default(Zensano.Data.Enum.InvalidReturnedData));
+                await _toastProvider.ShowErrorToastAsync(null, appendSupportContactInfo: false, responseType: default(Zensano.Data.Enum.InvalidReturnedData));
             }
 
             return properties;

@@ -4,6 +4,6 @@ namespace Zensano.Tenant.Domain.Constants
     {
         public static string AuthorizationKey = "Basic <FRESHSERVICE_API_KEY>";
         public static string ResidentWorkerGroupId = "<FRESHSERVICE_GROUP_ID>";
-        public static string TicketsUri = "https://helpdesk.example/api/v2/tickets";
+        public static string TicketsUri = Zensano.Data.ApplicationSettings.FreshserviceTicketsUrl;
     }
 }

@@ -44,7 +44,7 @@ namespace Zensano.Tenant.Domain
         {
             var urlPath = $"{_eventRoute}/update";
 
-            var response = await _httpService.PutAsync<bool>(urlPath, eventDetail, ContentType.JSON, HttpStatusCode.OK);
+            var response = await _httpService.PutAsync<bool>(urlPath, eventDetail, ContentType.Json, HttpStatusCode.OK);
 
             return GetResponseData(response);
         }

@@ -107,7 +107,7 @@ namespace Zensano.Tenant.Domain
                 {
                     userId
                 };
-                await _httpService.PostAsync<TenantImage>(CompileFileUrl("link"), photo, ContentType.MultiPart, HttpStatusCode.OK, false, null, parameters);
+                await _httpService.PostAsync<TenantImage>(CompileFileUrl("link"), photo, ContentType.MultipartFiles, HttpStatusCode.OK, false, null, parameters);
             }
             catch (Exception)
             {

@@ -7,8 +7,8 @@ namespace Zensano.Tenant.Domain
 {
     public class WeatherService : IWeatherService
     {
-        const string _appId = "YOUR_WEATHERAPI_KEY";
-        const string _weatherEndpoint = "http://api.weatherapi.com/v1/current.json";
+        static string _appId => ApplicationSettings.WeatherApiKey;
+        static string _weatherEndpoint => ApplicationSettings.WeatherApiUrl;
 
         const string _weatherForecastDataKey = "WeatherForecastData";
         const string _weatherForecastTimeKey = "WeatherForecastTime";

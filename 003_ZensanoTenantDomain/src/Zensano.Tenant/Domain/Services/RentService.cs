@@ -15,7 +15,7 @@ namespace Zensano.Tenant.Domain
     {
         private readonly string _apiSubpath = "mobile/tenant-app/rent";
         private readonly string _mriApiSubpath = "mri/payments"; 
-        private readonly string _externalApiPath = @"https://rentpayment.com/rest/v1/proxysignon";
+        private readonly string _externalApiPath = ApplicationSettings.RentPaymentSignOnUrl;
         private readonly IHostConnectivityUtil _hostConnectivityUtil;
         private readonly IHttpService _httpService;
         private readonly IUrlQueryStringService _urlQueryStringService;
@@ -42,8 +42,8 @@ namespace Zensano.Tenant.Domain
 
         private async Task<bool> IsRentPaymentPortalAccessible()
         {
-            var host = "portal.rentpayment.com";
-            var portNumber = 80;
+            var host = new Uri(ApplicationSettings.RentPaymentPortalUrl).Host;
+            var portNumber = new Uri(ApplicationSettings.RentPaymentPortalUrl).Port;
             var connectionTimeout = 5;
             return await _hostConnectivityUtil.IsRemoteHostReachableAsync(host, portNumber, connectionTimeout);
         }

@@ -1,0 +1,14 @@
+// Stand-in for Microsoft.AppCenter, Microsoft.AppCenter.Crashes and Microsoft.AppCenter.Analytics:
+// no crash or analytics service here; calls do nothing.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.AppCenter.Crashes
+{
+    public static class Crashes
+    {
+        public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
+        {
+        }
+    }
+}
