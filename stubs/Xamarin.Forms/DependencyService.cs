@@ -48,6 +48,9 @@ namespace Xamarin.Forms
             }
         }
 
+        public static T Resolve<T>(DependencyFetchTarget fallbackFetchTarget = DependencyFetchTarget.GlobalInstance) where T : class =>
+            Get<T>(fallbackFetchTarget);
+
         public static void Register<T>() where T : class => Register<T, T>();
 
         public static void Register<T, TImpl>() where T : class where TImpl : class, T

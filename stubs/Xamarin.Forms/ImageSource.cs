@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Forms
 {
-    public abstract class ImageSource
+    public abstract class ImageSource : Element
     {
         public virtual bool IsEmpty => false;
 

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Numerics;
 using System.Text;
 
-namespace Zensano.Tenant.Data
+namespace Zensano.Data
 {
     public static class Base62Extension
     {

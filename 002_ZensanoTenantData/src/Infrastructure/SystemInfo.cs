@@ -1,5 +1,3 @@
-using Zensano.Tenant.Data;
-
 namespace Zensano.Data
 {
     /// <summary>

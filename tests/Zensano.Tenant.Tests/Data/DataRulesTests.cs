@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Xunit;
 using Zensano.Data;
-using Zensano.Tenant.Data;
 
 namespace Zensano.Tenant.Tests.Data
 {

@@ -1,5 +1,4 @@
 using Zensano.Data;
-using Zensano.Tenant.Data;
 using Zensano.Tenant.Domain.Services;
 using System;
 using System.Net;
