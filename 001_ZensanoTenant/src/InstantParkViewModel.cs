@@ -251,7 +251,7 @@ namespace Zensano.Tenant
         public override Color LeftIconColor => Color.Default;
 
         [LocalizedString]
-        public override string PageTitle => LocalizedString(nameof(PageTitles.InstantPark));
+        public override string PageTitle => LocalizedString(nameof(Global.InstantPark));
 
         public override async void OnAppearing()
         {

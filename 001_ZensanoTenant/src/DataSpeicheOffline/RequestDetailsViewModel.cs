@@ -125,7 +125,7 @@ namespace Zensano.Tenant
         }
 
         [LocalizedString]
-        public override string PageTitle => LocalizedString(nameof(AppResources.RequestDetails));
+        public override string PageTitle => LocalizedString(nameof(Global.RequestDetails));
 
         public Command ReloadDetailsCommand { get; }
 
@@ -199,7 +199,7 @@ namespace Zensano.Tenant
                 }
 
                 TicketNumber = ticket.TicketNumber.ToString();
-                CategoryName = LocalizedString($"{nameof(AppResources.MaintenanceCategoryLookup)}.{ConstructLookupKey(ticket.CategoryAbrv)}");
+                CategoryName = LocalizedString($"{"MaintenanceCategoryLookup"}.{ConstructLookupKey(ticket.CategoryAbrv)}");
                 ProcesTicketDetailsImage();
                 UnitName = ticket.UnitName;
                 Subject = ticket.Subject;
@@ -225,7 +225,7 @@ namespace Zensano.Tenant
             }
             catch (Exception)
             {
-                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(AppResources.ErrorLoadingRequestDetails)));
+                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.ErrorLoadingRequestDetails)));
                 HasLoadedDetails = false;
             }
             finally

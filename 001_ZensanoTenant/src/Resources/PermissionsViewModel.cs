@@ -3,7 +3,6 @@ using Autofac;
 using Zensano.Data.Security;
 using Zensano.Tenant.Controls.Compound;
 using Zensano.Tenant.Domain;
-using Zensano.Tenant.UserManagement;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -28,7 +27,7 @@ namespace Zensano.Tenant
                 await SetPermissionAsync();
             });
 
-            Description = LocalizedString(nameof(AppResources.ThisAppUsesLocationServiceToDisplayWeather));
+            Description = LocalizedString(nameof(Global.ThisAppUsesLocationServiceToDisplayWeather));
         }
 
         [LocalizedString]
@@ -51,7 +50,7 @@ namespace Zensano.Tenant
         public override Color LeftIconColor => Color.Default;
 
         [LocalizedString]
-        public override string PageTitle => LocalizedString(nameof(AppResources.Permissions));
+        public override string PageTitle => LocalizedString(nameof(Global.Permissions));
 
         public System.Windows.Input.ICommand SetPermissionCommand { get; }
 
@@ -81,10 +80,10 @@ namespace Zensano.Tenant
 
             var popup = new CTConfirmationPopup(new CTConfirmationPopupViewModel(PopupConfirmation)
             {
-                Title = $"{LocalizedString(nameof(AppResources.Permission))} {(success ? LocalizedString(nameof(AppResources.Granted)) : LocalizedString(nameof(AppResources.Denied)))}!",
-                Message = $"{LocalizedString(nameof(AppResources.TheLocationPermissionIs))} {(success ? LocalizedString(nameof(AppResources.Granted)) : LocalizedString(nameof(AppResources.Denied)))}, {LocalizedString(nameof(AppResources.YouCanChangeLocationPermissionLater))}",
+                Title = $"{LocalizedString(nameof(Global.Permission))} {(success ? LocalizedString(nameof(Global.Granted)) : LocalizedString(nameof(Global.Denied)))}!",
+                Message = $"{LocalizedString(nameof(Global.TheLocationPermissionIs))} {(success ? LocalizedString(nameof(Global.Granted)) : LocalizedString(nameof(Global.Denied)))}, {LocalizedString(nameof(Global.YouCanChangeLocationPermissionLater))}",
                 ButtonWidth = 180,
-                ApprovalButtonText = LocalizedString(nameof(AppResources.AccountVerification)),
+                ApprovalButtonText = LocalizedString(nameof(Global.AccountVerification)),
             });
             await NavPage.PushModalAsync(popup, false);
         }

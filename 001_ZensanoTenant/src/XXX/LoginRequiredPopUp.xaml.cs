@@ -1,5 +1,4 @@
 using System;
-using Zensano.Tenant.Common;
 using Zensano.Tenant.Controls;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;

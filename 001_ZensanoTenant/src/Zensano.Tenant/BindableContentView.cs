@@ -56,14 +56,18 @@ namespace Zensano.Tenant
 
         protected override void AfterOnDisappearing()
         {
-            base.BeforeOnDisappearing();
+            base.AfterOnDisappearing();
+
+            UnsubscribeFromViewModel();
 
             ViewModel?.OnDisappearing();
         }
 
         protected override void AfterOnAppearing()
         {
-            base.BeforeOnAppearing();
+            base.AfterOnAppearing();
+
+            SubscribeToViewModel();
 
             if (SendViewModelOnAppearing)
                 ViewModel?.OnAppearing();

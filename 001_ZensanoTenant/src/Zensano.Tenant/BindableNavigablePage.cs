@@ -76,7 +76,7 @@ namespace Zensano.Tenant
                 ControlTemplate = new ControlTemplate(typeof(DefaultControlTemplate));
 
             NavigationPage.SetHasNavigationBar(this, false);
-            Page.SetUseSafeArea(this, true);
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(this, true);
         }
 
         public override void PreReloadData() 

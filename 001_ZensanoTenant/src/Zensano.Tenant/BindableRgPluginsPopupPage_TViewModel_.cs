@@ -14,5 +14,19 @@ namespace Zensano.Tenant
         }
 
         public BindableRgPluginsPopupPage() { }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            ViewModel?.OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+
+            ViewModel?.OnDisappearing();
+        }
     }
 }

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 namespace Zensano.Tenant
 {
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PinNumPad : StackLayout
     {
         int pinLength = 4;
@@ -51,11 +50,6 @@ namespace Zensano.Tenant
         public event PinEntredHandler PinEntered;
         public event EventHandler Deleted;
         public event EventHandler DeleteHeld;
-
-        public PinNumPad()
-        {
-            InitializeComponent();
-        }
 
         private void InitializeComponent()
         {
@@ -179,15 +173,6 @@ namespace Zensano.Tenant
             var tap = new TapGestureRecognizer();
             tap.Tapped += TapGestureRecognizer_Tapped;
             view.GestureRecognizers.Add(tap);
-        }
-
-        private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
-        {
-            if (sender is Label)
-                AddPinDigit((sender as Label).Text);
-
-            if (sender is Frame)
-                AddPinDigit((sender as Frame).ClassId);
         }
 
         void AddPinDigit(string digitValue)

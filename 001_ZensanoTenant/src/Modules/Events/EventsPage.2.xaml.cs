@@ -1,6 +1,5 @@
 namespace Zensano.Tenant
 {
-    using Zensano.Tenant.Data.Enumerations;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 

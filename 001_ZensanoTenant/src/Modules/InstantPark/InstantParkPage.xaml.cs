@@ -1,5 +1,3 @@
-using Zensano.Tenant.Abstractions;
-using Zensano.Tenant.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

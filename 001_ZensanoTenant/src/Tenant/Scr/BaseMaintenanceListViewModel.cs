@@ -1,7 +1,6 @@
 using Zensano.Data;
 using Zensano.Tenant.Domain;
 using Zensano.Tenant.Mobile.Core;
-using Zensano.Tenant.Mobile.Core.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

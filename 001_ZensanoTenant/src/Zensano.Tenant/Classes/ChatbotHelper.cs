@@ -19,12 +19,12 @@ namespace Zensano.Tenant
             {
                 case Zensano.Data.ChatbotPageResult.ButterflyMx:
                     viewModelInfo.ViewModelType = typeof(ButterflyMXViewModel);
-                    viewModelInfo.PageName = nameof(AppResources.ButterflyMX);
+                    viewModelInfo.PageName = "ButterflyMX";
                     return viewModelInfo;
                 case Zensano.Data.ChatbotPageResult.Chat:
                     viewModelInfo.ViewModelType = typeof(ChatPageViewModel);
                     viewModelInfo.PageTab = ChatPageTab.Chat.ToString();
-                    viewModelInfo.PageName = nameof(AppResources.Chat);
+                    viewModelInfo.PageName = nameof(Global.Chat);
                     return viewModelInfo;
                 case Zensano.Data.ChatbotPageResult.Account:
                     viewModelInfo.ViewModelType = typeof(AccountViewModel);
@@ -32,7 +32,7 @@ namespace Zensano.Tenant
                     return viewModelInfo;
                 case Zensano.Data.ChatbotPageResult.Events:
                     viewModelInfo.ViewModelType = typeof(EventsViewModel);
-                    viewModelInfo.PageName = nameof(AppResources.Events);
+                    viewModelInfo.PageName = nameof(Global.Events);
                     return viewModelInfo;
                 case Zensano.Data.ChatbotPageResult.LanguageSettings:
                     viewModelInfo.ViewModelType = typeof(LanguageSettingsViewModel);
@@ -46,11 +46,11 @@ namespace Zensano.Tenant
                 case Zensano.Data.ChatbotPageResult.LeaseDocuments:
                     viewModelInfo.ViewModelType = typeof(LeaseViewModel);
                     viewModelInfo.PageTab = LeasePageTab.Documents.ToString();
-                    viewModelInfo.PageName = nameof(AppResources.Documents);
+                    viewModelInfo.PageName = "Documents";
                     return viewModelInfo;
                 case Zensano.Data.ChatbotPageResult.Maintenance:
                     viewModelInfo.ViewModelType = typeof(MaintenancePageViewModel);
-                    viewModelInfo.PageName = nameof(AppResources.Maintenance);
+                    viewModelInfo.PageName = nameof(Global.Maintenance);
                     return viewModelInfo;
                 case Zensano.Data.ChatbotPageResult.MaintenanceNewTicket:
                     viewModelInfo.ViewModelType = typeof(MaintenanceNewRequestViewModel);
@@ -63,7 +63,7 @@ namespace Zensano.Tenant
                 case Zensano.Data.ChatbotPageResult.NotificationsChatTab:
                     viewModelInfo.ViewModelType = typeof(ChatPageViewModel);
                     viewModelInfo.PageTab = ChatPageTab.Notifications.ToString();
-                    viewModelInfo.PageName = nameof(AppResources.Notifications);
+                    viewModelInfo.PageName = nameof(Global.Notifications);
                     return viewModelInfo;
                 case Zensano.Data.ChatbotPageResult.ParkingPaymentDetails:
                     viewModelInfo.ViewModelType = typeof(ParkingPaymentDetailsViewModel);
@@ -71,7 +71,7 @@ namespace Zensano.Tenant
                     return viewModelInfo;
                 case Zensano.Data.ChatbotPageResult.Permissions:
                     viewModelInfo.ViewModelType = typeof(EditPermissionsViewModel);
-                    viewModelInfo.PageName = nameof(AppResources.Permissions);
+                    viewModelInfo.PageName = nameof(Global.Permissions);
                     return viewModelInfo;
                 case Zensano.Data.ChatbotPageResult.InstantPark:
                     viewModelInfo.ViewModelType = typeof(InstantParkViewModel);
@@ -79,7 +79,7 @@ namespace Zensano.Tenant
                     return viewModelInfo;
                 case Zensano.Data.ChatbotPageResult.RentDetails:
                     viewModelInfo.ViewModelType = typeof(RentViewModel);
-                    viewModelInfo.PageName = nameof(AppResources.Rent);
+                    viewModelInfo.PageName = nameof(Global.Rent);
                     return viewModelInfo;
                 case Zensano.Data.ChatbotPageResult.ResetPIN:
                     viewModelInfo.ViewModelType = typeof(ResetPinViewModel);

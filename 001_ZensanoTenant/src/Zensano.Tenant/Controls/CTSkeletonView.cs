@@ -36,9 +36,9 @@ namespace Zensano.Tenant
             CTSkeletonEnabled = false;
             IsVisible = false;
             IsEnabled = false;
-            while (AnimationIsRunning(AnimationName))
+            while (this.AnimationIsRunning(AnimationName))
             {
-                AbortAnimation(AnimationName);
+                this.AbortAnimation(AnimationName);
             }
         }
 

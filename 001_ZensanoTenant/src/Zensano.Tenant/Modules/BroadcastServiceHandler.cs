@@ -1,3 +1,4 @@
+using Autofac;
 using Zensano.Tenant.Domain;
 using System.Threading.Tasks;
 using Xamarin.Forms;

@@ -11,7 +11,6 @@ using Zensano.Tenant.Domain;
 using Zensano.Tenant.Mobile.Core;
 using Zensano.Data;
 using Zensano.Tenant.Controls.Compound;
-using Zensano.Tenant.SideMenu;
 
 namespace Zensano.Tenant
 {

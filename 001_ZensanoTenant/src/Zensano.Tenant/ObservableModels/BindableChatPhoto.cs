@@ -25,7 +25,7 @@ namespace Zensano.Tenant
 			DIContainer.Instance.Resolve<ChatPageViewModel>().IsViewingExternalScreen = true;
 			var viewModel = DIContainer.Instance.Resolve<CTPreviewPageViewModel>();
 
-			viewModel.Title = LocalizedString(nameof(AppResources.Chat));
+			viewModel.Title = LocalizedString(nameof(Global.Chat));
 			viewModel.IsPreviewable = true;
 			viewModel.FileExtension = ".png";
 

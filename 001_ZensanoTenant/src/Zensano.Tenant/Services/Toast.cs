@@ -1,6 +1,5 @@
 using Autofac;
 using Zensano.Data;
-using Zensano.Rest.Data.Helpers;
 using Zensano.Tenant.Controls.Compound;
 using System;
 using System.Threading;
@@ -45,11 +44,11 @@ namespace Zensano.Tenant
                 }
             }
 
-            return ShowToastInternalAsync(message + (appendSupportContactInfo ? " \n" + LocalizedString(nameof(AppResources.ContactUsAt)) + " support@helpdesk.example" : string.Empty), ToastType.Error, autoClose, position, onAction);
+            return ShowToastInternalAsync(message + (appendSupportContactInfo ? " \n" + LocalizedString(nameof(Global.ContactUsAt)) + " support@helpdesk.example" : string.Empty), ToastType.Error, autoClose, position, onAction);
         }
 
         public Task ShowGenericErrorToastAsync(bool autoClose = true, ToastPosition position = ToastPosition.Bottom, Func<Task> onAction = null, bool appendSupportContactInfo = true)
-            => ShowToastInternalAsync((LocalizedString(nameof(AppResources.SomethingWentWrongQuestion))) + (appendSupportContactInfo ? " " + LocalizedString(nameof(AppResources.ContactUsAt)) + " support@helpdesk.example" : string.Empty), ToastType.Error, autoClose, position, onAction);
+            => ShowToastInternalAsync((LocalizedString(nameof(Global.SomethingWentWrongQuestion))) + (appendSupportContactInfo ? " " + LocalizedString(nameof(Global.ContactUsAt)) + " support@helpdesk.example" : string.Empty), ToastType.Error, autoClose, position, onAction);
 
         public Task ShowSuccessToastAsync(string message, bool autoClose = true, ToastPosition position = ToastPosition.Bottom, Func<Task> onAction = null)
             => ShowToastInternalAsync(message, ToastType.Success, autoClose, position, onAction);

@@ -183,7 +183,7 @@ namespace Zensano.Tenant
             }
             catch
             {
-                Task.Run(async () => await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Strings.LoadingUserProfileError))));
+                Task.Run(async () => await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.LoadingUserProfileError))));
             }
             finally
             {
@@ -213,12 +213,12 @@ namespace Zensano.Tenant
                 }
                 else
                 {
-                    await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Strings.ErrorSavingUserPhoto)));
+                    await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.ErrorSavingUserPhoto)));
                 }
             }
             catch
             {
-                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Strings.ErrorSavingUserPhoto)));
+                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.ErrorSavingUserPhoto)));
             }
             finally
             {
@@ -241,12 +241,12 @@ namespace Zensano.Tenant
 
                 if (!result)
                 {
-                    await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Strings.ErrorSavingUserPhoto)));
+                    await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.ErrorSavingUserPhoto)));
                 }
             }
             catch
             {
-                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Strings.ErrorSavingUserPhoto)));
+                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.ErrorSavingUserPhoto)));
             }
             finally
             {
@@ -274,7 +274,7 @@ namespace Zensano.Tenant
                         await NavPage.PopRgPluginsModalAsync(true);
 
                         await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Strings.FileTooLarge)) + " " +
-                                                                LocalizedString(nameof(Strings.MaxSizeIs)) + " " + _maxSize +
+                                                                LocalizedString(nameof(Global.MaxSizeIs)) + " " + _maxSize +
                                                                 ".");
 
                         IsBusy = false;
@@ -296,7 +296,7 @@ namespace Zensano.Tenant
             }
             catch
             {
-                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Strings.ErrorSavingUserPhoto)));
+                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.ErrorSavingUserPhoto)));
             }
             finally
             {

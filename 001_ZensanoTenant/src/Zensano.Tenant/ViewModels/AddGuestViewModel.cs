@@ -26,7 +26,7 @@ namespace Zensano.Tenant
         public EventData EventData { get; }
 
         #region IDefaultControlTemplateUser
-        public override string PageTitle => LocalizedString(nameof(ResourceKeys.AddGuest));
+        public override string PageTitle => LocalizedString(nameof(Global.AddGuest));
 
         public override string LeftIcon => Images.BlueLeftArrow18;
 

@@ -63,12 +63,12 @@ namespace Zensano.Tenant
             {
                 case SupportedLanguage.English:
                     {
-                        DisplayName = LocalizedString(nameof(Strings.Language_EnglishUS));
+                        DisplayName = LocalizedString(nameof(Global.Language_EnglishUS));
                         break;
                     }
                 case SupportedLanguage.Spanish:
                     {
-                        DisplayName = LocalizedString(nameof(Strings.Language_SpanishUS));
+                        DisplayName = LocalizedString(nameof(Global.Language_SpanishUS));
                         break;
                     }
                 default:

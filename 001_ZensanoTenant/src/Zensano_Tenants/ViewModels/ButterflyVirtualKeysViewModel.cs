@@ -35,7 +35,7 @@ namespace Zensano.Tenant
         public override Color LeftIconColor => Color.Default;
 
         [LocalizedString]
-        public override string PageTitle => LocalizedString(nameof(Localization.YourKeychains));
+        public override string PageTitle => LocalizedString(nameof(Global.YourKeychains));
 
         private async Task OnCreateNewKeychainTappedAsync()
         {
@@ -59,13 +59,13 @@ namespace Zensano.Tenant
                 var successfullyDeleted = await _butterflyMXService.DeleteKeychainAsync(SelectedKeychain.Id);
                 if (successfullyDeleted)
                 {
-                    await ToastProvider.ShowSuccessToastAsync(LocalizedString(nameof(Localization.SuccessfullyDeletedKeychain)));
+                    await ToastProvider.ShowSuccessToastAsync(LocalizedString(nameof(Global.SuccessfullyDeletedKeychain)));
                     await LoadKeychainsAsync();
                     SelectedKeychain = null;
                 }
                 else
                 {
-                    await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Localization.DeletingKeychainFailedPleaseTryAgainLater)));
+                    await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.DeletingKeychainFailedPleaseTryAgainLater)));
                 }
             }
         }
@@ -91,7 +91,7 @@ namespace Zensano.Tenant
             }
             catch (Exception e)
             {
-                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Localization.KeychainLoadingError)));
+                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.KeychainLoadingError)));
             }
         }
 

@@ -9,7 +9,7 @@ namespace Zensano.Data
             return value == Guid.Empty;
         }
 
-        public static bool IsNullOrEmpty(Guid? value)
+        public static bool IsNullOrEmpty(this Guid? value)
         {
             return (value ?? Guid.Empty) == Guid.Empty;
         }

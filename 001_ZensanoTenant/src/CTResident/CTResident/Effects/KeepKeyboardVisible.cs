@@ -1,4 +1,3 @@
-using Zensano.Tenant.Extensions;
 
 
 using Xamarin.Forms;

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Zensano.Tenant
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InvalidVerificationPage : BindableNavigablePage<InvalidVerificationViewModel>
     {
         public InvalidVerificationPage(InvalidVerificationViewModel vm) : base(vm)

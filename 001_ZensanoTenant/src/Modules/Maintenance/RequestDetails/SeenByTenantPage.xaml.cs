@@ -1,4 +1,3 @@
-using Zensano.Tenant.Static;
 using Rg.Plugins.Popup.Pages;
 using System;
 using Xamarin.Forms;

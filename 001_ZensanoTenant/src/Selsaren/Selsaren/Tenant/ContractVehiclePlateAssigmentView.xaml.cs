@@ -1,5 +1,4 @@
 using Zensano.Tenant.Domain;
-using Zensano.Tenant.Domain.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

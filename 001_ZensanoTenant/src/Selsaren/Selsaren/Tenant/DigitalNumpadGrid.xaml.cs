@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Zensano.Tenant.Domain;
-using Zensano.Tenant.Domain.Models;
 
 namespace Zensano.Tenant
 {

@@ -8,7 +8,6 @@ using Zensano.Tenant.Controls.Compound;
 using Zensano.Tenant.Domain;
 using Zensano.Tenant.Domain.Common;
 using Zensano.Tenant.Mobile.Core;
-using Zensano.Tenant.Shared;
 using Plugin.XamarinFormsSaveOpenPDFPackage;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;

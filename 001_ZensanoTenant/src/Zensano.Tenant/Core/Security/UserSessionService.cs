@@ -5,9 +5,6 @@ using System.Threading.Tasks;
 using Zensano.Data.Dto;
 using Zensano.Data.Security;
 using Zensano.Tenant.Mobile.Core;
-using Zensano.Tenant.Mobile.Core.Security;
-using Zensano.Tenant.Modules.UserMessage.MessageCenter;
-using Zensano.Tenant.Modules.UserMessages.PushNotifications;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 

@@ -1,5 +1,3 @@
-using Zensano.Tenant.Controls.Animated;
-using Zensano.Tenant.Controls.Skeleton;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using Zensano.Tenant.Data;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -84,15 +83,6 @@ namespace Zensano.Tenant
             root.Children.Add(divider);
 
             return root;
-        }
-
-        private IValueConverter FindConverter(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var local))
-                return local as IValueConverter;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out var global))
-                return global as IValueConverter;
-            return null;
         }
     }
 }

@@ -1,7 +1,6 @@
 using Autofac;
 using Autofac.Core;
 using Zensano.Tenant.Domain;
-using Zensano.Tenant.Services;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,4 @@
 using Zensano.Tenant.Domain;
-using Zensano.Tenant.I18N;
 using System;
 using System.Threading.Tasks;
 

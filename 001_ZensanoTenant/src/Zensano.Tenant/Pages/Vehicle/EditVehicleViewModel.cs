@@ -1,6 +1,5 @@
 using Zensano.Data;
 using Zensano.Tenant.Domain;
-using Zensano.Tenant.I18N;
 using System;
 using System.Threading.Tasks;
 

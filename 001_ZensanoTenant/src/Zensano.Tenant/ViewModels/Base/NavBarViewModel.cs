@@ -1,3 +1,4 @@
+using Autofac;
 using Zensano.Data;
 using Zensano.Data.Security;
 using Zensano.Tenant.Controls.Compound;

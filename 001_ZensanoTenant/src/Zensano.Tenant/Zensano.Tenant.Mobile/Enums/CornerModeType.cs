@@ -14,6 +14,11 @@ namespace Zensano.Tenant
         TopRightBottomRight,
         BottomLeft,
         BottomLeftBottomRight,
-        BottomRight
+        BottomRight,
+        Top,
+        Right,
+        Bottom,
+        Left,
+        Center
     }
 }

@@ -26,7 +26,7 @@ namespace Zensano.Tenant
         public ICommand LogOutCommand { get; }
 
         [LocalizedString]
-        public override string PageTitle => LocalizedString(nameof(TranslationKeys.Logout));
+        public override string PageTitle => LocalizedString(nameof(Global.Logout));
 
         public bool IsLoggingOut
         {

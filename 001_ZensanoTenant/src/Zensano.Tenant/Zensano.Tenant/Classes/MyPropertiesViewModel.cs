@@ -160,7 +160,7 @@ namespace Zensano.Tenant
                 }
                 catch
                 {
-                    await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(TranslationKeys.ErrorFetchingProperties)));
+                    await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.ErrorFetchingProperties)));
                 }
                 finally
                 {
@@ -189,7 +189,7 @@ namespace Zensano.Tenant
         public override Color LeftIconColor => Color.Default;
 
         [LocalizedString]
-        public override string PageTitle => LocalizedString(nameof(TranslationKeys.Property));
+        public override string PageTitle => LocalizedString(nameof(Global.Property));
 
         public ObservableCollectionFast<BindableUserProperty> UserProperties
         {

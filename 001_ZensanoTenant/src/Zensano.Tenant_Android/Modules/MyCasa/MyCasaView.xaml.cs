@@ -1,8 +1,6 @@
 using Xamarin.Forms;
-using BaseMVVM_Android.Data;
 using Xamarin.Forms.Xaml;
 using Zensano.Tenant;
-using Zensano.Tenant.Data;
 
 namespace Zensano.Tenant
 {

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Zensano.Tenant
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EventsPage : BindableNavigablePage<EventsViewModel>
     {
         DataTemplate LoadDataTemplate() => new DataTemplate(() =>

@@ -1,15 +1,11 @@
-using Zensano.Tenant.Localization;
 using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Zensano.Tenant
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MaintenanceNewRequestPage : BindableNavigablePage<MaintenanceNewRequestViewModel>
     {
-        public MaintenanceNewRequestPage() => InitializeComponent();
-
         private DataTemplate CreateTimeOfDayItemTemplate() => new DataTemplate(() =>
         {
             var checkboxConverter = Resources.TryGetValue("CheckboxImageSource", out var resource)

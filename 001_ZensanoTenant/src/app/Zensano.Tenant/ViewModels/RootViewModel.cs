@@ -4,8 +4,6 @@ using Autofac;
 using Autofac.Core;
 using Zensano.Data;
 using Zensano.Tenant.Domain;
-using Zensano.Tenant.Extensions;
-using Zensano.Tenant.Services;
 using Xamarin.Forms;
 
 namespace Zensano.Tenant

@@ -10,46 +10,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Zensano.Tenant
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UserProfilePage : BindableNavigablePage<UserProfileViewModel>
     {
-        private void InitializeComponent()
-        {
-            var menu = new StackLayout();
-
-            menu.Children.Add(CreateMenuButton("Personal data", nameof(UserProfileViewModel.EditPersonalDataCommand)));
-            menu.Children.Add(CreateMenuButton("My properties", nameof(UserProfileViewModel.MyPropertiesCommand)));
-            menu.Children.Add(CreateMenuButton("My vehicles", nameof(UserProfileViewModel.MyVehiclesCommand), nameof(UserProfileViewModel.IsTenantParkingEnabled)));
-            menu.Children.Add(CreateMenuButton("Parking payment details", nameof(UserProfileViewModel.ParkingPaymentDetailsCommand), nameof(UserProfileViewModel.IsTenantParkingEnabled)));
-            menu.Children.Add(CreateMenuButton("Notifications", nameof(UserProfileViewModel.NotificationsCommand)));
-            menu.Children.Add(CreateMenuButton("Language settings", nameof(UserProfileViewModel.LanguageSettingsCommand)));
-            menu.Children.Add(CreateMenuButton("Permissions", nameof(UserProfileViewModel.EditPermissionsCommand)));
-            menu.Children.Add(CreateMenuButton("Reset PIN", nameof(UserProfileViewModel.ResetPinCommand)));
-            menu.Children.Add(CreateMenuButton("Log out", nameof(UserProfileViewModel.LogOutCommand)));
-
-            var testHeader = new Label { Text = "TEST" };
-            testHeader.SetBinding(VisualElement.IsVisibleProperty, nameof(UserProfileViewModel.IsAppInDebugMode));
-            menu.Children.Add(testHeader);
-            menu.Children.Add(CreateMenuButton("Test page", nameof(UserProfileViewModel.TestPageCommand), nameof(UserProfileViewModel.IsAppInDebugMode)));
-
-            var supportLabel = new Label();
-            supportLabel.SetBinding(Label.TextProperty, nameof(UserProfileViewModel.SupportText));
-            menu.Children.Add(supportLabel);
-
-            Content = new ScrollView { Content = menu };
-        }
-
-        private static Button CreateMenuButton(string text, string commandPath, string isVisiblePath = null)
-        {
-            var button = new Button { Text = text };
-            if (isVisiblePath != null)
-            {
-                button.SetBinding(VisualElement.IsVisibleProperty, isVisiblePath);
-            }
-
-            button.SetBinding(Button.CommandProperty, commandPath);
-            return button;
-        }
     }
 
     public class UserProfileViewModel : BaseViewModel, IDefaultControlTemplateUser

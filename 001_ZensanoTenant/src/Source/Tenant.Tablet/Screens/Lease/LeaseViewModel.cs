@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Zensano.Tenant.Forms;
 using Zensano.Tenant.Mobile.Core;
 using System;
 
@@ -68,7 +67,7 @@ namespace Zensano.Tenant
             }
             catch
             {
-                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(AppStrings.LeaseScreenError)));
+                await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.LeaseScreenError)));
             }
             finally
             {
@@ -91,7 +90,7 @@ namespace Zensano.Tenant
         public override Color LeftIconColor => Color.Default;
 
         [LocalizedString]
-        public override string PageTitle => LocalizedString(nameof(AppStrings.MyLease));
+        public override string PageTitle => LocalizedString(nameof(Global.MyLease));
 
         public override void OnAppearing()
         {

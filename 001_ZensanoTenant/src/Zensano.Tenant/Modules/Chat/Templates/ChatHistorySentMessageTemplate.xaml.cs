@@ -1,4 +1,3 @@
-using Zensano.Tenant.Domain.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using Zensano.Tenant.ViewModels;
 using Xamarin.Forms;
 
 namespace Zensano.Tenant

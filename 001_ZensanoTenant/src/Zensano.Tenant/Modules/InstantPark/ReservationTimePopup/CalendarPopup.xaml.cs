@@ -15,8 +15,6 @@ namespace Zensano.Tenant
         protected override void OnAppearing()
         {
             base.OnAppearing();
-
-            ViewModel.OnAppearing();
         }
     }
 }

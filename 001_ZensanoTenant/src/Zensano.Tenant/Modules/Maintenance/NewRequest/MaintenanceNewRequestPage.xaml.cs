@@ -6,13 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Zensano.Tenant
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MaintenanceNewRequestPage : BindableNavigablePage<MaintenanceNewRequestViewModel>
     {
-        public MaintenanceNewRequestPage() : base()
-        {
-        }
-
         // Tile for one attached photo; a long press selects it for removal.
         private DataTemplate CreatePhotoItemTemplate()
         {

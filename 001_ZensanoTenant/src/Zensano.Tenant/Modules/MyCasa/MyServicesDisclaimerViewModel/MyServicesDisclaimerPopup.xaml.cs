@@ -14,8 +14,6 @@ namespace Zensano.Tenant
         protected override void OnAppearing()
         {
             base.OnAppearing();
-
-            ViewModel.OnAppearing();
         }
     }
 }

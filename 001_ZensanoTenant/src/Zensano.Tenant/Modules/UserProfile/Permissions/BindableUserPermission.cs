@@ -1,4 +1,3 @@
-using Zensano.Resources.I18n;
 
 namespace Zensano.Tenant.Modules.UserProfile.Permissions
 {

@@ -1,4 +1,3 @@
-using Zensano.Tenant.Data;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using Zensano.Tenant.Utilities;
 using Xamarin.Forms.Xaml;
 
 namespace Zensano.Tenant

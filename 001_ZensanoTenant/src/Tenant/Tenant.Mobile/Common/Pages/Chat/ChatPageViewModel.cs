@@ -1,9 +1,7 @@
 using Autofac;
-using Zensano.Client;
 using Zensano.Data;
 using Zensano.Data.Domain;
 using Zensano.Data.Security;
-using Zensano.Resources;
 using Zensano.Tenant.Domain;
 using Zensano.Tenant.Mobile.Core;
 using Zensano.Tenant.Modules;

@@ -1,5 +1,4 @@
 using Zensano.Tenant.Domain.Common;
-using Zensano.Tenant.Properties;
 using Plugin.XamarinFormsSaveOpenPDFPackage;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Essentials;

@@ -2,8 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
 using Rg.Plugins.Popup.Services;
-using Zensano.Tenant.Data;
-using Zensano.Tenant.Data.Forms;
 using Xamarin.Essentials;
 
 namespace Zensano.Tenant

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Zensano.Tenant.Data.Constants;
 
 namespace Zensano.Tenant
 {

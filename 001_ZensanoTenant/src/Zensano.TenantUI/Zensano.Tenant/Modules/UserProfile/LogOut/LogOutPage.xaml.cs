@@ -1,5 +1,3 @@
-using Zensano.Tenant.Common;
-using Zensano.Tenant.Settings.Constants;
 
 using Xamarin.Forms;
 

@@ -1,0 +1,6 @@
+namespace Zensano.Tenant
+{
+    public interface INavigableViewModel
+    {
+    }
+}

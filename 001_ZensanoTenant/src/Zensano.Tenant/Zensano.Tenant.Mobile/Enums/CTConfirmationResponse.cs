@@ -1,0 +1,8 @@
+namespace Zensano.Tenant
+{
+    public enum CTConfirmationResponse
+    {
+        Approved,
+        Denied
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zensano.Tenant
+{
+    public enum InvalidVerificationState
+    {
+        Initial,
+        EnterAdditionalInfo,
+        Submitted
+    }
+}

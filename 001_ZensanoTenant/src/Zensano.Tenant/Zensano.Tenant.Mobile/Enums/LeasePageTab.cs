@@ -1,0 +1,9 @@
+namespace Zensano.Tenant
+{
+    public enum LeasePageTab
+    {
+        None,
+        Details,
+        Documents
+    }
+}
