@@ -5,6 +5,10 @@ namespace Zensano.Tenant.Domain
         All,
         Upcoming,
         Past,
-        Attending
+        Attending,
+        Paid,
+        Free,
+        ParkingConferenceRequest,
+        Tickets
     }
 }

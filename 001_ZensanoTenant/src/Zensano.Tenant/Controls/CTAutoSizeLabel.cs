@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Zensano.Tenant
+{
+    /// <summary>
+    /// A custom CTAutoSizeLabel control.
+    /// </summary>
+    public class CTAutoSizeLabel : Label
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Zensano.Tenant
+{
+    /// <summary>
+    /// A custom CTGrid control.
+    /// </summary>
+    public class CTGrid : Grid
+    {
+    }
+}

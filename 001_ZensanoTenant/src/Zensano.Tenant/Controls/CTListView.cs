@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Zensano.Tenant
+{
+    /// <summary>
+    /// A custom CTListView control.
+    /// </summary>
+    public class CTListView : ListView
+    {
+    }
+}

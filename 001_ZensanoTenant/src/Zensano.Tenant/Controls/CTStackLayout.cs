@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Zensano.Tenant
+{
+    /// <summary>
+    /// A custom CTStackLayout control.
+    /// </summary>
+    public class CTStackLayout : StackLayout
+    {
+    }
+}
