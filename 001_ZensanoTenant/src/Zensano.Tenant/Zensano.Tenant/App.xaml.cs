@@ -208,7 +208,7 @@ namespace Zensano.Tenant
         private void ShowInitialScreen()
         {
             var sessionStatus = _userSessionService.GetSessionStatus();
-            if (sessionStatus == UserSessionStatus.InvalidOrExpired)
+            if (sessionStatus == UserSessionStatus.None)
                 ShowLanguageChoice();
             else
                 ShowEnterPinPage();
@@ -222,7 +222,7 @@ namespace Zensano.Tenant
 
                 var status = _userSessionService?.GetSessionStatus();
 
-                if (status == UserSessionStatus.Authenticated)   
+                if (status == UserSessionStatus.Valid)   
                 {
                     _stopTimer = true;
 
@@ -243,7 +243,7 @@ namespace Zensano.Tenant
                     return;
 
                 }
-                else if (status == null || status == UserSessionStatus.PinExpired)
+                else if (status == null || status == UserSessionStatus.Expired)
                 {
                     _stopTimer = true;
                     ShowInitialScreen();
@@ -282,7 +282,7 @@ namespace Zensano.Tenant
                 }
 
                 //if the signed in user is no longer authenticated, do not keep the user signed in but instead go to the pin enter page for re-authentication
-                if (_userSessionService?.GetSessionStatus() != UserSessionStatus.Authenticated)
+                if (_userSessionService?.GetSessionStatus() != UserSessionStatus.Valid)
                 {
                     _isTimerActive = false;
                     _stopTimer = false;
@@ -304,7 +304,7 @@ namespace Zensano.Tenant
                 AppCenter.Start(await _v1Cts.Task, typeof(Analytics), typeof(Crashes));
             });
 
-            if (_userSessionService.GetSessionStatus() != UserSessionStatus.InvalidOrExpired)
+            if (_userSessionService.GetSessionStatus() != UserSessionStatus.None)
                 _pushNotificationSettings.InitPushNotificationSubscription();
 
             if (Device.RuntimePlatform == Device.iOS)
