@@ -127,7 +127,7 @@ namespace Zensano.Tenant
 
 		public async Task FetchInitialEventReminderValueAsync()
 		{
-			EventReminderIsToggled = await _pushNotificationService.GetEventReminderStatus();
+			SetProperty(ref _eventReminderIsToggled, await _pushNotificationService.GetEventReminderStatus(), nameof(EventReminderIsToggled));
 		}
 
 		#region private methods

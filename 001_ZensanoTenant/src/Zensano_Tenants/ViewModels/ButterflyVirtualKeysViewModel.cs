@@ -44,6 +44,22 @@ namespace Zensano.Tenant
             await NavPage.PushPageAsync(page, true);
         }
 
+        private async Task OnKeychainTappedAsync(BindableButterflyKeychain keychain)
+        {
+            var keychainDetails = new ButterflyKeychainDetails
+            {
+                Name = keychain.Name,
+                StartTime = keychain.StartTime,
+                EndTime = keychain.EndTime,
+                Weekdays = keychain.Weekdays,
+                VirtualKeyCount = keychain.VirtualKeys
+            };
+
+            var viewModel = DIContainer.Instance.Resolve<ButterflyKeychainDetailsViewModel>(keychainDetails.ToDIParameter(), keychain.Id.ToDIParameter());
+            var page = PageResolver.ResolvePage<ButterflyKeychainDetailsViewModel>(viewModel);
+            await NavPage.PushPageAsync(page, true);
+        }
+
         private async Task OnDeleteKeychainTappedAsync(BindableButterflyKeychain keychain)
         {
             ButterflyDeleteKeychainPopup popup = new ButterflyDeleteKeychainPopup(this);

@@ -65,6 +65,14 @@ namespace Zensano.Tenant
             }
         }
 
+        private async Task OnDoorReleaseTappedAsync(BindableDoorRelease doorRelease)
+        {
+            var vm = new ButterflyVisitorPreviewViewModel(mediumImage: doorRelease.MediumImage);
+            var page = PageResolver.ResolvePage(vm);
+
+            await NavPage.PushPageAsync(page);
+        }
+
         #endregion
 
         #region Lifecycle Events

@@ -212,7 +212,7 @@ namespace Zensano.Tenant
 		{
 			var data = new DataInfo
 			{
-				Type = "open_door",
+				Type = device.Type,
 				Id = device.Id
 			};
 
@@ -230,7 +230,7 @@ namespace Zensano.Tenant
 						{
 							Data = new DataInfo
 							{
-								Type = "unit",
+								Type = "units",
 								Id = device.UnitId
 							}
 						}

@@ -7,11 +7,6 @@ namespace Zensano.Tenant
     [XamlCompilation(XamlCompilationOptions.Compile), DesignTimeVisible(false)]
     public partial class UserProfilePage : BindableNavigablePage<UserProfileViewModel>
     {
-        public UserProfilePage()
-        {
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             BackgroundColor = Color.White;

@@ -115,6 +115,13 @@ namespace Zensano.Tenant
             await NavPage.PushPageAsync(page);
         }
 
+        async Task GoToEditVehiclePageAsync(Guid vehicleId)
+        {
+            var editVehicleVM = new EditVehicleViewModel(_instantParkService, vehicleId);
+            var page = PageResolver.ResolvePage(editVehicleVM);
+            await NavPage.PushPageAsync(page);
+        }
+
         async Task PopupConfirmation(CTConfirmationResponse response)
         {
             switch (response)
@@ -157,7 +164,7 @@ namespace Zensano.Tenant
             };
 
             CTConfirmationPopup popup = new CTConfirmationPopup(confirmationPopupVM);
-            await NavPage.PushModalAsync(popup, resolvePageFromVM: false);
+            await NavPage.PushModalAsync(popup);
         }
     }
 }

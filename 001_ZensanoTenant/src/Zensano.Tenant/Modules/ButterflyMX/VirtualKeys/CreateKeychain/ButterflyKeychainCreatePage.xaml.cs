@@ -8,6 +8,7 @@ namespace Zensano.Tenant
         public ButterflyKeychainCreatePage(ButterflyKeychainCreateViewModel vm) : base(vm)
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(recipientsList, CreateRecipientTemplate());
         }
     }
 }

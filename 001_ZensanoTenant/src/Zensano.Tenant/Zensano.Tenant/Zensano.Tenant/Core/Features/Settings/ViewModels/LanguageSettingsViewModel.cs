@@ -13,13 +13,14 @@ namespace Zensano.Tenant
     {
         private readonly ILanguageService _languageService;
         public List<BindableLanguage> Languages { get; set; } = new List<BindableLanguage>();
+        public bool IsLoading { get; set; }
         private BindableLanguage _selectedLanguage;
         public LanguageSettingsViewModel(ILanguageService languageService)
         {
             _languageService = languageService;
 
             var languages = _languageService.SupportedLanguages.Select(l =>
-            new BindableLanguage(l.Culture, SelectLanguage_Handler, l.LanguageType)).ToList();
+            new BindableLanguage(l.Culture, SelectLanguage_Handler, l.LanguageType, false)).ToList();
 
             Languages = new List<BindableLanguage>(languages);
 

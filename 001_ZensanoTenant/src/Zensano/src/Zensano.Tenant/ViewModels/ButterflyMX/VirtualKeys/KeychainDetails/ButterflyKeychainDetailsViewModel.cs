@@ -56,7 +56,15 @@ namespace Zensano.Tenant
 
         private async Task OnVirtualKeyTappedAsync(BindableButterflyVirtualKey virtualKey)
         {
-            await RedirectToAsync($"{nameof(ButterflyVirtualKeyDetailsPage)}?" + $"{nameof(ButterflyKeychainDetailsId)}=" + $"{KeychainId}&" + $"{nameof(ButterflyVirtualKeyId)}=" + $"{virtualKey.Id}");
+            await RedirectToAsync(virtualKey.InstructionsUrl);
+        }
+
+        private async Task RedirectToAsync(string url)
+        {
+            var vm = new ButterflyVirtualKeyViewModel(url);
+            var page = PageResolver.ResolvePage(vm);
+
+            await NavPage.PushPageAsync(page);
         }
         #endregion
 
@@ -87,8 +95,7 @@ namespace Zensano.Tenant
             }
             catch
             {
-                await ToastProvider.ShowErrorToastAsync($"{LocalizedString("KeychainLoadingError")}", 
-                    logException: true);
+                await ToastProvider.ShowErrorToastAsync($"{LocalizedString("KeychainLoadingError")}");
             }
         }
         #endregion
