@@ -279,7 +279,7 @@ namespace Zensano.Tenant
 
 					rootPage.Show(containerPageViewModel);
 
-					await NavPage.PopPageAsync(animated: true, removePageAfterPopping: false);
+					await NavPage.PopPageAsync(animated: true, invalidatePrevious: false);
 				}
 				else if (_chatbotResponseInfo.ViewModelType == typeof(ChatPageViewModel))
 				{

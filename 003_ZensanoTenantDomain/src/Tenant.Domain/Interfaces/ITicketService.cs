@@ -59,7 +59,7 @@ namespace Zensano.Tenant.Domain
     {
         Task<bool> GetEventReminderStatus();
 
-        Task<PushNotificationCountDto> GetPushNotificationCountAsync(bool databaseOnly, string propertyId = "");
+        Task<PushNotificationCountDto> GetPushNotificationCountAsync(bool seen, string propertyId = "");
 
         Task<bool> MarkPushNotificationAsSeenAsync(string typeIds);
 

@@ -16,13 +16,13 @@ namespace Zensano.Tenant
             {
                 switch (viewModel.Type)
                 {
-                    case Data.ChatItemType.DaySeparator:
+                    case Data.ChatItemType.ChatDateSeparator:
                         return DaySeparatorTemplate;
                         
-                    case Data.ChatItemType.Message:
+                    case Data.ChatItemType.ChatMessage:
                         return ((BindableChatMessage)viewModel).IsIncomingMessage ? ReceivedMessageTemplate : SentMessageTemplate;
 
-                    case Data.ChatItemType.Notification:
+                    case Data.ChatItemType.ChatTenantNotification:
                         return NotificationTemplate;
                 }
             }

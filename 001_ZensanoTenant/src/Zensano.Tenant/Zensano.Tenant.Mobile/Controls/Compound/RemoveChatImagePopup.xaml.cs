@@ -7,6 +7,7 @@ namespace Zensano.Tenant.Controls.Compound
     {
         public RemoveChatImagePopup()
         {
+            InitializeComponent();
         }
     }
 }

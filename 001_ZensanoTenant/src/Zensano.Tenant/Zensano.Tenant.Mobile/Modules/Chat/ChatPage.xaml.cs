@@ -17,6 +17,11 @@ namespace Zensano.Tenant
 			}
 		}
 
+		double CalculateScollDistance()
+		{
+			return list.Height;
+		}
+
 		DataTemplate CreateDaySeparatorTemplate()
 		{
 			return new DataTemplate(() => new ChatHistoryDaySeparatorTemplate());

@@ -58,7 +58,7 @@ namespace Zensano.Tenant
 
         void ViewModel_ScrollToNewMessage()
         {
-            Device.BeginInvokeOnMainThread(ScrollToNewMessage);
+            Device.BeginInvokeOnMainThread(ScrollListView);
         }
 
         protected override void InternalOnKeyboardEvent(double keyboardHeight, bool keyboardOpen)

@@ -132,6 +132,12 @@ namespace Zensano.Tenant
                                                 _rememberTaskIsVisible = false;
                                                 SelectedTask = null;
                                             });
+
+            SelectPhotoToRemoveCommand = new Command<BindablePhotoSource>(
+                                            execute: (BindablePhotoSource photo) =>
+                                            {
+                                                SelectedPhotos.Remove(photo);
+                                            });
         }
 
         public Command GoToNewMessageCommand { get; }
@@ -143,6 +149,8 @@ namespace Zensano.Tenant
         public ICommand OpenUserProfileCommand { get; }
 
         public Command RemoveSelectedTaskCommand { get; }
+
+        public Command<BindablePhotoSource> SelectPhotoToRemoveCommand { get; }
 
         public ICommand SendMessageCommand { get; }
 
@@ -382,6 +390,14 @@ namespace Zensano.Tenant
                 broadcastService.OnMessageSent += BroadcastService_OnMessageSent;
 
                 await BroadcastServiceHandler.Connect(false);
+
+                if (InitialTab != ChatPageTab.None)
+                {
+                    var initialTab = InitialTab;
+                    InitialTab = ChatPageTab.None;
+                    await HandleSelectedTab(initialTab);
+                    return;
+                }
 
                 await LoadChatHistory();
             });
@@ -722,7 +738,7 @@ namespace Zensano.Tenant
         {
             try
             {
-                var pushNotificationCount = await _pushNotificationService.GetPushNotificationCountAsync(databaseOnly: false, propertyId: "");
+                var pushNotificationCount = await _pushNotificationService.GetPushNotificationCountAsync(seen: false, propertyId: "");
 
                 PushNotificationCount = new BindablePushNotificationCount(pushNotificationCount);
 
@@ -1004,7 +1020,7 @@ namespace Zensano.Tenant
 
                     ChatbotResponseMessage.TryParse(chatMessage.AdditionalInformation, out var chatbotResponse);
 
-                    var bindableTicket = chatMessage.TicketId.HasValue ? new BindableTicket(new Ticket() { Id = chatMessage.TicketId.Value, Subject = chatMessage.TicketSubject }) : null;
+                    var bindableTicket = chatMessage.TicketId.HasValue ? new BindableTicket(new Ticket() { Id = chatMessage.TicketId.Value, Subject = chatMessage.TicketSubject }, null, null) : null;
 
                     return new BindableChatMessage(_chatService, chatMessage, bindableTicket, chatbotResponse, _chatMessageActions);
                 case ChatItemType.ChatDateSeparator:
@@ -1027,7 +1043,7 @@ namespace Zensano.Tenant
 
         private async Task MessageFailedToSendAsync()
         {
-            await ToastProvider.ShowErrorToastAsync(LocalizedString("ChatMessageFailedToSent"), centerMessage: true);
+            await ToastProvider.ShowErrorToastAsync(LocalizedString("ChatMessageFailedToSent"));
         }
 
         private async Task<(bool, string)> ProcessMessageContentModerationAsync(string text)
@@ -1036,7 +1052,7 @@ namespace Zensano.Tenant
 
             if (curseWordsFiltered.ResponseType == ContentModeratorResponseType.Error)
             {
-                await ToastProvider.ShowErrorToastAsync(LocalizedString("AzureContentModeratorError"), centerMessage: true);
+                await ToastProvider.ShowErrorToastAsync(LocalizedString("AzureContentModeratorError"));
                 return (false, null);
             }
 

@@ -53,7 +53,7 @@ namespace Zensano.Tenant
 
         public ICommand LongPressCommand { get; }
 
-        public bool IsDateSeparator => Type == ChatItemType.Date;
+        public bool IsDateSeparator => Type == ChatItemType.ChatDateSeparator;
 
         public DateTime TimeCreated
         {

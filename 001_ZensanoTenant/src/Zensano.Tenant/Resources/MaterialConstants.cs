@@ -1,0 +1,7 @@
+namespace Zensano.Tenant
+{
+    public static class MaterialConstants
+    {
+        public const double BottomViewsMargin = 16;
+    }
+}
