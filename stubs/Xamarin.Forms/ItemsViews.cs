@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Linq;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms
@@ -440,23 +441,43 @@ namespace Xamarin.Forms
         public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
         public object Footer { get => GetValue(FooterProperty); set => SetValue(FooterProperty, value); }
 
-        /// <summary>Raised for each item whose cell is realised; with no screen to scroll, every item is on it.</summary>
+        /// <summary>Raised for each item whose row comes on screen: a new list shows its first <see cref="ScreenRows"/> rows; ScrollTo brings more.</summary>
         public event EventHandler<ItemVisibilityEventArgs> ItemAppearing;
         public event EventHandler<ScrolledEventArgs> Scrolled;
 
+        /// <summary>How many rows a phone screen shows at once.</summary>
+        public const int ScreenRows = 10;
+
         readonly HashSet<Element> appeared = new HashSet<Element>();
+        int rowsOnScreen = ScreenRows;
 
         internal override void OnItemsRealized()
         {
             var cells = RealizedItems;
+            if (!cells.Any(appeared.Contains))
+                rowsOnScreen = ScreenRows;
             appeared.IntersectWith(cells);
-            for (var i = 0; i < cells.Count; i++)
+            ShowRows();
+        }
+
+        void ShowRows()
+        {
+            var cells = RealizedItems;
+            for (var i = 0; i < Math.Min(cells.Count, rowsOnScreen); i++)
                 if (appeared.Add(cells[i]))
                     ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(cells[i].BindingContext, i));
         }
 
+        /// <summary>Scrolls until the item's row is on screen; the rows passed on the way appear.</summary>
         public void ScrollTo(object item, ScrollToPosition position, bool animated)
         {
+            var index = RealizedItems.ToList().FindIndex(cell => Equals(cell.BindingContext, item));
+            if (index >= rowsOnScreen)
+            {
+                rowsOnScreen = index + 1;
+                Scrolled?.Invoke(this, new ScrolledEventArgs(0, index));
+                ShowRows();
+            }
         }
 
         public void ScrollTo(object item, object group, ScrollToPosition position, bool animated)
