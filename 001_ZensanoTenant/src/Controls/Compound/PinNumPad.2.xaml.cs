@@ -180,7 +180,7 @@ namespace Zensano.Tenant
             if (digitValue == null) return;
             if (digitValue.Contains("b"))
             {
-                deleteImage.Clear();
+                deleteImage.Source = null;
                 digitValue = digitValue.Replace("b", "");
             }
 
@@ -197,7 +197,7 @@ namespace Zensano.Tenant
 
             if (dotFrame.Children.Count < pinLength)
             {
-                dotFrame.Children.Add(new Frame() { Style = (Style)Application.Current.Resources["PINDot"] });
+                dotFrame.Children.Add(new Frame() { Style = (Style)dotFrame.Resources["PINDot"] });
 
                 if (dotFrame.Children.Count == pinLength)
                 {
@@ -222,7 +222,7 @@ namespace Zensano.Tenant
             {
                 return;
             }
-            deleteImage.Clear();
+            deleteImage.Source = null;
         }
     }
 

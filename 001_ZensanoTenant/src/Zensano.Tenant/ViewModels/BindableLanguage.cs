@@ -14,7 +14,7 @@ namespace Zensano.Tenant
         #region Constructor
 
         public BindableLanguage(CultureInfo culture, SelectedLanguage receiver, SupportedLanguage languageType,
-            bool isSelected)
+            bool isSelected = false)
         {
             _selectedLanguageReceiver = receiver;
             Culture = culture;
@@ -61,7 +61,7 @@ namespace Zensano.Tenant
         {
             switch (LanguageType)
             {
-                case SupportedLanguage.English:
+                case SupportedLanguage.EnglishUS:
                     {
                         DisplayName = LocalizedString(nameof(Global.Language_EnglishUS));
                         break;

@@ -35,8 +35,8 @@ namespace Zensano.Tenant
             _userContext = userContext;
             _userService = userService;
 
-            _localStorage.TryGetPreference("VFC_LastName", ref _tenantLastName);
-            _localStorage.TryGetPreference("VFC_PhoneNumber", ref _tenantPhoneNumber);
+            _localStorage.TryGetPreference("VFC_LastName", out _tenantLastName);
+            _localStorage.TryGetPreference("VFC_PhoneNumber", out _tenantPhoneNumber);
 
             Guid.TryParse(_userContext.GetLogin(), out _tenantId);
 
@@ -81,8 +81,8 @@ namespace Zensano.Tenant
         {
             string lastName = null;
             string phoneNumber = null;
-            _localStorage.TryGetPreference("VFC_LastName", ref lastName);
-            _localStorage.TryGetPreference("VFC_PhoneNumber", ref phoneNumber);
+            _localStorage.TryGetPreference("VFC_LastName", out lastName);
+            _localStorage.TryGetPreference("VFC_PhoneNumber", out phoneNumber);
 
             var resultDto = await _accountService.VerifyTenantUserDataAsync(lastName, phoneNumber);
             if (resultDto is not null)

@@ -94,7 +94,7 @@ namespace Zensano.Tenant
                 var currentProperty = PropertyList.Where(x => x.Id == property.Id).FirstOrDefault();
 
                 _lookupPropertyService.SetDefaultProperty(currentProperty);
-                _ = ViewUtil.SetCarouselImagesAsync(currentProperty);
+                ViewUtil.SetCarouselImagesAsync(currentProperty);
                 UserProperties?.ForEach(p => p.PropertyIsSelected = false);
                 property.PropertyIsSelected = true;
                 await BroadcastServiceHandler.Reconnect();

@@ -166,7 +166,7 @@ namespace Zensano.Tenant
                     this._registrationManager.PhoneNumberValidationResult = new PhoneNumberValidationResultDto
                     {
                         PhoneNumberLastFourDigits = tenantUser.PhoneNumberLastDigits,
-                        ValidationResult = ValidationResult.VALID,
+                        ValidationResult = ValidationResult.Valid,
                         VerificationId = tenantUser.PhoneVerificationId,
                         ObfuscatedEmail = tenantUser.ObfuscatedEmail
                     };

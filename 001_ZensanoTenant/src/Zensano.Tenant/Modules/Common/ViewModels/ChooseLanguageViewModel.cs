@@ -31,7 +31,7 @@ namespace Zensano.Tenant
 
         public async Task OnEnglishTappedAsync()
         {
-            await _languageService.PersistNewLangugeChoice(SupportedLanguage.English);
+            await _languageService.PersistNewLangugeChoice(SupportedLanguage.EnglishUS);
             ResourceLoader.Instance.SetCultureInfo(new CultureInfo("en-US"));
             await GoToRegistrationPageAsync();
         }
