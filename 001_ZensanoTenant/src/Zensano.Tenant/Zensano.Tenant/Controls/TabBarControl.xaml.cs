@@ -7,6 +7,14 @@ using Xamarin.Forms.Xaml;
 
 namespace Zensano.Tenant
 {
+    public partial class TabBarControl : BindableContentView<TabBarViewModel>
+    {
+        public TabBarControl()
+        {
+            InitializeComponent();
+        }
+    }
+
     public class TabItemTypeToColorConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -32,6 +32,8 @@ namespace Zensano.Tenant
 
         public IAsyncCommand<TabItemType> TabItemClickCommand { get; }
 
+        public INavigationPage NavigationPage => NavPage;
+
         public event Action<TabItemType> OnTabItemClick
         {
             add
