@@ -14,6 +14,7 @@ public class MyServicesDisclaimerPopupViewModel : BaseViewModel
 {
     private bool _isAgreementUnderstood;
     private bool _doNotShowAgain;
+    private bool _isBusy;
     private IMyServices _myServices;
     private IUserContext _userContext;
     public MyServicesDisclaimerPopupViewModel(IMyServices myServices, IUserContext userContext)
@@ -42,6 +43,12 @@ public class MyServicesDisclaimerPopupViewModel : BaseViewModel
     {
         get => _doNotShowAgain;
         set => SetProperty(ref _doNotShowAgain, value);
+    }
+
+    public bool IsBusy
+    {
+        get => _isBusy;
+        set => SetProperty(ref _isBusy, value);
     }
 
     private async Task CancelMyServicesDisclaimerAsync() => await PopupNavigation.Instance.PopAsync();

@@ -350,9 +350,9 @@ namespace Zensano.Tenant
 
             Temperature = $"{weatherData?.WeatherData?.TemperatureFahrenheit.ToString("F1") ?? "-.-"}{DegreeSymbol}";
 
-            Uri uriImage = new Uri("http:" + weatherData?.WeatherData?.WeatherCondition?.IconURL);
+            Uri.TryCreate("http:" + weatherData?.WeatherData?.WeatherCondition?.IconURL, UriKind.Absolute, out Uri uriImage);
 
-            WeatherImage = ImageSource.FromUri(uriImage);
+            WeatherImage = uriImage is null ? null : ImageSource.FromUri(uriImage);
         }
 
         public override async void OnAppearing()

@@ -82,6 +82,7 @@ namespace Zensano.Tenant
                 var navPage = DIContainer.Instance.Resolve<INavigationPage>();
                 var chatPage = new ChatPage(DIContainer.Instance.Resolve<ChatPageViewModel>());
                 await navPage.PushPageAsync(chatPage, true);
+                return;
             }
             else
             {
