@@ -22,6 +22,8 @@ namespace Zensano.Data
 
         public static string FreshserviceTicketsUrl { get; set; } = FromEnvironment("ZENSANO_FRESHSERVICE_URL", "http://127.0.0.1:5080/api/v2/tickets");
 
+        public static string FreshserviceGroupId { get; set; } = FromEnvironment("ZENSANO_FRESHSERVICE_GROUP_ID", "0");
+
         private static string FromEnvironment(string name, string defaultValue)
         {
             var value = Environment.GetEnvironmentVariable(name);

@@ -45,7 +45,7 @@ namespace Zensano.Tenant.Domain
 
         public async Task<PermissionStatus> UpdateLocationPermissionAsync()
         {
-            _locationSettings.TrySetIsPermissionLocationWhenInUseSet(false);
+            _locationSettings.TrySetIsPermissionLocationWhenInUseSet(true);
             return await Permissions.RequestAsync<Permissions.LocationWhenInUse>();
         }
     }
