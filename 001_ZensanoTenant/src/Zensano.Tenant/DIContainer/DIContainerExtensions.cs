@@ -9,5 +9,10 @@ namespace Zensano.Tenant
         {
             return new TypedParameter(obj.GetType(), obj);
         }
+
+        public static Xamarin.Forms.Page ResolvePage<T>(this IContainer container, T viewModel) where T : BaseViewModel
+        {
+            return container.Resolve<IPageResolver>().ResolvePage(viewModel);
+        }
     }
 }

@@ -140,16 +140,13 @@ namespace Zensano.Tenant
                                     Device.BeginInvokeOnMainThread(async () =>
                                     {
                                         //Resolve Tenant Ticket Details View
-                                        var ticketDetails = DIContainer.Instance.Resolve<TicketDetailsViewModel>(
+                                        var ticketDetails = DIContainer.Instance.Resolve<RequestDetailsViewModel>(
                                                 new NamedParameter(
-                                                    nameof(TicketDetailsViewModel.TicketId), TicketId
-                                                ),
-                                                new NamedParameter(
-                                                    nameof(TicketDetailsViewModel.IsViewedFromPush), true
+                                                    "ticketId", TicketId
                                                 )
                                             );
 
-                                        var tnavPage = new CTNavigationPage(DIContainer.Instance.ResolvePage<TicketDetailsViewModel>(ticketDetails));
+                                        var tnavPage = DIContainer.Instance.ResolvePage<RequestDetailsViewModel>(ticketDetails);
 
                                         await page.ViewModel.TabBarViewModel.NavigationPage.PushPageAsync(tnavPage, true);
                                     });
