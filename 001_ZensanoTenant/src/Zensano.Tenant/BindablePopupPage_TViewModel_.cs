@@ -13,19 +13,5 @@ namespace Zensano.Tenant
         }
 
         public BindablePopupPage() { }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-
-            ViewModel?.OnAppearing();
-        }
-
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-
-            ViewModel?.OnDisappearing();
-        }
     }
 }

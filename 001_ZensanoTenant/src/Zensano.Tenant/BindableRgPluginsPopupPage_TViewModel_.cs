@@ -14,19 +14,5 @@ namespace Zensano.Tenant
         }
 
         public BindableRgPluginsPopupPage() { }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-
-            ViewModel?.OnAppearing();
-        }
-
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-
-            ViewModel?.OnDisappearing();
-        }
     }
 }

@@ -15,6 +15,8 @@ namespace Zensano.Tenant
         protected override void OnAppearing()
         {
             base.OnAppearing();
+
+            ViewModel.OnAppearing();
         }
     }
 }

@@ -14,6 +14,8 @@ namespace Zensano.Tenant
         protected override void OnAppearing()
         {
             base.OnAppearing();
+
+            ViewModel.OnAppearing();
         }
     }
 }
