@@ -30,16 +30,16 @@ namespace Zensano.Tenant
 						case CreditCardType.MasterCard:
 							creditCardImageSource = Images.CardMastercardSource;
 							break;
-						case CreditCardType.Amex:
+						case CreditCardType.AmericanExpress:
 							creditCardImageSource = Images.CardAmexSource;
 							break;
-						case CreditCardType.Diners:
+						case CreditCardType.DinersClub:
 							creditCardImageSource = Images.CardDinersSource;
 							break;
 						case CreditCardType.Discover:
 							creditCardImageSource = Images.CardDiscoverSource;
 							break;
-						case CreditCardType.JCB:
+						case CreditCardType.Jcb:
 							creditCardImageSource = Images.CardJCBSource;
 							break;
 						case CreditCardType.UnionPay:

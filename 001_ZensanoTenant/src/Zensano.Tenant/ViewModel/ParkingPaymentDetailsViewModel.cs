@@ -29,6 +29,7 @@ namespace Zensano.Tenant
 		private bool _isLoading;
 		private bool _hasCard;
 		private readonly IPaymentService _paymentService;
+		private readonly ILookupPropertyService _lookupPropertyService;
 		private readonly IUserContext _userContext;
 		private string _tokenizationUrl;
 
@@ -36,9 +37,10 @@ namespace Zensano.Tenant
 
 		#region constructors
 
-		public ParkingPaymentDetailsViewModel(IPaymentService paymentService, IUserContext userContext)
+		public ParkingPaymentDetailsViewModel(IPaymentService paymentService, IUserContext userContext, ILookupPropertyService lookupPropertyService)
 		{
 			_paymentService = paymentService;
+			_lookupPropertyService = lookupPropertyService;
 			_userContext = userContext;
 
 			ValidateCreditCardCommand = new AsyncCommand(ValidateCreditCardAsync);
@@ -64,6 +66,8 @@ namespace Zensano.Tenant
 			get => _isLoading;
 			set => SetProperty(ref _isLoading, value);
 		}
+
+		public bool IsTicketDisclaimerEnabled => _lookupPropertyService.GetCurrentProperty()?.IsTicketAppointmentDisclaimerEnabled ?? false;
 
 		public bool HasCard
 		{

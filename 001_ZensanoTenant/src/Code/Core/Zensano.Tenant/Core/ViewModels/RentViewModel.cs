@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Autofac;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -187,7 +188,7 @@ namespace Zensano.Tenant
 
                 return LocalizedString(nameof(PastDue));
             }
-            set => SetProperty(ref _currentDue, value);
+            set => SetProperty(ref _pastDue, value);
         }
 
         /// <summary>
@@ -646,6 +647,23 @@ namespace Zensano.Tenant
                 PopupAmountOpacity = 1;
 
             await NavPage.PushModalAsync(new PaymentPopup(this), false);
+        }
+
+        /// <summary>
+        /// Pays the rent: takes the amount to pay and opens the rent payment page.
+        /// </summary>
+        /// <returns></returns>
+        private async Task PayRent()
+        {
+            if (decimal.TryParse(AmountToPay, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal amountToPay))
+                RentInfo.AmountToPay = amountToPay;
+
+            await PopupFadeOut();
+
+            var viewModel = DIContainer.Instance.Resolve<RentPaymentViewModel>(RentInfo.ToDIParameter());
+            var page = PageResolver.ResolvePage(viewModel);
+
+            await NavPage.PushPageAsync(page, true);
         }
 
         private void RentViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
