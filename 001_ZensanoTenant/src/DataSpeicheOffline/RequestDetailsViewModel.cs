@@ -222,6 +222,7 @@ namespace Zensano.Tenant
 
                 RaisePropertyChanged(nameof(TicketLogs));
                 RaisePropertyChanged(nameof(HasAttachedImages));
+                HasLoadedDetails = true;
             }
             catch (Exception)
             {
@@ -231,7 +232,6 @@ namespace Zensano.Tenant
             finally
             {
                 IsLoadingDetails = false;
-                HasLoadedDetails = true;
             }
         }
 
@@ -268,6 +268,7 @@ namespace Zensano.Tenant
         {
             _isLinkToChat = false;
             base.OnAppearing();
+            _ = LoadDetails();
         }
 
         public override void OnDisappearing()

@@ -165,6 +165,7 @@ namespace Zensano.Tenant
                 HasNoTickets = !BindableTicketGroups.BindableTickets.Any(ticketGroup => ticketGroup.Any());
 
                 RaisePropertyChanged(nameof(BindableTicketGroups));
+                await OnAfterFetchSuccessAsync();
             }
             catch
             {
@@ -190,8 +191,8 @@ namespace Zensano.Tenant
 
         public BindableTicket(
             Ticket ticket, 
-            MaintenanceTicketStatusLookup statusOpen,
-            Func<BindableTicket, Task> onTicketTapped)
+            MaintenanceTicketStatusLookup statusOpen = null,
+            Func<BindableTicket, Task> onTicketTapped = null)
         {
             int days = (DateTime.Now.Date - ticket.DateCreated.ToLocalTime().Date).Days;
 

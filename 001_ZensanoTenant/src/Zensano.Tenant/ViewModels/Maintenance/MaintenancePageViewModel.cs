@@ -189,8 +189,8 @@ namespace Zensano.Tenant
 
         protected override async Task OnTicketTappedAsync(BindableTicket ticket)
         {
-            var viewModel = new MaintenanceTicketViewModel(ticket.Id);
-            var page = PageResolver.ResolvePage<MaintenanceTicketViewModel>(viewModel);
+            var viewModel = DIContainer.Instance.Resolve<RequestDetailsViewModel>(ticket.Id.ToDIParameter());
+            var page = PageResolver.ResolvePage<RequestDetailsViewModel>(viewModel);
 
             await NavPage.PushPageAsync(page, true);
         }

@@ -1,3 +1,4 @@
+using Autofac;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Zensano.Tenant.Domain;
 using Zensano.Tenant.Domain.Common;
@@ -50,7 +51,7 @@ namespace Zensano.Tenant
                     NoDocuments = false;
                     IsTabSelectorVisible = false;
                 }
-                else
+                else if (leases.Any())
                 {
                     Leases = new ObservableCollectionFast<BindableLease>();
                     MultipleLeases = false;
@@ -77,8 +78,9 @@ namespace Zensano.Tenant
 
         private async Task ShowLeaseInformationAsync(BindableLease lease)
         {
-            LeaseId = PreferencesWrapper.TenantLease = lease.Id;
-            await PushAsync(DetailRoute, navgiationData: lease.AsLease);
+            LeaseId = lease.LeaseID;
+            var viewModel = DIContainer.Instance.Resolve<LeaseInformationViewModel>(lease.LeaseID.ToDIParameter());
+            await NavPage.PushPageAsync(PageResolver.ResolvePage(viewModel), true);
         }
 
         #region BaseViewModel

@@ -9,6 +9,9 @@ namespace Zensano.Tenant
 {
     public partial class MaintenanceNewRequestPage : BindableNavigablePage<MaintenanceNewRequestViewModel>
     {
+        private MaintenanceNewRequestPage @this;
+        private CTEditor messageEditor;
+
         private void InitializeComponent()
         {
             var booleanNegationConverter = new BooleanNegationConverter();
@@ -444,6 +447,28 @@ namespace Zensano.Tenant
             value.Platforms.Add(new On { Platform = new List<string> { "Android" }, Value = android });
             value.Platforms.Add(new On { Platform = new List<string> { "iOS" }, Value = ios });
             return value;
+        }
+
+        private sealed class PickingTemplateLoader
+        {
+            internal object[] parentValues;
+            internal MaintenanceNewRequestPage root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.CreateTimeOfDayItemTemplate().CreateContent();
+            }
+        }
+
+        private sealed class PhotoTemplateLoader
+        {
+            internal object[] parentValues;
+            internal MaintenanceNewRequestPage root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.CreatePhotoItemTemplate().CreateContent();
+            }
         }
     }
 }

@@ -407,7 +407,21 @@ namespace Zensano.Tenant
             List<FileParameter> fileParameters = ImageSources?.Select(p => p.FileParameter).ToList();
             MaintenanceRequestResult result = await TicketService.PostTicketAsync(maintenanceRequest, fileParameters);
 
-            Device.BeginInvokeOnMainThread(async () => { });
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                IsSendingRequest = false;
+
+                if (result.Status == MaintenanceRequestStatus.Success)
+                {
+                    await ToastProvider.ShowSuccessToastAsync(LocalizedString("SuccessfulNewRequest"));
+                    await NavPage.PopToRootAsync();
+                    await DIContainer.Instance.Resolve<MaintenancePageViewModel>().ReloadUI();
+                }
+                else
+                {
+                    await ToastProvider.ShowErrorToastAsync(result.Error ?? LocalizedString("UnsuccessfulNewRequest"));
+                }
+            });
         }
 
         private async Task TogglePermissionToEnter(bool value) => await Task.Run(() => HasPermissionToEnter = value);
@@ -540,7 +554,7 @@ namespace Zensano.Tenant
             {
                 if (enteredTextLength >= incomingTextLength)
                 {
-                    _ = this.ToastProvider.ShowErrorToastAsync(LocalizedString("SubjectLongerThan50Characters"), showForLongerTime: true);
+                    _ = this.ToastProvider.ShowErrorToastAsync(LocalizedString("SubjectLongerThan50Characters"));
                 }
 
                 enteredString = enteredString.Substring(0, SubjectLengthLimit);
