@@ -139,7 +139,7 @@ namespace Zensano.Tenant.Domain
                 }
             }
             var response = await _httpService.TryOrThrowMultiPart<TicketDto>(url, request);
-            if (!response.IsSuccess)
+            if (response != null && !response.IsSuccess)
             {
                 return new MaintenanceRequestResult { Status = MaintenanceRequestStatus.Error, Error = response.Error };
             }
