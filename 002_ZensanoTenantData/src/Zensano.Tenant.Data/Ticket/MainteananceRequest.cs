@@ -40,6 +40,15 @@ namespace Zensano.Data
 
     public class MaintenanceCategoryLookup : BaseLookup
     {
+        public int? DisplayGridPosition { get; set; }
+
+        public int? SortOrder { get; set; }
+
+        public void ProcessDetails()
+        {
+            DisplayGridPosition = DisplayGridPosition ?? 0;
+            SortOrder = SortOrder ?? int.MaxValue;
+        }
     }
 
     public class MaintenanceTicketStatusLookup : BaseLookup
