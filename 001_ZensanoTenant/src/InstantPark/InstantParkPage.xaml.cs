@@ -8,6 +8,9 @@ namespace Zensano.Tenant
 {
     public partial class InstantParkPage : BindableNavigablePage<InstantParkViewModel>
     {
+        private InstantParkPage @this;
+        private CollectionView list;
+
         private void InitializeComponent()
         {
             var booleanNegationConverter = new BooleanNegationConverter();
@@ -462,6 +465,141 @@ namespace Zensano.Tenant
         private static BindingBase Translate(string key)
         {
             return ((IMarkupExtension<BindingBase>)new StringExtension { Key = key }).ProvideValue(null);
+        }
+
+        private sealed class ParkingPassTemplateLoader
+        {
+            internal object[] parentValues;
+            internal InstantParkPage root;
+
+            internal object LoadDataTemplate()
+            {
+                var rowLayout = new StackLayout { Margin = new Thickness(0, 10, 0, 0) };
+
+                var passLayout = new CTStackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    Spacing = 8,
+                    VerticalOptions = LayoutOptions.Start
+                };
+                var passLayoutTap = new TapGestureRecognizer();
+                passLayoutTap.SetBinding(TapGestureRecognizer.CommandProperty, "TappedCommand");
+                passLayout.GestureRecognizers.Add(passLayoutTap);
+
+                var iconGrid = new CTGrid();
+                iconGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(56) });
+                iconGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(38) });
+                iconGrid.Children.Add(new CTFrame
+                {
+                    BackgroundColor = Colors.GreyBlue,
+                    CornerRadius = 19,
+                    HeightRequest = 38,
+                    HorizontalOptions = LayoutOptions.Start,
+                    VerticalOptions = LayoutOptions.CenterAndExpand,
+                    WidthRequest = 38,
+                    Content = new CTImage
+                    {
+                        Source = Images.ParkingListCellIcon14,
+                        HorizontalOptions = LayoutOptions.Center,
+                        VerticalOptions = LayoutOptions.Center,
+                        TintColor = Colors.GreyTextColor2
+                    }
+                });
+                passLayout.Children.Add(iconGrid);
+
+                var detailsGrid = new CTGrid
+                {
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.Center
+                };
+                detailsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.9, GridUnitType.Star) });
+                detailsGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.1, GridUnitType.Star) });
+                detailsGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+                detailsGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                detailsGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+
+                var textLayout = new CTStackLayout();
+                Grid.SetColumn(textLayout, 0);
+
+                var headerLayout = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    Spacing = 4
+                };
+                var timeBookedLabel = new Label
+                {
+                    FontFamily = Fonts.NunitoBold,
+                    FontSize = 14,
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    LineBreakMode = LineBreakMode.TailTruncation,
+                    TextColor = Colors.DarkBlueTextColor,
+                    VerticalOptions = LayoutOptions.Center
+                };
+                timeBookedLabel.SetBinding(Label.TextProperty, "TimeBooked");
+                headerLayout.Children.Add(timeBookedLabel);
+
+                var sectorLabel = new Label
+                {
+                    FontFamily = Fonts.NunitoBold,
+                    FontSize = 12,
+                    HorizontalOptions = LayoutOptions.Center,
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    LineBreakMode = LineBreakMode.TailTruncation,
+                    TextColor = Colors.DarkBlueTextColor,
+                    VerticalTextAlignment = TextAlignment.Center
+                };
+                sectorLabel.SetBinding(Label.TextProperty, "Sector");
+                headerLayout.Children.Add(new CTFrame
+                {
+                    Padding = new Thickness(7, 0),
+                    BackgroundColor = Colors.CasaGreen,
+                    CornerRadius = 14,
+                    HeightRequest = 28,
+                    HorizontalOptions = LayoutOptions.End,
+                    Content = sectorLabel
+                });
+                textLayout.Children.Add(headerLayout);
+
+                var registrationPriceLabel = new Label
+                {
+                    Margin = new Thickness(0, 4),
+                    FontFamily = Fonts.NunitoRegular,
+                    FontSize = 14,
+                    LineBreakMode = LineBreakMode.TailTruncation,
+                    VerticalOptions = LayoutOptions.Center
+                };
+                registrationPriceLabel.SetBinding(Label.TextProperty, "RegistrationPrice");
+                textLayout.Children.Add(registrationPriceLabel);
+                detailsGrid.Children.Add(textLayout);
+
+                var receiptImage = new Image
+                {
+                    Margin = new Thickness(0, 0, 2, 0),
+                    HeightRequest = 14,
+                    HorizontalOptions = LayoutOptions.End,
+                    Source = Images.BookmarksDocument14,
+                    VerticalOptions = LayoutOptions.Center,
+                    WidthRequest = 14
+                };
+                Grid.SetColumn(receiptImage, 1);
+                detailsGrid.Children.Add(receiptImage);
+                passLayout.Children.Add(detailsGrid);
+
+                rowLayout.Children.Add(passLayout);
+                rowLayout.Children.Add(new BoxView { Margin = new Thickness(0, 10, 0, 0), HeightRequest = 1, Color = Color.LightGray });
+                return rowLayout;
+            }
+        }
+
+        private sealed class SelectedVehicleTemplateLoader
+        {
+            internal object[] parentValues;
+            internal InstantParkPage root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.LoadDataTemplate().CreateContent();
+            }
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Zensano.Tenant
             KnobColor = Colors.White;
             KnobCornerRadius = 10;
             KnobHeight = 20;
-            KnobLimit = KnobLimitEnum.DeviceDefault;
+            KnobLimit = KnobLimitEnum.Boundary;
             KnobWidth = 20;
             WidthRequest = 38;
             VibrateDuration = 0;

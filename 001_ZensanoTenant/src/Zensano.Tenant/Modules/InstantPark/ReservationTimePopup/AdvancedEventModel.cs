@@ -1,0 +1,6 @@
+namespace Zensano.Tenant
+{
+    public class AdvancedEventModel
+    {
+    }
+}
