@@ -6,20 +6,15 @@ namespace Zensano.Tenant
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InstantParkReceiptPage : BindableNavigablePage<InstantParkReceiptViewModel>
     {
-        public InstantParkReceiptPage()
-        {
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             var booleanNegation = (IValueConverter)Application.Current.Resources["BooleanNegationConverter"];
 
             BackgroundColor = Color.White;
 
-            var vehicleTemplate = new DataTemplate(LoadVehicleTemplate);
+            var vehicleTemplate = CreateLicencePlateTemplate();
             Resources.Add("VehicleTemplate", vehicleTemplate);
-            var parkingPassTemplate = new DataTemplate(LoadParkingPassTemplate);
+            var parkingPassTemplate = new DataTemplate(LoadDataTemplate);
             Resources.Add("ParkingPassTemplate", parkingPassTemplate);
 
             var root = new CTStackLayout { Margin = new Thickness(22) };
