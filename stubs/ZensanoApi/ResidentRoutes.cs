@@ -145,8 +145,8 @@ public static class ResidentRoutes
                 _ => throw new ApiError(400, $"Unknown event type {type}; expected All, Upcoming, Past or Attending"),
             };
             if (type.Equals("upcoming", StringComparison.OrdinalIgnoreCase)) r.EventsSeen[t.PropertyId] = now;
-            int page = Int(c, "PageNumber", 1), size = Int(c, "PageSize", 15);
-            return new { Records = events.Skip((page - 1) * size).Take(size).Select(e => EventDto(e, t.Property, r)).ToList(), TotalRecordCount = events.Count() };
+            int page = Int(c, "PageNumber", 0), size = Int(c, "PageSize", 15); // the app counts its pages from 0
+            return new { Records = events.Skip(page * size).Take(size).Select(e => EventDto(e, t.Property, r)).ToList(), TotalRecordCount = events.Count() };
         });
         g.MapPut("event/update", (HttpContext c, EventReq b) =>
         {

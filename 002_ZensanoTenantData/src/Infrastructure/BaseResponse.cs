@@ -15,7 +15,7 @@ namespace Zensano.Data
 
     public class Dataset<T>
     {
-        public IEnumerable<T> Records { get; set; }
+        public IEnumerable<T> Records { get; set; } = new List<T>();
 
         public int TotalRecordCount { get; set; }
     }

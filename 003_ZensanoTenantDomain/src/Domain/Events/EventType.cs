@@ -6,6 +6,7 @@ namespace Zensano.Tenant.Domain
         Upcoming,
         Past,
         Attending,
+        InvitationFromManager,
         Paid,
         Free,
         ParkingConferenceRequest,

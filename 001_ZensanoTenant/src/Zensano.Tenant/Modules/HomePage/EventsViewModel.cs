@@ -159,6 +159,7 @@ namespace Zensano.Tenant
                     IsPastEventsSelected = true;
 					break;
 
+                case EventType.Attending:
                 case EventType.InvitationFromManager:
 					IsUpcomingEventsSelected = false;
 					IsPastEventsSelected = false;

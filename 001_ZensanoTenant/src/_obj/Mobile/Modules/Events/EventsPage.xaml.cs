@@ -14,6 +14,8 @@ namespace Zensano.Tenant {
         
         private sealed partial class ip {
             
+            internal object[] parentValues;
+            
             internal object LoadDataTemplate() {
                 var eventGrid = new Grid {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
