@@ -524,6 +524,10 @@ namespace Zensano.Tenant
             => "Revona2";
         public static ImageSource Revona2Source
           => ImageSource.FromFile(Revona2);
+        public static string Obvemex2
+            => "Obvemex2";
+        public static ImageSource Obvemex2Source
+          => ImageSource.FromFile(Obvemex2);
         public static string ArrowRight
             => "ArrowRight";
         public static ImageSource ArrowRightSource

@@ -171,7 +171,7 @@ namespace Zensano.Tenant
                 foreach (var tenantAppAd1 in tenantAppAds)
                 {
                     RoverIoCarouselItems.Add(new global::RoverIoCarouselItem(
-                        source: Xamarin.Forms.ImageSource.FromUri(new Uri(ApplicationSettings.ApiUrl + tenantAppAd1.AdImageRoute)),
+                        imageSource: Xamarin.Forms.ImageSource.FromUri(new Uri(ApplicationSettings.ApiUrl + tenantAppAd1.AdImageRoute)),
                         tenantAppAd1.Link));
                 }
 
@@ -261,7 +261,7 @@ namespace Zensano.Tenant
 
             await navigation.PushRgPluginsModalAsync(
                 new ItemChoosingPopupPage(PickerItemsListViewModel),
-                hasSystemAnimation: true);
+                animated: true);
         }
 
         private void RefreshCarousel()
