@@ -229,7 +229,7 @@ namespace Zensano.Tenant
             var eventData = await _eventsService.GetEventDetailAsync(eventId);
             if (eventData == null)
             {
-				await ToastProvider.ShowErrorToastAsync("BadEventData");
+				await ToastProvider.ShowErrorToastAsync(LocalizedString("BadEventData"));
 				await NavPage.PopPageAsync();
 
 				_debounceProtector = false;

@@ -192,6 +192,7 @@ namespace Zensano.Tenant
 
             await LoadEventsAsync();
             _isSwitchingTabs = false;
+            RaisePropertyChanged(nameof(ShowList));
         }
 
         public override async void OnAppearing()
