@@ -159,6 +159,7 @@ namespace Zensano.Tenant
                     IsPastEventsSelected = true;
 					break;
 
+                case EventType.Attending:
                 case EventType.InvitationFromManager:
 					IsUpcomingEventsSelected = false;
 					IsPastEventsSelected = false;
@@ -191,6 +192,7 @@ namespace Zensano.Tenant
 
             await LoadEventsAsync();
             _isSwitchingTabs = false;
+            RaisePropertyChanged(nameof(ShowList));
         }
 
         public override async void OnAppearing()
