@@ -7,10 +7,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
-[assembly: ExportRenderer(typeof(CTSkeletonView), typeof(CTSkeletonRenderer))]
+[assembly: ExportRenderer(typeof(Zensano.Tenant.CTSkeletonView), typeof(CTSkeletonRenderer))]
 namespace Zensano.Tenant.Mobile.Droid.Renderers
 {
-    public class CTSkeletonRenderer : FrameRenderer
+    public class CTSkeletonRenderer : Xamarin.Forms.Platform.Android.AppCompat.FrameRenderer
     {
         public CTSkeletonView SkeletonView => Element as CTSkeletonView;
         public CTSkeletonRenderer(Context context) : base(context)
@@ -35,7 +35,7 @@ namespace Zensano.Tenant.Mobile.Droid.Renderers
         {
             var radius = SetRadius(frame.CornerMode, frame.CornerRadius);
             
-            var sizeRect = new RectF(new Rect(0, 0, Control.Width, Control.Height));
+            var sizeRect = new RectF(new Android.Graphics.Rect(0, 0, Control.Width, Control.Height));
             var shapePath = new Path();
             shapePath.AddRoundRect(sizeRect, radius, Path.Direction.Cw);
 

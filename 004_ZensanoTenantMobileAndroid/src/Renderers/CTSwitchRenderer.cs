@@ -7,15 +7,15 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
-[assembly: ExportRenderer(typeof(Switch), typeof(CTSwitchRenderer))]
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Switch), typeof(CTSwitchRenderer))]
 namespace Zensano.Tenant.Mobile.Droid.Renderers
 {
-    public class CTSwitchRenderer : SwitchRenderer
+    public class CTSwitchRenderer : Xamarin.Forms.Platform.Android.AppCompat.SwitchRenderer
     {
         public CTSwitchRenderer(Context context) : base(context)
         {
         }
-        protected override void OnElementChanged(ElementChangedEventArgs<Switch> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Switch> e)
         {
             base.OnElementChanged(e);
 

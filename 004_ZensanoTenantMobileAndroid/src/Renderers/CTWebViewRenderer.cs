@@ -9,7 +9,7 @@ using System.Net;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(CTWebView), typeof(CTWebViewRenderer))]
+[assembly: ExportRenderer(typeof(Zensano.Tenant.CTWebView), typeof(CTWebViewRenderer))]
 namespace Zensano.Tenant.Mobile.Droid.Renderers
 {
     public class CTWebViewRenderer : WebViewRenderer

@@ -1,6 +1,8 @@
 using System;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(Zensano.Tenant.Mobile.Droid.DeviceInfoProvider))]
+
 namespace Zensano.Tenant.Mobile.Droid
 {
     public class DeviceInfoProvider : IDeviceInfoProvider

@@ -19,6 +19,12 @@ namespace Zensano.Tenant
         Right,
         Bottom,
         Left,
-        Center
+        Center,
+        VerticalUp,
+        Down,
+        Floor,
+        RigthUp,
+        LeftDown,
+        LeftUp
     }
 }

@@ -1,0 +1,15 @@
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Zensano.Tenant.Domain.Common;
+
+[assembly: Xamarin.Forms.Dependency(typeof(Zensano.Tenant.Mobile.Droid.DependencyServices.ReadMediaImagesPermission))]
+namespace Zensano.Tenant.Mobile.Droid.DependencyServices
+{
+    /// <summary>The READ_MEDIA_IMAGES permission (Android 13 and later), checked and requested through Xamarin.Essentials.</summary>
+    public class ReadMediaImagesPermission : Permissions.BasePermission, IReadMediaImagesPermission
+    {
+        public Task<PermissionStatus> CheckStatusAsync() => Permissions.CheckStatusAsync<ReadMediaImagesPermission>();
+
+        public Task<PermissionStatus> RequestAsync() => Permissions.RequestAsync<ReadMediaImagesPermission>();
+    }
+}
