@@ -22,18 +22,11 @@ namespace AndroidLauncher
 
         public static int Main()
         {
-            var head = Assembly.Load(HeadAssembly);
-            var types = LoadableTypes(head);
-            var applicationType = types.Single(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null);
-            var launcherType = types.Single(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-
             Xamarin.Forms.Forms.ApplicationLoaded += (sender, app) => Follow(app);
 
             try
             {
-                var application = (Application)Activator.CreateInstance(applicationType, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
-                application.OnCreate();
-                application.StartActivity(new Intent(application, launcherType).AddFlags(ActivityFlags.NewTask));
+                Launch();
             }
             catch (Exception e)
             {
@@ -49,6 +42,19 @@ namespace AndroidLauncher
             Console.WriteLine("[launcher] app sent to sleep; bye");
             Environment.Exit(0);
             return 0;
+        }
+
+        /// <summary>Starts the head as tapping the app icon does: the [Application] class, then the MainLauncher activity.</summary>
+        public static void Launch()
+        {
+            var head = Assembly.Load(HeadAssembly);
+            var types = LoadableTypes(head);
+            var applicationType = types.Single(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null);
+            var launcherType = types.Single(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+
+            var application = (Application)Activator.CreateInstance(applicationType, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+            application.OnCreate();
+            application.StartActivity(new Intent(application, launcherType).AddFlags(ActivityFlags.NewTask));
         }
 
         /// <summary>Prints the page on screen now, then every page that appears.</summary>

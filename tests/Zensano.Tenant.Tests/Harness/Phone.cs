@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Zensano.Data;
+
+namespace Zensano.Tenant.Tests.Harness
+{
+    /// <summary>
+    /// A phone with the app installed and a backend stand-in of its own. <see cref="Launch"/> starts the app the way the
+    /// launcher does (MainApplication, SplashActivity, MainActivity, App); a second Launch is the app started again on the
+    /// same phone: the session kept in its data folder survives, the process state does not.
+    /// </summary>
+    public sealed class Phone : IAsyncDisposable
+    {
+        private static readonly TimeSpan Patience = TimeSpan.FromSeconds(20);
+
+        private Phone(Backend backend, string dataDir)
+        {
+            Backend = backend;
+            DataDir = dataDir;
+        }
+
+        public Backend Backend { get; }
+
+        public string DataDir { get; }
+
+        public static async Task<Phone> StartAsync()
+        {
+            var dataDir = Path.Combine(Path.GetTempPath(), "zensano-phone-" + Guid.NewGuid().ToString("N"));
+            return new Phone(await Backend.StartAsync(), dataDir);
+        }
+
+        public void Launch()
+        {
+            Environment.SetEnvironmentVariable("STANDIN_DATA_DIR", DataDir);
+            ApplicationSettings.ApiUrl = Backend.Url;
+            ApplicationSettings.WeatherApiUrl = Backend.Url + "v1/current.json";
+            ApplicationSettings.RentPaymentSignOnUrl = Backend.Url + "rest/v1/proxysignon";
+            ApplicationSettings.RentPaymentPortalUrl = Backend.Url;
+            ApplicationSettings.FreshserviceTicketsUrl = Backend.Url + "api/v2/tickets";
+
+            ForgetProcessState();
+            AndroidLauncher.Program.Launch();
+        }
+
+        /// <summary>The page on screen: the top popup, else the top modal page, else the current page of the main page.</summary>
+        public Page Shown
+        {
+            get
+            {
+                if (PopupNavigation.Instance.PopupStack.Count > 0)
+                    return PopupNavigation.Instance.PopupStack.Last();
+
+                var page = Application.Current?.MainPage;
+                if (page?.Navigation.ModalStack.Count > 0)
+                    page = page.Navigation.ModalStack.Last();
+                while (page is NavigationPage navigationPage)
+                    page = navigationPage.CurrentPage;
+                return page;
+            }
+        }
+
+        /// <summary>Waits until a page with a view model of type T is on screen and returns the view model.</summary>
+        public async Task<T> OnScreen<T>() where T : class
+        {
+            await Until(() => Shown?.BindingContext is T, $"a screen with {typeof(T).Name}");
+            return (T)Shown.BindingContext;
+        }
+
+        /// <summary>Waits until a page of type T is on screen.</summary>
+        public async Task<T> PageOnScreen<T>() where T : Page
+        {
+            await Until(() => Shown is T, $"the page {typeof(T).Name}");
+            return (T)Shown;
+        }
+
+        public async Task Until(Func<bool> condition, string what)
+        {
+            var waited = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (waited.Elapsed > Patience)
+                    throw new TimeoutException($"waited {Patience.TotalSeconds}s for {what}; on screen: {Shown?.GetType().Name} ({Shown?.BindingContext?.GetType().Name})");
+                await Task.Delay(25);
+            }
+        }
+
+        /// <summary>Every element on screen, the page's tree in order.</summary>
+        public IEnumerable<Element> OnScreenElements() => Tree(Shown);
+
+        /// <summary>Taps what the resident sees for the command: a button, or a view with a tap gesture bound to it.</summary>
+        public void Tap(ICommand command, object parameter = null)
+        {
+            foreach (var element in OnScreenElements())
+            {
+                if (element is Button button && button.Command == command && (parameter == null || Equals(button.CommandParameter, parameter)))
+                {
+                    button.SendClicked();
+                    return;
+                }
+
+                if (element is View view)
+                {
+                    var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>()
+                        .FirstOrDefault(t => t.Command == command && (parameter == null || Equals(t.CommandParameter, parameter)));
+                    if (tap != null)
+                    {
+                        tap.SendTapped(view);
+                        return;
+                    }
+                }
+            }
+
+            throw new InvalidOperationException($"nothing on {Shown?.GetType().Name} is tapped for that command");
+        }
+
+        public async ValueTask DisposeAsync()
+        {
+            Application.Current?.SendSleep();
+            await Backend.DisposeAsync();
+        }
+
+        private static IEnumerable<Element> Tree(Element element)
+        {
+            if (element == null)
+                yield break;
+            yield return element;
+            foreach (var child in element.LogicalChildren.ToList())
+                foreach (var descendant in Tree(child))
+                    yield return descendant;
+        }
+
+        /// <summary>What a new process starts without: the app's singletons and the device's open popups.</summary>
+        private static void ForgetProcessState()
+        {
+            SetStatic(typeof(DIContainer), "_instance", null);
+            SetStatic(typeof(ResourceLoader), "_instance", null);
+            SetStatic(typeof(Zensano.Tenant.Domain.RegistrationManager), "_instance", null);
+            while (PopupNavigation.Instance.PopupStack.Count > 0)
+                PopupNavigation.Instance.RemovePageAsync(PopupNavigation.Instance.PopupStack.Last(), false).Wait();
+        }
+
+        private static void SetStatic(Type type, string field, object value) =>
+            type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
+    }
+}
