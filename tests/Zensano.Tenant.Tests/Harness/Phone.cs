@@ -20,6 +20,11 @@ namespace Zensano.Tenant.Tests.Harness
     {
         private static readonly TimeSpan Patience = TimeSpan.FromSeconds(20);
 
+        /// <summary>How long a resident looks at a new screen before touching it: its opening animations and loads have begun.</summary>
+        private static readonly TimeSpan LookingTime = TimeSpan.FromMilliseconds(300);
+
+        private readonly HashSet<Page> _appeared = new HashSet<Page>();
+
         private Phone(Backend backend, string dataDir)
         {
             Backend = backend;
@@ -46,7 +51,33 @@ namespace Zensano.Tenant.Tests.Harness
             ApplicationSettings.FreshserviceTicketsUrl = Backend.Url + "api/v2/tickets";
 
             ForgetProcessState();
-            AndroidLauncher.Program.Launch();
+            lock (_appeared)
+                _appeared.Clear();
+            Forms.ApplicationLoaded += Follow;
+            try
+            {
+                AndroidLauncher.Program.Launch();
+            }
+            finally
+            {
+                Forms.ApplicationLoaded -= Follow;
+            }
+
+            lock (_appeared)
+                _appeared.Add(Shown);
+        }
+
+        /// <summary>Keeps the pages that have appeared (their OnAppearing has run), as a resident sees a page once it is up.</summary>
+        private void Follow(object sender, Application app)
+        {
+            app.PageAppearing += (s, page) => { lock (_appeared) _appeared.Add(page); };
+            app.PageDisappearing += (s, page) => { lock (_appeared) _appeared.Remove(page); };
+        }
+
+        private bool HasAppeared(Page page)
+        {
+            lock (_appeared)
+                return page != null && _appeared.Contains(page);
         }
 
         /// <summary>The page on screen: the top popup, else the top modal page, else the current page of the main page.</summary>
@@ -69,15 +100,19 @@ namespace Zensano.Tenant.Tests.Harness
         /// <summary>Waits until a page with a view model of type T is on screen and returns the view model.</summary>
         public async Task<T> OnScreen<T>() where T : class
         {
-            await Until(() => Shown?.BindingContext is T, $"a screen with {typeof(T).Name}");
-            return (T)Shown.BindingContext;
+            Page shown = null;
+            await Until(() => (shown = Shown)?.BindingContext is T && HasAppeared(shown), $"a screen with {typeof(T).Name}");
+            await Task.Delay(LookingTime);
+            return (T)shown.BindingContext;
         }
 
         /// <summary>Waits until a page of type T is on screen.</summary>
         public async Task<T> PageOnScreen<T>() where T : Page
         {
-            await Until(() => Shown is T, $"the page {typeof(T).Name}");
-            return (T)Shown;
+            Page shown = null;
+            await Until(() => (shown = Shown) is T && HasAppeared(shown), $"the page {typeof(T).Name}");
+            await Task.Delay(LookingTime);
+            return (T)shown;
         }
 
         public async Task Until(Func<bool> condition, string what)
@@ -94,37 +129,49 @@ namespace Zensano.Tenant.Tests.Harness
         /// <summary>Every element on screen, the page's tree in order.</summary>
         public IEnumerable<Element> OnScreenElements() => Tree(Shown);
 
-        /// <summary>Taps what the resident sees for the command: a button, or a view with a tap gesture bound to it.</summary>
-        public void Tap(ICommand command, object parameter = null)
+        /// <summary>
+        /// Taps what the resident sees for the command: a button, or a view with a tap gesture bound to it; waits while
+        /// that button is greyed out (a resident taps when it is enabled).
+        /// </summary>
+        public async Task Tap(ICommand command, object parameter = null)
+        {
+            Action tap = null;
+            await Until(() => (tap = FindTap(command, parameter)) != null, $"something on screen to tap for that command (enabled)");
+            tap();
+        }
+
+        private Action FindTap(ICommand command, object parameter)
         {
             foreach (var element in OnScreenElements())
             {
                 if (element is Button button && button.Command == command && (parameter == null || Equals(button.CommandParameter, parameter)))
-                {
-                    button.SendClicked();
-                    return;
-                }
+                    return button.IsEnabled && command.CanExecute(button.CommandParameter) ? button.SendClicked : (Action)null;
 
                 if (element is View view)
                 {
-                    var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>()
+                    var gesture = view.GestureRecognizers.OfType<TapGestureRecognizer>()
                         .FirstOrDefault(t => t.Command == command && (parameter == null || Equals(t.CommandParameter, parameter)));
-                    if (tap != null)
-                    {
-                        tap.SendTapped(view);
-                        return;
-                    }
+                    if (gesture != null)
+                        return () => gesture.SendTapped(view);
                 }
             }
 
-            throw new InvalidOperationException($"nothing on {Shown?.GetType().Name} is tapped for that command");
+            return null;
         }
 
+        /// <summary>
+        /// Puts the phone away: its app's live connection is closed. Its backend keeps running until the test process ends,
+        /// so that what the app still has in flight finishes quietly instead of failing into the next test's screen.
+        /// </summary>
         public async ValueTask DisposeAsync()
         {
-            Application.Current?.SendSleep();
-            await Backend.DisposeAsync();
+            if (typeof(DIContainer).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) != null)
+                await Zensano.Tenant.Modules.BroadcastServiceHandler.Disconnect();
+            lock (PutAway)
+                PutAway.Add(Backend);
         }
+
+        private static readonly List<Backend> PutAway = new List<Backend>();
 
         private static IEnumerable<Element> Tree(Element element)
         {
