@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Zensano.Tenant.CTEditor), typeof(Zensano.Tenant.Mobile.Droid.Renderers.CTEditorRenderer))]
 namespace Zensano.Tenant.Mobile.Droid.Renderers
 {
 	public class CTEditorRenderer : EditorRenderer

@@ -10,6 +10,7 @@ using Zensano.Tenant.Mobile;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Zensano.Tenant.CTEntry), typeof(Zensano.Tenant.Mobile.Droid.Renderers.CTEntryRenderer))]
 namespace Zensano.Tenant.Mobile.Droid.Renderers
 {
 	public class CTEntryRenderer : EntryRenderer

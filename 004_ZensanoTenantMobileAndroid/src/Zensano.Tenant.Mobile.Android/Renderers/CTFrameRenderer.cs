@@ -8,6 +8,7 @@ using Zensano.Tenant.Mobile;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Zensano.Tenant.CTFrame), typeof(Zensano.Tenant.Mobile.Droid.Renderers.CTFrameRenderer))]
 namespace Zensano.Tenant.Mobile.Droid.Renderers
 {
 	public class CTFrameRenderer : Xamarin.Forms.Platform.Android.AppCompat.FrameRenderer

@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Android.Graphics.Color;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Zensano.Tenant.CTGradientLabel), typeof(Zensano.Tenant.Mobile.Droid.Renderers.CTGradientLabelRenderer))]
 namespace Zensano.Tenant.Mobile.Droid.Renderers
 {
   public  class CTGradientLabelRenderer : LabelRenderer

@@ -6,6 +6,7 @@ using Zensano.Tenant.Mobile;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Zensano.Tenant.CTImage), typeof(Zensano.Tenant.Mobile.Droid.Renderers.CTImageRenderer))]
 namespace Zensano.Tenant.Mobile.Droid.Renderers
 {
 	public class CTImageRenderer : ImageRenderer

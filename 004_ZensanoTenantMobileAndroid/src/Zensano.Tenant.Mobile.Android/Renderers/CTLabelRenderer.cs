@@ -2,6 +2,7 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Label), typeof(Zensano.Tenant.Mobile.Droid.Renderers.CTLabelRenderer))]
 namespace Zensano.Tenant.Mobile.Droid.Renderers
 {
     public class CTLabelRenderer : LabelRenderer

@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.FastRenderers;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Zensano.Tenant.CTQuickLinkFrame), typeof(Zensano.Tenant.Mobile.Droid.Renderers.CTQuickLinkFrameRenderer))]
 namespace Zensano.Tenant.Mobile.Droid.Renderers
 {
   public class CTQuickLinkFrameRenderer : Xamarin.Forms.Platform.Android.FastRenderers.FrameRenderer

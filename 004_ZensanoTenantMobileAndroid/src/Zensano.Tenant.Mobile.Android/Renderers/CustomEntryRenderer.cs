@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Android.Widget;
 using Android.Views.InputMethods;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Entry), typeof(Zensano.Tenant.Mobile.Droid.Renderers.CustomEntryRenderer))]
 namespace Zensano.Tenant.Mobile.Droid.Renderers
 {
     public class CustomEntryRenderer : EntryRenderer
