@@ -173,6 +173,9 @@ namespace Xamarin.Forms.Xaml
 
         // ---- pass 1: create the objects and register their names ----
 
+        /// <summary>A template's children are its content, made on demand; a DataTemplateSelector is an ordinary object with properties.</summary>
+        static bool IsTemplate(object obj) => obj is ElementTemplate && !(obj is DataTemplateSelector);
+
         static bool IsPropertyElement(XElement el) => el.Name.LocalName.Contains(".") || el.Name == X + "Arguments";
 
         void CreateAll(XElement el)
@@ -187,7 +190,7 @@ namespace Xamarin.Forms.Xaml
                     continue;
                 }
                 var obj = Create(child);
-                if (!(obj is ElementTemplate) && !valueElements.Contains(child))
+                if (!IsTemplate(obj) && !valueElements.Contains(child))
                     CreateAll(child);
             }
         }
@@ -316,7 +319,7 @@ namespace Xamarin.Forms.Xaml
                     var obj = loader.Create(content);
                     if (obj is BindableObject bindable)
                         bindable.SetValue(NameScope.NameScopeProperty, loader.scope);
-                    if (!(obj is ElementTemplate) && !loader.valueElements.Contains(content))
+                    if (!IsTemplate(obj) && !loader.valueElements.Contains(content))
                         loader.CreateAll(content);
                     return loader.Realize(content);
                 }
@@ -349,11 +352,11 @@ namespace Xamarin.Forms.Xaml
                 foreach (var attribute in attributes.ToList())
                     ApplyAttribute(obj, el, attribute);
 
-                if (obj is ElementTemplate template)
+                if (IsTemplate(obj))
                 {
                     var content = el.Elements().FirstOrDefault(c => !IsPropertyElement(c));
                     if (content != null)
-                        ((IDataTemplate)template).LoadTemplate = Factory(content);
+                        ((IDataTemplate)obj).LoadTemplate = Factory(content);
                     return;
                 }
 
