@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Plugin.FirebasePushNotification;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Zensano.Data;
@@ -183,12 +184,14 @@ namespace Zensano.Tenant.Tests.Harness
                     yield return descendant;
         }
 
-        /// <summary>What a new process starts without: the app's singletons and the device's open popups.</summary>
+        /// <summary>What a new process starts without: the app's singletons, the push listeners and the device's open popups.</summary>
         private static void ForgetProcessState()
         {
             SetStatic(typeof(DIContainer), "_instance", null);
             SetStatic(typeof(ResourceLoader), "_instance", null);
             SetStatic(typeof(Zensano.Tenant.Domain.RegistrationManager), "_instance", null);
+            foreach (var handlers in typeof(FirebasePushNotificationManager).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                handlers.SetValue(CrossFirebasePushNotification.Current, null);
             while (PopupNavigation.Instance.PopupStack.Count > 0)
                 PopupNavigation.Instance.RemovePageAsync(PopupNavigation.Instance.PopupStack.Last(), false).Wait();
         }

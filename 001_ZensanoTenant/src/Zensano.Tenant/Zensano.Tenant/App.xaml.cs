@@ -304,8 +304,7 @@ namespace Zensano.Tenant
             if (_userSessionService.GetSessionStatus() != UserSessionStatus.None)
                 _pushNotificationSettings.InitPushNotificationSubscription();
 
-            if (Device.RuntimePlatform == Device.iOS)
-                SetupiOSFirebaseLogic();
+            SetupiOSFirebaseLogic();
             
             base.OnStart();
         }
