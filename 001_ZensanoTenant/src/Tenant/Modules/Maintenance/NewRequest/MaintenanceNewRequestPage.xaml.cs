@@ -302,6 +302,22 @@ namespace Zensano.Tenant
                 }
             };
 
+            // Photos
+            var addPhotoLabel = new Label { FontSize = 16, TextColor = Colors.DarkBlueTextColor, StyleClass = new List<string> { "AddPhotosFrameLabel" } };
+            addPhotoLabel.SetBinding(Label.TextProperty, Translate("Attachments"));
+            var addPhoto = new CTGrid
+            {
+                StyleClass = new List<string> { "AddPhotosFrameContainer" },
+                Children = { new StackLayout { Orientation = StackOrientation.Horizontal, Children = { new CTImage { HeightRequest = 24, Source = Images.Staple24 }, addPhotoLabel } } }
+            };
+            var addPhotoTap = new TapGestureRecognizer();
+            addPhotoTap.SetBinding(TapGestureRecognizer.CommandProperty, "AddPhotoCommand");
+            addPhoto.GestureRecognizers.Add(addPhotoTap);
+
+            var photos = new StackLayout { Orientation = StackOrientation.Horizontal };
+            BindableLayout.SetItemTemplate(photos, photoTemplate);
+            photos.SetBinding(BindableLayout.ItemsSourceProperty, "ImageSources");
+
             var form = new StackLayout
             {
                 Children =
@@ -316,7 +332,9 @@ namespace Zensano.Tenant
                     appointmentTitle,
                     appointmentFrame,
                     permissionTitle,
-                    permissionOptions
+                    permissionOptions,
+                    addPhoto,
+                    photos
                 }
             };
             form.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsLoading", converter: booleanNegationConverter));

@@ -1,15 +1,19 @@
 using Autofac;
 using Zensano.Data;
+using Zensano.Tenant.Controls.Compound;
 using Zensano.Tenant.Domain;
+using Zensano.Tenant.Domain.Common;
 using Zensano.Tenant.Mobile.Core;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.CommunityToolkit.ObjectModel;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -53,6 +57,7 @@ namespace Zensano.Tenant
             //Initialize the commands
             OpenCategoriesPickerCommand = new AsyncCommand(OpenCategoriesPickerAsync);
             OpenUnitsPickerCommand = new AsyncCommand(OpenUnitsPickerAsync);
+            AddPhotoCommand = new AsyncCommand(OpenPhotoPickerAsync);
             TimeOfDayCommand = new AsyncCommand<string>(value => TimeOfDaySelected(value));
             SendMaintenanceRequestCommand = new AsyncCommand(ViewUtil.GuardAsyncCommandMethod(SendMaintenanceRequestAsync));
             TogglePermissionToEnterCommand = new AsyncCommand<bool>(value => TogglePermissionToEnter(value));
@@ -168,6 +173,8 @@ namespace Zensano.Tenant
         public ICommand OpenCategoriesPickerCommand { get; }
 
         public ICommand OpenUnitsPickerCommand { get; }
+
+        public ICommand AddPhotoCommand { get; }
 
         [LocalizedString]
         public override string PageTitle => LocalizedString("NewRequest");
@@ -361,6 +368,22 @@ namespace Zensano.Tenant
             PickerItemsListViewModel = new ItemChoosingViewModel(resultsList, SetSelectedUnit, height);
 
             await navigation.PushRgPluginsModalAsync(new ItemChoosingPopupPage(PickerItemsListViewModel), true);
+        }
+
+        private async Task OpenPhotoPickerAsync()
+        {
+            var viewModel = new CTImageSourceChoosingPopupViewModel(DIContainer.Instance.Resolve<IPermissionService>(), new OpenDelegate<FileResult>(async photo => await AddPhotoAsync(photo)));
+
+            await navigation.PushRgPluginsModalAsync(new CTImageSourceChoosingPopup(viewModel), true);
+        }
+
+        private async Task AddPhotoAsync(FileResult photo)
+        {
+            using var stream = await photo.OpenReadAsync();
+            using var memoryStream = new MemoryStream();
+            await stream.CopyToAsync(memoryStream);
+
+            ImageSources.Add(new BindablePhotoSource { FileParameter = new FileParameter(memoryStream.ToArray(), photo.FileName, photo.ContentType) });
         }
 
         private async Task SelectAppointment(BindableBaseLookup item)
