@@ -99,7 +99,8 @@ public static class ResidentRoutes
                 StartDate = start.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture), TenantName = r.Name, t.Lease.RenewalAccepted };
         }
         Tenancy ByLease(Resident r, string leaseId) => r.Tenancies.Find(t => t.Lease.LeaseID == leaseId) ?? throw new ApiError(404, "Lease not found");
-        lg.MapGet("active-leases", (HttpContext c) => new { Item = new[] { Lease(Me(c), Ten(c)) }, Page = 1, RecordsPerPage = 1, TotalRecords = 1 });
+        // The resident's active leases, at every property (details and documents are found by lease id across them too).
+        lg.MapGet("active-leases", (HttpContext c) => new { Item = Me(c).Tenancies.Select(t => Lease(Me(c), t)), Page = 1, RecordsPerPage = Me(c).Tenancies.Count, TotalRecords = Me(c).Tenancies.Count });
         lg.MapGet("active-lease/details/{userId:guid}/{leaseId}", (HttpContext c, Guid userId, string leaseId) =>
             userId == Me(c).Id ? Lease(Me(c), ByLease(Me(c), leaseId)) : throw new ApiError(403, "Not your lease"));
         lg.MapGet("lease-document", (HttpContext c, Guid id) => Results.File(FindDoc(LeaseDocs(Me(c)), id).Bytes, "application/pdf"));

@@ -105,15 +105,13 @@ namespace Zensano.Tenant
 
             base.OnAppearing();
 
-            if (ExternalInitialization != null)
+            Task.Run(async() =>
             {
-                ExternalInitialization(this);
-                IsTabSelectorVisible = true;
+                await GetLeasesAsync();
 
-                return;
-            }
-
-            Task.Run(async() => await GetLeasesAsync());
+                if (!MultipleLeases)
+                    ExternalInitialization?.Invoke(this);
+            });
         }
 
         #endregion
