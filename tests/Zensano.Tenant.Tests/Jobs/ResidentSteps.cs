@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
+using Rg.Plugins.Popup.Services;
 using Zensano.Tenant.Controls.Compound;
 using Zensano.Tenant.Tests.Harness;
 using ZensanoApi;
@@ -33,6 +35,10 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Until(() => (toast = phone.Shown?.BindingContext as CTNotificationViewModel) != null, "a toast");
             return toast.Message;
         }
+
+        /// <summary>Waits for a toast starting with the text among those on screen (a failed download also gets the generic one).</summary>
+        public static Task ToastSaying(this Phone phone, string start) =>
+            phone.Until(() => PopupNavigation.Instance.PopupStack.Any(popup => (popup.BindingContext as CTNotificationViewModel)?.Message.StartsWith(start) == true), $"a toast saying {start}");
 
         public static async Task<ChatPageViewModel> OpenChatAsync(this Phone phone, RootViewModel root)
         {
