@@ -44,7 +44,7 @@ namespace Zensano.Tenant.Tests.Jobs
         {
             await phone.Tap(root.TabBarViewModel.TabItemClickCommand, TabItemType.Chat);
             var chat = await phone.OnScreen<ChatPageViewModel>();
-            await phone.Until(() => !chat.IsLoading && chat.Messages.Count > 0, "the chat history");
+            await phone.Until(() => chat.IsTabSelectorVisible && !chat.IsLoading, "the chat history");
             return chat;
         }
 
