@@ -103,7 +103,8 @@ namespace Zensano.Tenant.Tests.Jobs
 
             await phone.Tap(lease.PreviewLeaseDocumentCommand, lease.LeaseDocuments[0]);
 
-            await phone.ToastSaying("There is nothing to download.");
+            await phone.ToastSaying("Something went wrong?");
+            Assert.False(Directory.Exists(Path.Combine(phone.DataDir, "pdf")));
         }
 
         [Fact]

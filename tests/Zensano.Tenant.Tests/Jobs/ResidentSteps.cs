@@ -36,7 +36,7 @@ namespace Zensano.Tenant.Tests.Jobs
             return toast.Message;
         }
 
-        /// <summary>Waits for a toast starting with the text among those on screen (a failed download also gets the generic one).</summary>
+        /// <summary>Waits for a toast starting with the text among those on screen (a failed request may show two).</summary>
         public static Task ToastSaying(this Phone phone, string start) =>
             phone.Until(() => PopupNavigation.Instance.PopupStack.Any(popup => (popup.BindingContext as CTNotificationViewModel)?.Message.StartsWith(start) == true), $"a toast saying {start}");
 
