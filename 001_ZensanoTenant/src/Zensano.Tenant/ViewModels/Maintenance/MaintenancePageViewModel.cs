@@ -197,12 +197,11 @@ namespace Zensano.Tenant
         #endregion
 
         #region - Overrides -
-        public override async void OnAppearing()
+        public override void OnAppearing()
         {
             base.OnAppearing();
             MessagingCenter.Send(false.ToString(), "SetStatusBarToLight");
             PropertyChanged += MaintenancePageViewModel_PropertyChanged;
-            await ReloadUI();
         }
 
         public override void OnDisappearing()
