@@ -271,8 +271,6 @@ namespace Zensano.Tenant
 
                     if (photoStream.Length > _photoStreamMaxLength)
                     {
-                        await NavPage.PopRgPluginsModalAsync(true);
-
                         await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Strings.FileTooLarge)) + " " +
                                                                 LocalizedString(nameof(Global.MaxSizeIs)) + " " + _maxSize +
                                                                 ".");

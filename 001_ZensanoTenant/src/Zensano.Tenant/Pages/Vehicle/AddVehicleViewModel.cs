@@ -18,8 +18,8 @@ namespace Zensano.Tenant
 
         protected override async Task OnSaveAsync()
         {
-             await NavPage.PopPageAsync(true, false);
              await _instantParkService.CreateVehicleAsync(UserLicencePlateInput, UserDescriptionInput);
+             await NavPage.PopPageAsync(true, false);
 
              _reloadVehicles();
         }
