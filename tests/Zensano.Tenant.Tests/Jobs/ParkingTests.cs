@@ -187,9 +187,12 @@ namespace Zensano.Tenant.Tests.Jobs
             toggle.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(toggle);
         }
 
-        /// <summary>Swipes the row whose swipe item runs the command.</summary>
-        public static void Swipe(this Phone phone, ICommand command) =>
-            phone.OnScreenElements().OfType<SwipeItem>().First(i => i.Command == command).Command.Execute(null);
+        /// <summary>Swipes the row on screen whose swipe item runs the command.</summary>
+        public static async Task Swipe(this Phone phone, ICommand command)
+        {
+            await phone.Until(() => phone.OnScreenElements().OfType<SwipeItem>().Any(i => i.Command == command), "the row to swipe");
+            command.Execute(null);
+        }
 
         /// <summary>Plays the web page on screen: its request is made and the redirect it answers reaches the WebView.</summary>
         public static async Task Browse(this Phone phone, HttpRequestMessage request)
