@@ -1,6 +1,7 @@
 // Stand-in for the device parts of Xamarin.Essentials (package Xamarin.Essentials): permissions,
 // location and connectivity. There is no device here: a permission request is printed and granted,
-// as a resident tapping "Allow" would; there is no location fix; the network reports Internet.
+// as a resident tapping "Allow" would, and the grant is kept in the phone's data folder (STANDIN_DATA_DIR),
+// as the OS keeps it for the installed app; there is no location fix; the network reports Internet.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -18,19 +19,15 @@ namespace Xamarin.Essentials
 
     public static class Permissions
     {
-        static readonly Dictionary<Type, PermissionStatus> Statuses = new Dictionary<Type, PermissionStatus>();
+        static readonly JsonFileStore Statuses = new JsonFileStore("permissions.json");
 
-        public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new()
-        {
-            lock (Statuses)
-                return Task.FromResult(Statuses.TryGetValue(typeof(TPermission), out var status) ? status : PermissionStatus.Denied);
-        }
+        public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() =>
+            Task.FromResult(Statuses.Get(typeof(TPermission).Name) == null ? PermissionStatus.Denied : PermissionStatus.Granted);
 
         public static Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new()
         {
             Console.WriteLine($"[device] permission requested: {typeof(TPermission).Name}");
-            lock (Statuses)
-                Statuses[typeof(TPermission)] = PermissionStatus.Granted;
+            Statuses.Set(typeof(TPermission).Name, nameof(PermissionStatus.Granted));
             return Task.FromResult(PermissionStatus.Granted);
         }
 
