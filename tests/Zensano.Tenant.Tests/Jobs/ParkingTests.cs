@@ -202,15 +202,22 @@ namespace Zensano.Tenant.Tests.Jobs
             phone.OnScreenElements().OfType<WebView>().Single().SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, redirect));
         }
 
-        /// <summary>What the phone printed (the device apps it opened) while the resident did something.</summary>
-        public static async Task<string> Printed(Func<Task> action)
+        /// <summary>Does what the resident does and waits until the phone has printed that it opened that app or screen.</summary>
+        public static async Task Opens(this Phone phone, string opened, Func<Task> action)
         {
             var screen = Console.Out;
             var printed = new StringWriter();
-            Console.SetOut(printed);
-            try { await action(); }
-            finally { Console.SetOut(screen); }
-            return printed.ToString();
+            var sync = TextWriter.Synchronized(printed);
+            Console.SetOut(sync);
+            try
+            {
+                await action();
+                await phone.Until(() => { lock (sync) return printed.ToString().Contains(opened); }, opened);
+            }
+            finally
+            {
+                Console.SetOut(screen);
+            }
         }
     }
 }

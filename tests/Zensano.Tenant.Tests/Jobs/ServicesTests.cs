@@ -50,18 +50,10 @@ namespace Zensano.Tenant.Tests.Jobs
             var services = await OpenServicesAsync(phone);
             var bistro = services.FilteredServices.Single(s => s.Name == "Harbor Bistro");
 
-            var opened = await Hands.Printed(async () =>
-            {
-                await phone.Tap(services.OpenPhoneDialerCommand, bistro.Phone);
-                await phone.Tap(services.OpenPhoneMessagesAppCommand, bistro.Phone);
-                await phone.Tap(services.OpenWebsiteCommand, bistro.Link);
-                await phone.Tap(services.OpenEmailCommand, bistro.Email);
-            });
-
-            Assert.Contains("[device] phone dialer opened for (617) 555-0111", opened);
-            Assert.Contains("[device] SMS composer opened to +16175550111", opened);
-            Assert.Contains("[device] launcher opened http://harborbistro.example", opened);
-            Assert.Contains("[device] e-mail composer opened to hello@harborbistro.example", opened);
+            await phone.Opens("[device] phone dialer opened for (617) 555-0111", () => phone.Tap(services.OpenPhoneDialerCommand, bistro.Phone));
+            await phone.Opens("[device] SMS composer opened to +16175550111", () => phone.Tap(services.OpenPhoneMessagesAppCommand, bistro.Phone));
+            await phone.Opens("[device] launcher opened http://harborbistro.example", () => phone.Tap(services.OpenWebsiteCommand, bistro.Link));
+            await phone.Opens("[device] e-mail composer opened to hello@harborbistro.example", () => phone.Tap(services.OpenEmailCommand, bistro.Email));
         }
 
         [Fact]
@@ -73,13 +65,11 @@ namespace Zensano.Tenant.Tests.Jobs
 
             await phone.Until(() => services.RoverIoCarouselPosition == 1, "the carousel to turn");
             var ad = phone.OnScreenElements().OfType<Image>().First(i => i.BindingContext == services.RoverIoCarouselItems[1]);
-            var opened = await Hands.Printed(() =>
+            await phone.Opens("[device] launcher opened http://seasidefit.example/offer", () =>
             {
                 ad.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(ad);
                 return Task.CompletedTask;
             });
-
-            Assert.Contains("[device] launcher opened http://seasidefit.example/offer", opened);
         }
 
         /// <summary>Daniel (who has turned the disclaimer off) opens Store &amp; Services from My Casa.</summary>
