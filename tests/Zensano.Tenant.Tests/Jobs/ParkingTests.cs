@@ -92,10 +92,7 @@ namespace Zensano.Tenant.Tests.Jobs
             var receipt = await phone.OnScreen<InstantParkReceiptViewModel>();
             await phone.Until(() => receipt.TotalAmount != null, "the amounts");
             Assert.Equal(("Subtotal: $45.00", "Tax: $2.81", "Total: $47.81"), (receipt.TotalWithoutTaxAmount, receipt.PaymentTaxAmount, receipt.TotalAmount));
-            await phone.Tap(receipt.TermsOfUseCommand);
-            await phone.Tap((await phone.OnScreen<InstantParkTermsOfUseViewModel>()).AcceptTermsCommand);
-            await phone.OnScreen<InstantParkReceiptViewModel>();
-            await phone.Tap(receipt.ProceedCommand);
+            await AcceptTermsAndProceedAsync(phone, receipt);
 
             var cardPage = await phone.OnScreen<ParkingPaymentDetailsViewModel>();
             await phone.Browse(new HttpRequestMessage(HttpMethod.Post, phone.Backend.Url + "banquest/tokenize") { Content = new FormUrlEncodedContent(new Dictionary<string, string>
@@ -112,6 +109,22 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Tap(paid.GotItCommand);
             park = await OpenParkingAsync(phone, await phone.OnScreen<RootViewModel>());
             Assert.Equal(new[] { "P-01", "P-03" }, park.ActiveParkingPasses.Select(p => p.Sector));
+        }
+
+        [Fact]
+        public async Task APaymentRefusedForTheExpiredCardOnFileIsShownAndNothingIsBooked()
+        {
+            await using var phone = await Phone.StartAsync();
+            Maria(phone).Card = new ZensanoApi.Card { Last4 = "1111", Brand = "Visa", ExpiryMonth = 1, ExpiryYear = 2024 };
+            var park = await OpenParkingAsync(phone);
+            await PickAllVehiclesAsync(phone, park);
+            await ChooseDaysAsync(phone, park, 1, 3);
+            await phone.Tap(park.PayReservationCommand);
+
+            await AcceptTermsAndProceedAsync(phone, await phone.OnScreen<InstantParkReceiptViewModel>());
+
+            Assert.StartsWith("Your payment was not successful.", await phone.ToastText());
+            Assert.Equal(2, MariaAtHarborview(phone).Passes.Count);
         }
 
         [Fact]
@@ -156,6 +169,14 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Until(() => picker.Vehicles.Count == 2, "the vehicles");
             await phone.Tap(picker.SaveSelectedVehiclesCommand);
             await phone.OnScreen<InstantParkViewModel>();
+        }
+
+        private static async Task AcceptTermsAndProceedAsync(Phone phone, InstantParkReceiptViewModel receipt)
+        {
+            await phone.Tap(receipt.TermsOfUseCommand);
+            await phone.Tap((await phone.OnScreen<InstantParkTermsOfUseViewModel>()).AcceptTermsCommand);
+            await phone.OnScreen<InstantParkReceiptViewModel>();
+            await phone.Tap(receipt.ProceedCommand);
         }
 
         /// <summary>Opens the calendar, selects the days from today + first to today + last and confirms.</summary>
