@@ -17,7 +17,7 @@ namespace Zensano.Tenant.Tests.Jobs
             var harborview = phone.Backend.Store.Seed.Properties[0];
             harborview.Events.AddRange(Enumerable.Range(1, 20).Select(i => new Event { Id = Guid.NewGuid(), Name = $"Book club {i}",
                 Start = DateTime.UtcNow.Date.AddDays(20 + i), End = DateTime.UtcNow.Date.AddDays(20 + i).AddHours(2) }));
-            harborview.Events[1].Attendance.Add(new Attendance { Resident = ParkingTests.Maria(phone).Id });
+            harborview.Events[1].Attendance.Add(new Attendance { Resident = phone.Backend.Maria().Id });
             var events = await OpenEventsAsync(phone);
 
             Assert.Equal(15, events.EventsList.Count);

@@ -48,7 +48,7 @@ namespace Zensano.Tenant.Tests.Jobs
 
             await phone.OnScreen<InstantParkViewModel>();
             Assert.Equal(new[] { "Blue Civic", "Red Mini", "Green Golf" }, park.SelectedVehicles.Select(v => v.Description));
-            Assert.Contains(Maria(phone).Vehicles, v => v.LicensePlate == "NEW42" && v.Description == "Green Golf");
+            Assert.Contains(phone.Backend.Maria().Vehicles, v => v.LicensePlate == "NEW42" && v.Description == "Green Golf");
         }
 
         [Fact]
@@ -115,7 +115,7 @@ namespace Zensano.Tenant.Tests.Jobs
         public async Task APaymentRefusedForTheExpiredCardOnFileIsShownAndNothingIsBooked()
         {
             await using var phone = await Phone.StartAsync();
-            Maria(phone).Card = new ZensanoApi.Card { Last4 = "1111", Brand = "Visa", ExpiryMonth = 1, ExpiryYear = 2024 };
+            phone.Backend.Maria().Card = new ZensanoApi.Card { Last4 = "1111", Brand = "Visa", ExpiryMonth = 1, ExpiryYear = 2024 };
             var park = await OpenParkingAsync(phone);
             await PickAllVehiclesAsync(phone, park);
             await ChooseDaysAsync(phone, park, 1, 3);
@@ -148,9 +148,7 @@ namespace Zensano.Tenant.Tests.Jobs
             Assert.Equal(("$15.00 / day", "Tax: $1.88", "Total: $31.88"), (receipt.PaymentPricingAmount, receipt.PaymentTaxAmount, receipt.TotalAmount));
         }
 
-        internal static ZensanoApi.Resident Maria(Phone phone) => phone.Backend.Store.Seed.Residents[0];
-
-        private static ZensanoApi.Tenancy MariaAtHarborview(Phone phone) => Maria(phone).Tenancies[0];
+        private static ZensanoApi.Tenancy MariaAtHarborview(Phone phone) => phone.Backend.Maria().Tenancies[0];
 
         /// <summary>Maria signs up (unless she is on the home screen already) and opens Instant Park from the home quick link.</summary>
         private static async Task<InstantParkViewModel> OpenParkingAsync(Phone phone, RootViewModel root = null)
@@ -194,11 +192,19 @@ namespace Zensano.Tenant.Tests.Jobs
     /// <summary>What a resident's hands do on screen beyond a tap, shared by the P16 job tests.</summary>
     internal static class Hands
     {
-        /// <summary>The text of the toast on screen.</summary>
+        /// <summary>The backend's record of Maria Rivera.</summary>
+        public static ZensanoApi.Resident Maria(this Backend backend) => backend.Store.Seed.Residents[0];
+
+        /// <summary>
+        /// The text of the toast on screen, read until it goes (after about 4 s it pops the top popup, which must not be
+        /// the next test's).
+        /// </summary>
         public static async Task<string> ToastText(this Phone phone)
         {
             await phone.OnScreen<CTNotificationViewModel>();
-            return phone.OnScreenElements().OfType<Label>().Select(l => l.Text).First(t => !string.IsNullOrEmpty(t));
+            var text = phone.OnScreenElements().OfType<Label>().Select(l => l.Text).First(t => !string.IsNullOrEmpty(t));
+            await phone.Until(() => phone.Shown?.BindingContext is not CTNotificationViewModel, "the toast to go");
+            return text;
         }
 
         /// <summary>Taps the switch at that place on screen.</summary>

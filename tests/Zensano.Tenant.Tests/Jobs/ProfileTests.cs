@@ -36,11 +36,11 @@ namespace Zensano.Tenant.Tests.Jobs
             await PickPhotoAsync(phone, account, photo);
             await phone.Until(() => account.ShowSaveButton && account.IsPhotoSelected, "the photo shown with Save");
             await phone.Tap(account.SaveChangeCommand);
-            await phone.Until(() => ParkingTests.Maria(phone).PhotoId != null && !account.IsBusy, "the photo saved");
+            await phone.Until(() => phone.Backend.Maria().PhotoId != null && !account.IsBusy, "the photo saved");
 
             await phone.Tap(account.ChoosePhotoCommand);
             await phone.Tap((await phone.OnScreen<CTImageSourceChoosingPopupViewModel>()).RemovePhotoCommand);
-            await phone.Until(() => ParkingTests.Maria(phone).PhotoId == null && !account.IsPhotoSelected, "the photo removed");
+            await phone.Until(() => phone.Backend.Maria().PhotoId == null && !account.IsPhotoSelected, "the photo removed");
         }
 
         [Fact]
@@ -55,7 +55,7 @@ namespace Zensano.Tenant.Tests.Jobs
 
             Assert.StartsWith("The file you're trying to upload is too big. The maximum size is 7MB.", await phone.ToastText());
             Assert.False(account.ShowSaveButton);
-            Assert.Null(ParkingTests.Maria(phone).PhotoId);
+            Assert.Null(phone.Backend.Maria().PhotoId);
         }
 
         [Fact]
@@ -71,12 +71,12 @@ namespace Zensano.Tenant.Tests.Jobs
             await SaveVehicleAsync(phone, vehicles.EditVehicleCommand, null, "Blue Golf", id);
             await phone.OnScreen<MyVehiclesViewModel>();
             await phone.Until(() => vehicles.Vehicles.Any(v => v.Description == "Blue Golf"), "the vehicle edited");
-            Assert.Equal("Blue Golf", ParkingTests.Maria(phone).Vehicles.Single(v => v.Id == id).Description);
+            Assert.Equal("Blue Golf", phone.Backend.Maria().Vehicles.Single(v => v.Id == id).Description);
 
             await phone.Tap(vehicles.DeleteVehicleCommand, id);
             await phone.Tap((await phone.OnScreen<CTConfirmationPopupViewModel>()).ApprovalButtonCommand);
             await phone.Until(() => vehicles.Vehicles.Count == 2 && !vehicles.IsLoading, "the vehicle gone");
-            Assert.DoesNotContain(ParkingTests.Maria(phone).Vehicles, v => v.Id == id);
+            Assert.DoesNotContain(phone.Backend.Maria().Vehicles, v => v.Id == id);
         }
 
         [Fact]
@@ -88,7 +88,7 @@ namespace Zensano.Tenant.Tests.Jobs
             await SaveVehicleAsync(phone, vehicles.AddVehicleCommand, "abc1234", "Another Civic");
 
             Assert.StartsWith("A vehicle with this license plate already exists.", await phone.ToastText());
-            Assert.Equal(2, ParkingTests.Maria(phone).Vehicles.Count);
+            Assert.Equal(2, phone.Backend.Maria().Vehicles.Count);
         }
 
         [Fact]
@@ -131,14 +131,14 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Until(() => !notifications.IsBusy && notifications.EventReminderIsToggled, "the settings");
 
             phone.Flip(1);
-            await phone.Until(() => !ParkingTests.Maria(phone).EventReminder, "the reminder turned off");
+            await phone.Until(() => !phone.Backend.Maria().EventReminder, "the reminder turned off");
             phone.Flip(1);
-            await phone.Until(() => ParkingTests.Maria(phone).EventReminder, "the reminder turned on");
+            await phone.Until(() => phone.Backend.Maria().EventReminder, "the reminder turned on");
             phone.Flip(0);
 
             Assert.False(notifications.EventReminderIsToggled);
-            Assert.DoesNotContain($"{ParkingTests.Maria(phone).Id}_resident", CrossFirebasePushNotification.Current.SubscribedTopics);
-            await phone.Until(() => !ParkingTests.Maria(phone).EventReminder, "the reminder turned off with the notifications");
+            Assert.DoesNotContain($"{phone.Backend.Maria().Id}_resident", CrossFirebasePushNotification.Current.SubscribedTopics);
+            await phone.Until(() => !phone.Backend.Maria().EventReminder, "the reminder turned off with the notifications");
         }
 
         [Fact]
@@ -188,7 +188,7 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Tap((await phone.OnScreen<LogOutViewModel>()).LogOutCommand);
 
             await phone.OnScreen<ChooseLanguageViewModel>();
-            Assert.DoesNotContain($"{ParkingTests.Maria(phone).Id}_resident", CrossFirebasePushNotification.Current.SubscribedTopics);
+            Assert.DoesNotContain($"{phone.Backend.Maria().Id}_resident", CrossFirebasePushNotification.Current.SubscribedTopics);
             phone.Launch();
             await phone.OnScreen<ChooseLanguageViewModel>();
         }

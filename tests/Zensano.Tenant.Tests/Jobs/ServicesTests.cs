@@ -21,7 +21,7 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Tap(disclaimer.MyServicesCommand);
 
             var services = await phone.OnScreen<MyServicesViewModel>();
-            Assert.False(ParkingTests.Maria(phone).ShowServicesDisclaimer);
+            Assert.False(phone.Backend.Maria().ShowServicesDisclaimer);
             await phone.Tap(services.PopPageCommand);
             await phone.OnScreen<RootViewModel>();
             await phone.Tap(root.MyCasaViewModel.MyServicesDisclaimerCommand);
