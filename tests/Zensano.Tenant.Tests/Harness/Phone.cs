@@ -170,6 +170,9 @@ namespace Zensano.Tenant.Tests.Harness
                 await Zensano.Tenant.Modules.BroadcastServiceHandler.Disconnect();
             lock (PutAway)
                 PutAway.Add(Backend);
+
+            // A toast closes itself after a few seconds by popping the popup on top: let it go before the next phone starts.
+            await Until(() => !PopupNavigation.Instance.PopupStack.OfType<Zensano.Tenant.Controls.Compound.CTNotification>().Any(), "the last toast to close");
         }
 
         private static readonly List<Backend> PutAway = new List<Backend>();
