@@ -130,10 +130,16 @@ namespace Xamarin.Forms
 
         public IList<TriggerBase> Triggers => triggers ?? (triggers = new AttachedCollection<TriggerBase>(this));
 
+        static WeakReference<VisualElement> focused;
+
+        /// <summary>As on a phone, one element has the focus: focusing this one takes it from the last.</summary>
         public bool Focus()
         {
             if (!IsFocused)
             {
+                if (focused != null && focused.TryGetTarget(out var last))
+                    last.Unfocus();
+                focused = new WeakReference<VisualElement>(this);
                 SetValue(IsFocusedPropertyKey, true);
                 Focused?.Invoke(this, new FocusEventArgs(this, true));
             }

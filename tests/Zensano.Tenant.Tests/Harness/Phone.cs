@@ -130,7 +130,7 @@ namespace Zensano.Tenant.Tests.Harness
         public IEnumerable<Element> OnScreenElements() => Tree(Shown);
 
         /// <summary>
-        /// Taps what the resident sees for the command: a button, or a view with a tap gesture bound to it; waits while
+        /// Taps what the resident sees for the command: a button, or a view (or a span of a label's text) with a tap gesture bound to it; waits while
         /// that button is greyed out (a resident taps when it is enabled).
         /// </summary>
         public async Task Tap(ICommand command, object parameter = null)
@@ -149,7 +149,8 @@ namespace Zensano.Tenant.Tests.Harness
 
                 if (element is View view)
                 {
-                    var gesture = view.GestureRecognizers.OfType<TapGestureRecognizer>()
+                    var spans = (view as Label)?.FormattedText?.Spans ?? new List<Span>();
+                    var gesture = view.GestureRecognizers.Concat(spans.SelectMany(s => s.GestureRecognizers)).OfType<TapGestureRecognizer>()
                         .FirstOrDefault(t => t.Command == command && (parameter == null || Equals(t.CommandParameter, parameter)));
                     if (gesture != null)
                         return () => gesture.SendTapped(view);

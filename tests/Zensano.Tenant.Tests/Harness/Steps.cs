@@ -10,6 +10,13 @@ namespace Zensano.Tenant.Tests.Harness
         /// <summary>From the first launch: English, welcome, location allowed, last name and phone; leaves the code page on screen.</summary>
         public static async Task<SuccessfulVerificationViewModel> IdentifyAsync(this Phone phone, string lastName, string cellPhone)
         {
+            await phone.SubmitIdentityAsync(lastName, cellPhone);
+            return await phone.OnScreen<SuccessfulVerificationViewModel>();
+        }
+
+        /// <summary>From the first launch: English, welcome, location allowed; types the last name and phone and submits them.</summary>
+        public static async Task SubmitIdentityAsync(this Phone phone, string lastName, string cellPhone)
+        {
             await phone.Tap((await phone.OnScreen<ChooseLanguageViewModel>()).EnglishRegistrationCommand);
             await phone.Tap((await phone.OnScreen<RegistrationWelcomeViewModel>()).NextPageCommand);
             await phone.Tap((await phone.OnScreen<PermissionsViewModel>()).SetPermissionCommand);
@@ -20,8 +27,6 @@ namespace Zensano.Tenant.Tests.Harness
             inputs[0].Text = lastName;
             inputs[1].Text = cellPhone;
             await phone.Tap(identify.SubmitInformationCommand);
-
-            return await phone.OnScreen<SuccessfulVerificationViewModel>();
         }
 
         /// <summary>Types the code the backend sent and confirms it.</summary>

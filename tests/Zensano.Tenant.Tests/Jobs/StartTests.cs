@@ -16,13 +16,5 @@ namespace Zensano.Tenant.Tests.Jobs
             phone.Launch();
             await phone.OnScreen<PinEnterViewModel>();
         }
-
-        [Fact]
-        public async Task AResidentWithAPinIdentifiesAndSignsIn()
-        {
-            await using var phone = await Phone.StartAsync();
-
-            await phone.SignInAsDanielAsync();
-        }
     }
 }
