@@ -128,7 +128,7 @@ public static class AccountRoutes
 
         g.MapGet("property", (HttpContext c) => Me(c).Tenancies.Select(t => PropertyDto(t.Property, t)));
 
-        // System: the version header route (no body, no forced update) and the AppCenter secret in base62.
+        // System: the version header route (no body; the version headers are added to every app response) and the AppCenter secret in base62.
         g.MapGet("system/update-app-header", () => Results.Ok());
         g.MapGet("system/v1/{encoded}", (string encoded) =>
         {

@@ -50,6 +50,10 @@ public static class Server
             {
                 if (AppPrefixes.Any(p => path.StartsWith(p, StringComparison.OrdinalIgnoreCase)))
                 {
+                    if (st.UnderMaintenance) throw new ApiError(503, "The service is under maintenance");
+                    var a = st.Seed.App;
+                    c.Response.Headers["X-Resident-App-Version"] = a.Version; c.Response.Headers["X-Resident-App-Version-Subject"] = a.Subject;
+                    c.Response.Headers["X-Resident-App-Version-Message"] = a.Message; c.Response.Headers["X-Resident-App-Version-Update-Link"] = a.UpdateLink;
                     var token = Token(c); var me = st.ResidentByToken(token);
                     if (me != null) { c.Items["me"] = me; st.SetSessionHeaders(c, token); }
                     else if (!PublicPrefixes.Any(p => path.StartsWith(p, StringComparison.OrdinalIgnoreCase)))

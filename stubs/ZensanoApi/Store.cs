@@ -88,10 +88,12 @@ public class Keyword { public List<string> Words = new(); public string Page, Te
 public class City { public string Name, Region, Country; public double Lat, Lon; public int UtcOffset; }
 public class Seed
 {
-    public string AppCenterSecret, WeatherKey; public int MaxInvalidPinAttempts = 5, TokenMinutes = 30; public Dictionary<string, Guid> PushTypes;
+    public string AppCenterSecret, WeatherKey; public int MaxInvalidPinAttempts = 5; public double TokenMinutes = 30; public AppRelease App = new(); public Dictionary<string, Guid> PushTypes;
     public Dictionary<string, List<Lookup>> Lookups; public List<Property> Properties; public List<Resident> Residents; public Bmx Bmx;
     public List<string> ModerationWords; public List<Keyword> ChatKeywords; public List<City> Cities;
 }
+/// <summary>The app version on the stores; the backend announces it in X-Resident-App-Version* headers and the app compares it with its own.</summary>
+public class AppRelease { public string Version = "1.0.0-1", Subject, Message, UpdateLink; }
 public class Verification { public Guid Id; public Resident R; public string Code; public bool Confirmed, Used; public int Attempts; public DateTime Expires; }
 public record FileEntry(byte[] Bytes, string Name, string Type);
 
@@ -99,6 +101,7 @@ public class Store
 {
     public readonly SemaphoreSlim Gate = new(1, 1);
     public readonly Seed Seed;
+    public bool UnderMaintenance; // while set, the app's routes answer 503
     public readonly Dictionary<string, (Resident R, DateTime Expires)> Tokens = new();
     public readonly Dictionary<Guid, Verification> Verifications = new();
     public readonly Dictionary<Guid, FileEntry> Files = new();

@@ -23,6 +23,14 @@ namespace Zensano.Tenant.Tests.Jobs
                 boxes.Single(b => b.IsFocused).Text = digit.ToString();
         }
 
+        /// <summary>Types a new PIN, and once it is asked again, its confirmation.</summary>
+        static async Task TypeNewPin(Phone phone, BasePinViewModel pin, string first, string again)
+        {
+            phone.TypePin(first);
+            await phone.Until(() => pin.BigText == Text("WereAlmostThere") && string.IsNullOrEmpty(pin.PinString), "the PIN asked again");
+            phone.TypePin(again);
+        }
+
         [Theory]
         [InlineData(false, "Welcome!", "Get started")]
         [InlineData(true, "Bienvenido!", "Comenzar")]
@@ -95,12 +103,26 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.EnterCode(await phone.IdentifyAsync("Rivera", "5551230001"), phone.Backend.LastCode());
 
             var pin = await phone.OnScreen<PinCreateViewModel>();
-            phone.TypePin("1357");
-            await phone.Until(() => pin.BigText == Text("WereAlmostThere") && string.IsNullOrEmpty(pin.PinString), "the PIN asked again");
-            phone.TypePin("7531");
+            await TypeNewPin(phone, pin, "1357", "7531");
 
             await phone.Until(() => pin.BigText == Text("WrongPIN"), "the PINs do not match");
             await phone.Until(() => !pin.IsBusy && pin.NormalText.Contains(Text("PleaseSetupFourDigitPIN")), "a new PIN asked for");
+            Assert.Null(phone.Backend.Store.Seed.Residents[0].PinHash);
+        }
+
+        [Fact]
+        public async Task APinRefusedByTheBackendIsReportedInAToast()
+        {
+            await using var phone = await Phone.StartAsync();
+            phone.Launch();
+            await phone.EnterCode(await phone.IdentifyAsync("Rivera", "5551230001"), phone.Backend.LastCode());
+            var pin = await phone.OnScreen<PinCreateViewModel>();
+
+            foreach (var verification in phone.Backend.Store.Verifications.Values)
+                verification.Expires = System.DateTime.UtcNow; // the resident came back to it a quarter of an hour later
+            await TypeNewPin(phone, pin, "1357", "1357");
+
+            Assert.StartsWith(Text("ErrorCreatingPin"), await Toast(phone));
             Assert.Null(phone.Backend.Store.Seed.Residents[0].PinHash);
         }
 
@@ -110,10 +132,7 @@ namespace Zensano.Tenant.Tests.Jobs
             await using var phone = await Phone.StartAsync();
             phone.Launch();
             await phone.EnterCode(await phone.IdentifyAsync("Rivera", "5551230001"), phone.Backend.LastCode());
-            await phone.OnScreen<PinCreateViewModel>();
-            phone.TypePin("1357");
-            await phone.Until(() => string.IsNullOrEmpty(phone.OnScreenElements().OfType<PinNumPad>().Single().PIN_Text), "the PIN asked again");
-            phone.TypePin("1357");
+            await TypeNewPin(phone, await phone.OnScreen<PinCreateViewModel>(), "1357", "1357");
 
             var choice = await phone.OnScreen<SelectDefaultPropertyViewModel>();
             await phone.Until(() => choice.UserProperties.Count == 2, "the resident's two properties");
@@ -192,10 +211,7 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Until(() => code.Line3Msg == "***-***-0002" && phone.Backend.Store.Verifications.Count == 2, "the reset code sent");
             await phone.EnterCode(code, phone.Backend.LastCode());
 
-            var reset = await phone.OnScreen<PinResetViewModel>();
-            phone.TypePin("8642");
-            await phone.Until(() => reset.BigText == Text("WereAlmostThere") && string.IsNullOrEmpty(reset.PinString), "the PIN asked again");
-            phone.TypePin("8642");
+            await TypeNewPin(phone, await phone.OnScreen<PinResetViewModel>(), "8642", "8642");
             await phone.OnScreen<RootViewModel>();
 
             phone.Launch();

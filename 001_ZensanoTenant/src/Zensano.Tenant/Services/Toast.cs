@@ -5,6 +5,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 
 namespace Zensano.Tenant
 {
@@ -12,14 +13,15 @@ namespace Zensano.Tenant
     {
         readonly TimeSpan _defaultDuration = TimeSpan.FromSeconds(4);
 
-        private INavigationPage navigation => DIContainer.Instance.Resolve<INavigationPage>();
+        private INavigationPage navigation => Application.Current.MainPage as INavigationPage;
 
         private Task ShowToastInternalAsync(string message, ToastType type, bool autoClose, ToastPosition position, Func<Task> onAction)
         { 
             var thread = new Thread(async () => 
             {
                 var notification = new CTNotification(new CTNotificationViewModel(message, position, type, autoClose ? _defaultDuration : (TimeSpan?)null, onAction));
-                await navigation.PushRgPluginsModalAsync(notification, true);
+                if (navigation != null)
+                    await navigation.PushRgPluginsModalAsync(notification, true);
 
             });
 
