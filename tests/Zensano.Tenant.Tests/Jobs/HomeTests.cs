@@ -86,6 +86,7 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Until(() => root.NavBarViewModel.SelectedProperty?.Name == "Riverside Lofts" && home.Balances == "$0.00 / $0.00", "Riverside Lofts on home");
             Assert.Equal("Due this month / Overdue", home.BalancesLabel);
             Assert.Equal(2, home.CarouselImagesList.Count);
+            await phone.Until(() => root.NavBarViewModel.BadgeCount == 6 && root.TabBarViewModel.PushNotificationCount?.TotalChatMessageCount == 1, "the counts of the two properties");
         }
 
         [Fact]

@@ -197,6 +197,17 @@ namespace Zensano.Tenant.Tests.Jobs
 
             var identify = await phone.OnScreen<EnterUserInformationViewModel>();
             Assert.Equal(Text("VerifyAccount"), identify.PageTitle);
+            var inputs = phone.OnScreenElements().OfType<CTFloatingLabelInput>().ToList();
+            inputs[0].Text = "Chen";
+            inputs[1].Text = "5551230002";
+            await phone.Tap(identify.SubmitInformationCommand);
+            var code = await phone.OnScreen<SuccessfulVerificationViewModel>();
+            await phone.Until(() => phone.Backend.Store.Verifications.Count == 3 && !code.IsBusy, "the reset code sent");
+            await phone.EnterCode(code, phone.Backend.LastCode());
+            await TypeNewPin(phone, await phone.OnScreen<PinResetViewModel>(), "8642", "8642");
+
+            await phone.OnScreen<RootViewModel>();
+            Assert.False(phone.Backend.Store.Seed.Residents[1].Locked);
         }
 
         [Fact]
