@@ -63,7 +63,7 @@ namespace Zensano.Tenant
             }
 
             var resource = new StringResource(resourceName, value);
-            this.dict.Add(resourceName, resource);
+            this.dict[resourceName] = resource;
             return resource;
         }
 
