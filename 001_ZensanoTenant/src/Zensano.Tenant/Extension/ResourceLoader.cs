@@ -63,7 +63,7 @@ namespace Zensano.Tenant
             }
 
             var resource = new StringResource(resourceName, value);
-            this.dict[resourceName] = resource;
+            this.dict.Add(resourceName, resource);
             return resource;
         }
 
