@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Device (package Xamarin.Forms). The platform is Android; there is no UI
-// thread here, so main-thread calls run at once on the calling thread; timers are real; named font sizes are
-// Android's.
+// thread here, so main-thread calls run at once on the calling thread, one at a time as on the one UI thread
+// (up to the first await of an async call); timers are real; named font sizes are Android's.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,13 +14,20 @@ namespace Xamarin.Forms
 
         public static string RuntimePlatform => Android;
 
-        public static void BeginInvokeOnMainThread(Action action) => action();
+        /// <summary>Held while a main-thread call runs: the calls of several threads do not run at once.</summary>
+        static readonly object MainThread = new object();
+
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            lock (MainThread)
+                action();
+        }
 
         public static Task InvokeOnMainThreadAsync(Action action)
         {
             try
             {
-                action();
+                BeginInvokeOnMainThread(action);
                 return Task.CompletedTask;
             }
             catch (Exception e)
@@ -29,13 +36,18 @@ namespace Xamarin.Forms
             }
         }
 
-        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => funcTask();
+        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask)
+        {
+            lock (MainThread)
+                return funcTask();
+        }
 
         public static Task<T> InvokeOnMainThreadAsync<T>(Func<T> func)
         {
             try
             {
-                return Task.FromResult(func());
+                lock (MainThread)
+                    return Task.FromResult(func());
             }
             catch (Exception e)
             {
@@ -43,7 +55,11 @@ namespace Xamarin.Forms
             }
         }
 
-        public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask) => funcTask();
+        public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask)
+        {
+            lock (MainThread)
+                return funcTask();
+        }
 
         public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
 
