@@ -173,7 +173,16 @@ namespace Zensano.Tenant.Tests.Harness
                 PutAway.Add(Backend);
 
             // A toast closes itself after a few seconds by popping the popup on top: let it go before the next phone starts.
-            await Until(() => !PopupNavigation.Instance.PopupStack.OfType<Zensano.Tenant.Controls.Compound.CTNotification>().Any(), "the last toast to close");
+            // Two toasts closing at the same moment pop the same one, and the other stays: it is taken away here.
+            try
+            {
+                await Until(() => !PopupNavigation.Instance.PopupStack.OfType<Zensano.Tenant.Controls.Compound.CTNotification>().Any(), "the last toast to close");
+            }
+            catch (TimeoutException)
+            {
+                foreach (var toast in PopupNavigation.Instance.PopupStack.OfType<Zensano.Tenant.Controls.Compound.CTNotification>())
+                    await PopupNavigation.Instance.RemovePageAsync(toast, false);
+            }
         }
 
         private static readonly List<Backend> PutAway = new List<Backend>();

@@ -13,14 +13,14 @@ namespace Zensano.Tenant
     {
         readonly TimeSpan _defaultDuration = TimeSpan.FromSeconds(4);
 
-        private INavigationPage navigation => Application.Current.MainPage as INavigationPage;
+        private INavigationPage navigation => DIContainer.Instance.Resolve<INavigationPage>();
 
         private Task ShowToastInternalAsync(string message, ToastType type, bool autoClose, ToastPosition position, Func<Task> onAction)
         { 
             var thread = new Thread(async () => 
             {
                 var notification = new CTNotification(new CTNotificationViewModel(message, position, type, autoClose ? _defaultDuration : (TimeSpan?)null, onAction));
-                if (navigation != null)
+                if (Application.Current.MainPage is INavigationPage)
                     await navigation.PushRgPluginsModalAsync(notification, true);
 
             });
