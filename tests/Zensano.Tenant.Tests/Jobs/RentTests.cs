@@ -113,7 +113,7 @@ namespace Zensano.Tenant.Tests.Jobs
             var redirect = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, saved.Headers.Location.ToString());
             phone.OnScreenElements().OfType<WebView>().Single().SendNavigating(redirect);
             Assert.True(redirect.Cancel);
-            Assert.Equal(SignInTests.Text("PaymentCardSavedSuccess"), await SignInTests.Toast(phone));
+            Assert.Equal(ResidentSteps.Localized("PaymentCardSavedSuccess"), await phone.Toast());
             Assert.Equal("1111", phone.Backend.Store.Seed.Residents[1].Card.Last4);
 
             Application.Current.MainPage.SendBackButtonPressed();
@@ -124,7 +124,7 @@ namespace Zensano.Tenant.Tests.Jobs
 
             await phone.Tap(details.OnDeleteCardTappedCommand);
             await phone.Tap(details.DeleteCardCommand);
-            Assert.Equal(SignInTests.Text("RemoveCardSuccess"), await SignInTests.Toast(phone));
+            Assert.Equal(ResidentSteps.Localized("RemoveCardSuccess"), await phone.Toast());
             await phone.Until(() => !details.HasCard, "the card gone");
             Assert.Null(phone.Backend.Store.Seed.Residents[1].Card);
         }

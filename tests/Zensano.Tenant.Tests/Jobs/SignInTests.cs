@@ -9,11 +9,6 @@ namespace Zensano.Tenant.Tests.Jobs
     /// <summary>Choosing the language, signing up (identify, code, PIN, property) and signing in with the PIN.</summary>
     public class SignInTests
     {
-        internal static string Text(string key) => ResourceLoader.Instance.GetString(key).Value;
-
-        /// <summary>The message of the toast on screen.</summary>
-        internal static async Task<string> Toast(Phone phone) => (await phone.OnScreen<CTNotificationViewModel>()).Message;
-
         /// <summary>Types the code into the six boxes of the code page, as a resident does: taps the first box and types.</summary>
         static void TypeCode(Phone phone, string digits)
         {
@@ -27,7 +22,7 @@ namespace Zensano.Tenant.Tests.Jobs
         static async Task TypeNewPin(Phone phone, BasePinViewModel pin, string first, string again)
         {
             phone.TypePin(first);
-            await phone.Until(() => pin.BigText == Text("WereAlmostThere") && string.IsNullOrEmpty(pin.PinString), "the PIN asked again");
+            await phone.Until(() => pin.BigText == ResidentSteps.Localized("WereAlmostThere") && string.IsNullOrEmpty(pin.PinString), "the PIN asked again");
             phone.TypePin(again);
         }
 
@@ -85,7 +80,7 @@ namespace Zensano.Tenant.Tests.Jobs
 
             TypeCode(phone, first == "000000" ? "111111" : "000000");
             await phone.Tap(code.ValidateCodeCommand);
-            await phone.Until(() => code.Line1Msg == Text("YouEnteredTheWrongCode"), "the wrong code message");
+            await phone.Until(() => code.Line1Msg == ResidentSteps.Localized("YouEnteredTheWrongCode"), "the wrong code message");
 
             await phone.Tap(byEmail ? code.ResendCodeByEmailCommand : code.ResendCodeByCellPhoneCommand);
             await phone.Until(() => code.Line3Msg == sentTo && phone.Backend.Store.Verifications.Count == 2 && !code.IsBusy, "the code sent again");
@@ -105,8 +100,8 @@ namespace Zensano.Tenant.Tests.Jobs
             var pin = await phone.OnScreen<PinCreateViewModel>();
             await TypeNewPin(phone, pin, "1357", "7531");
 
-            await phone.Until(() => pin.BigText == Text("WrongPIN"), "the PINs do not match");
-            await phone.Until(() => !pin.IsBusy && pin.NormalText.Contains(Text("PleaseSetupFourDigitPIN")), "a new PIN asked for");
+            await phone.Until(() => pin.BigText == ResidentSteps.Localized("WrongPIN"), "the PINs do not match");
+            await phone.Until(() => !pin.IsBusy && pin.NormalText.Contains(ResidentSteps.Localized("PleaseSetupFourDigitPIN")), "a new PIN asked for");
             Assert.Null(phone.Backend.Store.Seed.Residents[0].PinHash);
         }
 
@@ -122,7 +117,7 @@ namespace Zensano.Tenant.Tests.Jobs
                 verification.Expires = System.DateTime.UtcNow; // the resident came back to it a quarter of an hour later
             await TypeNewPin(phone, pin, "1357", "1357");
 
-            Assert.StartsWith(Text("ErrorCreatingPin"), await Toast(phone));
+            Assert.StartsWith(ResidentSteps.Localized("ErrorCreatingPin"), await phone.Toast());
             Assert.Null(phone.Backend.Store.Seed.Residents[0].PinHash);
         }
 
@@ -166,7 +161,7 @@ namespace Zensano.Tenant.Tests.Jobs
 
             var pin = await phone.OnScreen<PinEnterViewModel>();
             phone.TypePin("1111");
-            await phone.Until(() => pin.BigText == Text("WrongPIN"), "the wrong PIN message");
+            await phone.Until(() => pin.BigText == ResidentSteps.Localized("WrongPIN"), "the wrong PIN message");
             Assert.Equal(1, phone.Backend.Store.Seed.Residents[1].FailedAttempts);
             await phone.Until(() => !pin.IsBusy && pin.BigText.EndsWith(", Daniel"), "the PIN asked again");
 
@@ -196,7 +191,7 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Tap(locked.LockedPinCommand);
 
             var identify = await phone.OnScreen<EnterUserInformationViewModel>();
-            Assert.Equal(Text("VerifyAccount"), identify.PageTitle);
+            Assert.Equal(ResidentSteps.Localized("VerifyAccount"), identify.PageTitle);
             var inputs = phone.OnScreenElements().OfType<CTFloatingLabelInput>().ToList();
             inputs[0].Text = "Chen";
             inputs[1].Text = "5551230002";
