@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Resources;
@@ -40,7 +41,7 @@ namespace Zensano.Tenant
         public StringResource this[string key] => this.GetString(key);
 
         private readonly ResourceManager manager;
-        private readonly Dictionary<string, StringResource> dict = new Dictionary<string, StringResource>();
+        private readonly ConcurrentDictionary<string, StringResource> dict = new ConcurrentDictionary<string, StringResource>();
 
         private CultureInfo cultureInfo;
 
@@ -63,8 +64,7 @@ namespace Zensano.Tenant
             }
 
             var resource = new StringResource(resourceName, value);
-            this.dict.Add(resourceName, resource);
-            return resource;
+            return this.dict.GetOrAdd(resourceName, resource);
         }
 
         public CultureInfo GetCultureInfo() => this.cultureInfo;
