@@ -88,7 +88,7 @@ public class Keyword { public List<string> Words = new(); public string Page, Te
 public class City { public string Name, Region, Country; public double Lat, Lon; public int UtcOffset; }
 public class Seed
 {
-    public string AppCenterSecret, WeatherKey; public int MaxInvalidPinAttempts = 5; public double TokenMinutes = 30; public AppRelease App = new(); public Dictionary<string, Guid> PushTypes;
+    public string AppCenterSecret, WeatherKey; public int MaxInvalidPinAttempts = 5; public double TokenMinutes = 30; public bool UnderMaintenance; public AppRelease App = new(); public Dictionary<string, Guid> PushTypes;
     public Dictionary<string, List<Lookup>> Lookups; public List<Property> Properties; public List<Resident> Residents; public Bmx Bmx;
     public List<string> ModerationWords; public List<Keyword> ChatKeywords; public List<City> Cities;
 }
@@ -117,6 +117,7 @@ public class Store
     public Store(string seedPath, JsonSerializerOptions json)
     {
         Seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedPath), json);
+        UnderMaintenance = Seed.UnderMaintenance;
         var now = Now; var today = now.Date;
         foreach (var p in Seed.Properties)
         {
@@ -231,7 +232,7 @@ public class Store
     {
         var tier = days < 7 ? "DailyPerDay" : days < 14 ? "WeeklyPerDay" : "BiweeklyPerDay";
         var b = p.Parking.Prices[tier].Price * days;
-        return (b, Math.Round(b * p.Parking.PropertyTax, 2));
+        return (b, Math.Round(b * p.Parking.PropertyTax, 2, MidpointRounding.AwayFromZero));
     }
     public static (decimal Balance, decimal CurrentDue, decimal PastDue) Balances(Tenancy t)
     {

@@ -59,7 +59,7 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Until(() => keychains.Keychains?.Count == 2, "the new keychain listed");
             var created = phone.Backend.Store.Seed.Bmx.Users[0].Keychains.Last();
             Assert.Equal(("one_time", "ana@example.com"), (created.Kind, created.Recipients.Single()));
-            Assert.Equal(DateTime.Today.AddDays(1), created.StartsAt.Date);
+            Assert.Equal(DateTime.Today.AddDays(1).AddHours(10), TimeZoneInfo.ConvertTimeFromUtc(created.StartsAt, TimeZoneInfo.FindSystemTimeZoneById("America/New_York")));
 
             await phone.Tap(keychains.Keychains[1].TappedCommand);
             var details = await phone.OnScreen<ButterflyKeychainDetailsViewModel>();
@@ -138,7 +138,7 @@ namespace Zensano.Tenant.Tests.Jobs
             return keychains;
         }
 
-        /// <summary>Opens a new keychain form with one recipient, from today + startDay 10:00 to today + endDay 18:00.</summary>
+        /// <summary>Opens a new keychain form with one recipient, from today + startDay 10:00 to today + endDay 18:00 (the times picked first).</summary>
         private static async Task<ButterflyKeychainCreateViewModel> NewKeychainAsync(Phone phone, ButterflyVirtualKeysViewModel keychains, string recipient, int startDay, int endDay)
         {
             await phone.Tap(keychains.CreateNewKeychainCommand);
@@ -151,10 +151,11 @@ namespace Zensano.Tenant.Tests.Jobs
 
             var dates = phone.OnScreenElements().OfType<DatePicker>().ToList();
             var times = phone.OnScreenElements().OfType<TimePicker>().ToList();
-            dates[0].Date = DateTime.Today.AddDays(startDay);
             times[0].Time = TimeSpan.FromHours(10);
-            dates[1].Date = DateTime.Today.AddDays(endDay);
             times[1].Time = TimeSpan.FromHours(18);
+            // The phone's date picker gives a date of no kind.
+            dates[0].Date = new DateTime(DateTime.Today.AddDays(startDay).Ticks);
+            dates[1].Date = new DateTime(DateTime.Today.AddDays(endDay).Ticks);
             return form;
         }
     }

@@ -84,7 +84,7 @@ namespace Zensano.Tenant.Tests.Jobs
 
             var home = root.HomePageViewModel;
             await phone.Until(() => root.NavBarViewModel.SelectedProperty?.Name == "Riverside Lofts" && home.Balances == "$0.00 / $0.00", "Riverside Lofts on home");
-            Assert.Equal("Due this month / Overdue", home.BalancesLabel);
+            await phone.Until(() => phone.OnScreenElements().OfType<Label>().Any(label => label.Text == "Due this month / Overdue"), "the rent labels of Riverside Lofts");
             Assert.Equal(2, home.CarouselImagesList.Count);
             await phone.Until(() => root.NavBarViewModel.BadgeCount == 6 && root.TabBarViewModel.PushNotificationCount?.TotalChatMessageCount == 1, "the counts of the two properties");
         }

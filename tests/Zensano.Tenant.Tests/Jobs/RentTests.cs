@@ -46,6 +46,8 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Until(() => rent.IsThisMonthSelected && rent.ThisMonthRentTransactions != null, "this month's transactions");
             var charge = Assert.Single(rent.ThisMonthRentTransactions.RentTransactions);
             Assert.Equal(("Rent", "$2,150.00", false), (charge.Name, charge.Cost, charge.IsPayment));
+            await phone.Tap(rent.ThisMonthTappedCommand);
+            await phone.PageOnScreen<ThisMonthPopup>();
         }
 
         [Theory]

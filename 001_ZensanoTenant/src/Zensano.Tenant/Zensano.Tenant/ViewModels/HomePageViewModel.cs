@@ -287,6 +287,7 @@ namespace Zensano.Tenant
             PastDue = balance?.PastDue.FormatUSCurrency(false);
 
             Balances = $"{CurrentDue} / {PastDue}";
+            RaisePropertyChanged(nameof(BalancesLabel));
 
             LoadingBalance = false;
         }

@@ -76,7 +76,7 @@ namespace Zensano.Tenant
         public DateTime EndAtDate
         {
             get => _endAtDate;
-            set => SetProperty(ref _endAtDate, value);
+            set => SetProperty(ref _endAtDate, new DateTime(value.Year, value.Month, value.Day, _endAtDate.Hour, _endAtDate.Minute, 0));
         }
 
         public TimeSpan EndAtTime
@@ -120,7 +120,7 @@ namespace Zensano.Tenant
         public DateTime StartedAtDate
         {
             get => _startedAtDate;
-            set => SetProperty(ref _startedAtDate, value);
+            set => SetProperty(ref _startedAtDate, new DateTime(value.Year, value.Month, value.Day, _startedAtDate.Hour, _startedAtDate.Minute, 0));
         }
 
         public TimeSpan StartedAtTime
