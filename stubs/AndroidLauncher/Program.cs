@@ -1,14 +1,15 @@
-// Stands in for the phone's launcher. It starts the Android head as Android does: it creates the head's
-// [Application] class (ctor(IntPtr, JniHandleOwnership)) and calls OnCreate, then starts the activity marked
-// [Activity(MainLauncher = true)] with an intent, as tapping the app icon does (the Mono.Android stand-in
-// creates it and runs OnCreate(null), OnStart, OnResume; SplashActivity then starts MainActivity, which loads
-// the Forms app). From then on it prints one line per page shown, "[screen] PageType (ViewModelType)", until
+// Stands in for the phone's launcher. It starts the Android head as Android does, on the main thread (the Forms
+// stand-in's main loop): it creates the head's [Application] class (ctor(IntPtr, JniHandleOwnership)) and calls
+// OnCreate, then starts the activity marked [Activity(MainLauncher = true)] with an intent, as tapping the app
+// icon does (the Mono.Android stand-in creates it and runs OnCreate(null), OnStart, OnResume; SplashActivity then
+// starts MainActivity, which loads the Forms app). From then on it prints one line per page shown, "[screen] PageType (ViewModelType)", until
 // its standard input ends; then it sends the app to sleep (as leaving the app does) and exits.
 using System;
 using System.Linq;
 using System.Reflection;
 using Android.App;
 using Android.Content;
+using Android.OS;
 using Android.Runtime;
 using FormsApplication = Xamarin.Forms.Application;
 using FormsNavigationPage = Xamarin.Forms.NavigationPage;
@@ -26,7 +27,7 @@ namespace AndroidLauncher
 
             try
             {
-                Launch();
+                Xamarin.Forms.Device.InvokeOnMainThreadAsync(() => Launch()).GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -38,14 +39,17 @@ namespace AndroidLauncher
             {
             }
 
-            FormsApplication.Current?.SendSleep();
+            Xamarin.Forms.Device.InvokeOnMainThreadAsync(() => FormsApplication.Current?.SendSleep()).Wait();
             Console.WriteLine("[launcher] app sent to sleep; bye");
             Environment.Exit(0);
             return 0;
         }
 
-        /// <summary>Starts the head as tapping the app icon does: the [Application] class, then the MainLauncher activity.</summary>
-        public static void Launch()
+        /// <summary>
+        /// Starts the head, on the main thread, as tapping the app icon does: the [Application] class, then the MainLauncher activity;
+        /// or as tapping a notification does, with the notification's data as the intent's extras.
+        /// </summary>
+        public static void Launch(Bundle extras = null)
         {
             var head = Assembly.Load(HeadAssembly);
             var types = LoadableTypes(head);
@@ -54,7 +58,7 @@ namespace AndroidLauncher
 
             var application = (Application)Activator.CreateInstance(applicationType, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             application.OnCreate();
-            application.StartActivity(new Intent(application, launcherType).AddFlags(ActivityFlags.NewTask));
+            application.StartActivity(new Intent(application, launcherType).AddFlags(ActivityFlags.NewTask).PutExtras(extras));
         }
 
         /// <summary>Prints the page on screen now, then every page that appears.</summary>

@@ -1,7 +1,11 @@
-// Stand-in for Xamarin.Forms.Device (package Xamarin.Forms). The platform is Android; there is no UI
-// thread here, so main-thread calls run at once on the calling thread, one at a time as on the one UI thread
-// (up to the first await of an async call); timers are real; named font sizes are Android's.
+// Stand-in for Xamarin.Forms.Device (package Xamarin.Forms). The platform is Android. As on Android's main
+// looper, there is one main thread with a queue: BeginInvokeOnMainThread and InvokeOnMainThreadAsync post to it
+// and return (never run inline), the posted calls run one at a time in order, and a SynchronizationContext on it
+// brings the awaits begun there back to it. A host starts the app on it, as Android starts an app on its main
+// thread. Timers are real and call back on the main thread; named font sizes are Android's. A call that throws is
+// printed and the loop goes on (a phone would close the app).
 using System;
+using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -14,51 +18,42 @@ namespace Xamarin.Forms
 
         public static string RuntimePlatform => Android;
 
-        /// <summary>Held while a main-thread call runs: the calls of several threads do not run at once.</summary>
-        static readonly object MainThread = new object();
+        static readonly MainLoop Main = new MainLoop();
 
-        public static void BeginInvokeOnMainThread(Action action)
-        {
-            lock (MainThread)
-                action();
-        }
+        public static void BeginInvokeOnMainThread(Action action) => Main.Post(_ => action(), null);
 
-        public static Task InvokeOnMainThreadAsync(Action action)
+        public static Task InvokeOnMainThreadAsync(Action action) => Post<object>(() =>
         {
-            try
+            action();
+            return Task.FromResult<object>(null);
+        });
+
+        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => Post<object>(async () =>
+        {
+            await funcTask();
+            return null;
+        });
+
+        public static Task<T> InvokeOnMainThreadAsync<T>(Func<T> func) => Post(() => Task.FromResult(func()));
+
+        public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask) => Post(funcTask);
+
+        /// <summary>Posts the work to the main thread; the task completes when the work, and the task it returns, have.</summary>
+        static Task<T> Post<T>(Func<Task<T>> work)
+        {
+            var done = new TaskCompletionSource<T>();
+            BeginInvokeOnMainThread(async () =>
             {
-                BeginInvokeOnMainThread(action);
-                return Task.CompletedTask;
-            }
-            catch (Exception e)
-            {
-                return Task.FromException(e);
-            }
-        }
-
-        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask)
-        {
-            lock (MainThread)
-                return funcTask();
-        }
-
-        public static Task<T> InvokeOnMainThreadAsync<T>(Func<T> func)
-        {
-            try
-            {
-                lock (MainThread)
-                    return Task.FromResult(func());
-            }
-            catch (Exception e)
-            {
-                return Task.FromException<T>(e);
-            }
-        }
-
-        public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask)
-        {
-            lock (MainThread)
-                return funcTask();
+                try
+                {
+                    done.SetResult(await work());
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            return done.Task;
         }
 
         public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
@@ -85,13 +80,39 @@ namespace Xamarin.Forms
         public static void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
-            timer = new Timer(_ =>
+            timer = new Timer(_ => BeginInvokeOnMainThread(() =>
             {
                 if (!callback())
                     timer.Dispose();
                 else
                     timer.Change(interval, Timeout.InfiniteTimeSpan);
-            }, null, interval, Timeout.InfiniteTimeSpan);
+            }), null, interval, Timeout.InfiniteTimeSpan);
+        }
+
+        /// <summary>The main thread: runs the posted calls one at a time, in order, with itself as their SynchronizationContext.</summary>
+        sealed class MainLoop : SynchronizationContext
+        {
+            readonly BlockingCollection<(SendOrPostCallback Call, object State)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
+
+            public MainLoop() => new Thread(Run) { IsBackground = true, Name = "main" }.Start();
+
+            public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
+
+            void Run()
+            {
+                SetSynchronizationContext(this);
+                foreach (var (call, state) in queue.GetConsumingEnumerable())
+                {
+                    try
+                    {
+                        call(state);
+                    }
+                    catch (Exception e)
+                    {
+                        Console.Error.WriteLine($"[device] a main-thread call failed: {e}");
+                    }
+                }
+            }
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Plugin.FirebasePushNotification;
@@ -36,13 +37,36 @@ namespace Zensano.Tenant.Tests.Harness
 
         public string DataDir { get; }
 
-        public static async Task<Phone> StartAsync()
+        /// <summary>
+        /// Starts a phone; the test goes on on the phone's main thread, where the app gets a resident's input (taps, typed text, PIN
+        /// digits, picker choices) and its screen is read, as on a phone. The test's waits let the app's posted calls run.
+        /// </summary>
+        public static OnMainThread<Phone> StartAsync() => new OnMainThread<Phone>(StartPhoneAsync());
+
+        private static async Task<Phone> StartPhoneAsync()
         {
             var dataDir = Path.Combine(Path.GetTempPath(), "zensano-phone-" + Guid.NewGuid().ToString("N"));
             return new Phone(await Backend.StartAsync(), dataDir);
         }
 
-        public void Launch()
+        /// <summary>Awaits a task, then goes on on the main thread; the awaits after it come back there.</summary>
+        public readonly struct OnMainThread<T> : INotifyCompletion
+        {
+            private readonly Task<T> _task;
+
+            public OnMainThread(Task<T> task) => _task = task;
+
+            public OnMainThread<T> GetAwaiter() => this;
+
+            public bool IsCompleted => false;
+
+            public void OnCompleted(Action continuation) => _task.ContinueWith(_ => Device.BeginInvokeOnMainThread(continuation));
+
+            public T GetResult() => _task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>Starts the app (on the main thread); with a push action, as tapping a notification that carries it does.</summary>
+        public void Launch(string pushAction = null)
         {
             Environment.SetEnvironmentVariable("STANDIN_DATA_DIR", DataDir);
             ApplicationSettings.ApiUrl = Backend.Url;
@@ -57,7 +81,9 @@ namespace Zensano.Tenant.Tests.Harness
             Forms.ApplicationLoaded += Follow;
             try
             {
-                AndroidLauncher.Program.Launch();
+                var extras = new Android.OS.Bundle();
+                extras.PutString("action", pushAction);
+                AndroidLauncher.Program.Launch(pushAction == null ? null : extras);
             }
             finally
             {

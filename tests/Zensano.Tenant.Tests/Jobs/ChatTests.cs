@@ -78,6 +78,7 @@ namespace Zensano.Tenant.Tests.Jobs
             var chat = await phone.OpenChatAsync(await phone.SignUpAsMariaAsync());
 
             await SendAsync(phone, chat, "When is the pool open?");
+            await phone.Until(() => !Latest(chat).IsIncomingMessage, "the message shown");
             var sent = Latest(chat);
             Assert.Equal(("When is the pool open?", false), (sent.Message, sent.IsIncomingMessage));
             Assert.Equal("", chat.Message);

@@ -101,6 +101,7 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Until(() => TabView(phone) is RentView, "the rent tab");
             await phone.Tap(root.TabBarViewModel.TabItemClickCommand, TabItemType.Home);
             await phone.Until(() => TabView(phone) is HomeView, "the home tab");
+            await phone.Until(() => root.NavBarViewModel.Title == string.Empty, "no title on the home tab");
 
             await phone.Tap(home.GoToEventsCommand);
             await phone.OnScreen<EventsViewModel>();

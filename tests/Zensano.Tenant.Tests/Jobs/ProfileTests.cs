@@ -136,7 +136,7 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Until(() => phone.Backend.Maria().EventReminder, "the reminder turned on");
             phone.Flip(0);
 
-            Assert.False(notifications.EventReminderIsToggled);
+            await phone.Until(() => !notifications.EventReminderIsToggled, "the reminder switched off with the notifications");
             Assert.DoesNotContain($"{phone.Backend.Maria().Id}_resident", CrossFirebasePushNotification.Current.SubscribedTopics);
             await phone.Until(() => !phone.Backend.Maria().EventReminder, "the reminder turned off with the notifications");
         }

@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Plugin.FirebasePushNotification;
+using Xamarin.Forms;
 using Xunit;
 using Zensano.Tenant.Controls.Compound;
 using Zensano.Tenant.Tests.Harness;
@@ -153,20 +156,22 @@ namespace Zensano.Tenant.Tests.Jobs
         }
 
         [Fact]
-        public async Task AWrongPinIsRefusedAndTheRightOneSignsIn()
+        public async Task AWrongPinIsRefusedAndTheRightOneSignsInToTheChatOfAPushOpenedMeanwhile()
         {
             await using var phone = await Phone.StartAsync();
             await phone.SignInAsDanielAsync();
             phone.Launch();
 
             var pin = await phone.OnScreen<PinEnterViewModel>();
+            CrossFirebasePushNotification.Current.SendNotificationOpened(new Dictionary<string, object> { ["action"] = "ChatMessage" });
             phone.TypePin("1111");
             await phone.Until(() => pin.BigText == ResidentSteps.Localized("WrongPIN"), "the wrong PIN message");
             Assert.Equal(1, phone.Backend.Store.Seed.Residents[1].FailedAttempts);
             await phone.Until(() => !pin.IsBusy && pin.BigText.EndsWith(", Daniel"), "the PIN asked again");
 
             phone.TypePin("2468");
-            await phone.OnScreen<RootViewModel>();
+            await phone.OnScreen<ChatPageViewModel>();
+            Assert.Equal(new[] { typeof(RootPage), typeof(ChatPage) }, Application.Current.MainPage.Navigation.NavigationStack.Select(page => page.GetType()));
             Assert.Equal(0, phone.Backend.Store.Seed.Residents[1].FailedAttempts);
         }
 
