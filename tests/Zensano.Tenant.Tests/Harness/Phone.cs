@@ -81,9 +81,9 @@ namespace Zensano.Tenant.Tests.Harness
             Forms.ApplicationLoaded += Follow;
             try
             {
-                var extras = new Android.OS.Bundle();
-                extras.PutString("action", pushAction);
-                AndroidLauncher.Program.Launch(pushAction == null ? null : extras);
+                var extras = pushAction == null ? null : new Android.OS.Bundle();
+                extras?.PutString(Zensano.Tenant.Droid.MainActivity.PushActionExtra, pushAction);
+                AndroidLauncher.Program.Launch(extras);
             }
             finally
             {
