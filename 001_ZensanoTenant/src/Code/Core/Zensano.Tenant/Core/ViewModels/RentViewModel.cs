@@ -655,7 +655,13 @@ namespace Zensano.Tenant
         /// <returns></returns>
         private async Task PayRent()
         {
-            if (decimal.TryParse(AmountToPay, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal amountToPay))
+            if (RentInfo == null)
+            {
+                await PopupFadeOut();
+                return;
+            }
+
+            if (decimal.TryParse(AmountToPay, NumberStyles.Number, CultureInfo.CurrentCulture, out decimal amountToPay))
                 RentInfo.AmountToPay = amountToPay;
 
             await PopupFadeOut();
@@ -784,12 +790,9 @@ namespace Zensano.Tenant
         /// </summary>
         public void ReloadUI()
         {
-            Device.BeginInvokeOnMainThread(() =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                Task.Run(async () =>
-                 {
-                     await GetRentAsync();
-                 });
+                await GetRentAsync();
             });
         }
 
