@@ -9,6 +9,7 @@ namespace Zensano.Tenant
     public partial class PinNumPad : StackLayout
     {
         int pinLength = 4;
+        string enteredPin = "";
 
         StackLayout dotFrame;
         Frame pd1;
@@ -189,6 +190,7 @@ namespace Zensano.Tenant
                 if (dotFrame.Children.Count > 0)
                 {
                     dotFrame.Children.RemoveAt(dotFrame.Children.Count - 1);
+                    if (enteredPin.Length > 0) enteredPin = enteredPin.Substring(0, enteredPin.Length - 1);
                     deleteImage.SetBinding(Image.SourceProperty, "Ic_PinDelete");
                     Deleted?.Invoke(this, EventArgs.Empty);
                 }
@@ -198,10 +200,11 @@ namespace Zensano.Tenant
             if (dotFrame.Children.Count < pinLength)
             {
                 dotFrame.Children.Add(new Frame() { Style = (Style)dotFrame.Resources["PINDot"] });
+                enteredPin += digitValue;
 
                 if (dotFrame.Children.Count == pinLength)
                 {
-                    PinEntered?.Invoke(this, digitValue);
+                    PinEntered?.Invoke(this, enteredPin);
                 }
 
             }
@@ -217,6 +220,7 @@ namespace Zensano.Tenant
             if (dotFrame != null)
             {
                 dotFrame.Children.Clear();
+                enteredPin = "";
             }
             else
             {
