@@ -336,7 +336,7 @@ namespace Zensano.Tenant
             Task.Run(async () =>
             {
                 await Task.Delay(100);
-                UpdatePinButtonsProperties();
+                Device.BeginInvokeOnMainThread(UpdatePinButtonsProperties);
             });
         }
 
