@@ -29,7 +29,8 @@ namespace Zensano.Tenant
 
         private async Task AcceptTermsAsync()
         {
-            await _acceptTerms?.Invoke();
+            if (_acceptTerms != null)
+                await _acceptTerms.Invoke();
 
             await NavPage.PopPageAsync(true, false);
         }
