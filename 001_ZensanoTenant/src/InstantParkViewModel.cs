@@ -275,7 +275,7 @@ namespace Zensano.Tenant
             list.ForEach(v => v.Description = string.IsNullOrEmpty(v.Description) ? v.LicencePlate : v.Description);
             SelectedVehicles.AddRange(list);
             RaisePropertyChanged(nameof(SelectedVehicles));
-            VehiclesAreSeleced = vehicles.Any();
+            VehiclesAreSeleced = list.Any();
 
             ProceedAvailable = DatesAreSelected && VehiclesAreSeleced;
             if (ProceedAvailable)
@@ -328,6 +328,12 @@ namespace Zensano.Tenant
         {
             var sortedPrices = SortedPrices.ToArray();
             decimal price;
+
+            if (sortedPrices.Length < 4)
+            {
+                PayButtonTitle = LocalizedString("Pay");
+                return;
+            }
 
             if (numberOfDays < 7)
                 price = sortedPrices[3].Price * numberOfDays;
@@ -430,7 +436,10 @@ namespace Zensano.Tenant
                 IsBusy = false;
             }
             catch
-            { }
+            {
+                IsBusy = false;
+                await ToastProvider.ShowErrorToastAsync(LocalizedString("LoadingParkingPricesError"), false);
+            }
         }
 
         private async Task ProcessPrices(InstantParkConfig priceDetails)
