@@ -166,7 +166,17 @@ namespace Zensano.Tenant
         {
             base.OnAppearing();
 
-            _ = Task.Run(async () => { await SetAuthenticationUrl(); });
+            _ = Task.Run(async () =>
+            {
+                try
+                {
+                    await SetAuthenticationUrl();
+                }
+                catch (Exception)
+                {
+                    IsLoading = false;
+                }
+            });
 
             PropertyChanged += BaseButterflyMXViewModel_PropertyChanged;
         }
