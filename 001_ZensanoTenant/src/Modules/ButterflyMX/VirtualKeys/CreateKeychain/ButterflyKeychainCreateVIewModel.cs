@@ -404,6 +404,7 @@ namespace Zensano.Tenant
                         }
                     };
 
+                    var allCreated = true;
                     foreach (var tenantId in tenantIds)
                     {
                         var tenantData = new ButterflyOneTimeKeychainTenantData {Id = tenantId, Type = "tenant"};
@@ -416,7 +417,12 @@ namespace Zensano.Tenant
 
                         var creationResult = await _butterflyMXService.PostKeychainDetailsAsync(result);
 
-                        await ProcessCreationResult(creationResult);
+                        allCreated &= creationResult;
+                    }
+
+                    if (tenantIds.Any())
+                    {
+                        await ProcessCreationResult(allCreated);
                     }
                 }
 
@@ -447,7 +453,7 @@ namespace Zensano.Tenant
                         }
                     };
 
-
+                    var creationResults = new List<bool>();
                     foreach (var tenantId in tenantIds)
                     {
                         var tenantData = new ButterflyRecurringKeychainTenantData {Id = tenantId, Type = "tenant"};
@@ -463,8 +469,13 @@ namespace Zensano.Tenant
                         {
                             var creationResult = await _butterflyMXService.PostKeychainDetailsAsync(result);
 
-                            await ProcessCreationResult(creationResult);
+                            creationResults.Add(creationResult);
                         }
+                    }
+
+                    if (creationResults.Any())
+                    {
+                        await ProcessCreationResult(creationResults.All(created => created));
                     }
                 }
 
