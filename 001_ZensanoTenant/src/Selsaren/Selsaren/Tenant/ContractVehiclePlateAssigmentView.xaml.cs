@@ -111,7 +111,7 @@ namespace Zensano.Tenant
         // Processes the digit number.
         async Task OnDigitEntered(string digit)
         {
-            await ViewModel.OnDigitEntered?.Invoke();
+            await (ViewModel.OnDigitEntered?.Invoke() ?? Task.CompletedTask);
             if (ViewModel.EnteredPin.Length < PIN_LENGTH)
             {
                 ViewModel.EnteredPin += digit;
@@ -122,7 +122,7 @@ namespace Zensano.Tenant
         // Removes a digit from the pin characters.
         async Task OnDigitRemoved()
         {
-            await ViewModel.OnDigitRemoved?.Invoke();
+            await (ViewModel.OnDigitRemoved?.Invoke() ?? Task.CompletedTask);
             if (ViewModel.EnteredPin.Length > 0)
             {
                 ViewModel.EnteredPin = ViewModel.EnteredPin.Remove(ViewModel.EnteredPin.Length - 1);
