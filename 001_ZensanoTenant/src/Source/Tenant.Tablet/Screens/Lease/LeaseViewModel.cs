@@ -105,7 +105,7 @@ namespace Zensano.Tenant
 
             base.OnAppearing();
 
-            Task.Run(async() =>
+            Device.BeginInvokeOnMainThread(async() =>
             {
                 await GetLeasesAsync();
 
