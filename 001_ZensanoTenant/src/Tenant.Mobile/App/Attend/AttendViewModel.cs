@@ -148,7 +148,8 @@ namespace Zensano.Tenant
             try
             {
                 var userInfo = _userContext.GetUserInfo();
-                UserInitials = string.IsNullOrWhiteSpace(userInfo?.FirstName) ? userInfo?.LastName.Substring(0, 2) : (userInfo?.FirstName.Substring(0, 1) + userInfo?.LastName.Substring(0, 1));
+                var lastName = userInfo?.LastName ?? string.Empty;
+                UserInitials = string.IsNullOrWhiteSpace(userInfo?.FirstName) ? lastName.Substring(0, Math.Min(2, lastName.Length)) : (userInfo.FirstName.Substring(0, 1) + lastName.Substring(0, Math.Min(1, lastName.Length)));
 
                 Guid? profilePhotoId = await _userService.GetProfilePhotoIdAsync();
 
