@@ -62,7 +62,7 @@ namespace Zensano.Tenant
             Resources.Add(new Style(typeof(RadioButton))
             {
                 Class = "Default",
-                Setters = { new Setter { Property = RadioButton.FontSizeProperty, Value = PlatformValue<Size>("12", "10") } }
+                Setters = { new Setter { Property = RadioButton.FontSizeProperty, Value = PlatformValue<double>("12", "10") } }
             });
             Resources.Add(new Style(typeof(Label))
             {
