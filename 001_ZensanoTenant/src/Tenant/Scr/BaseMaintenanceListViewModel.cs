@@ -33,8 +33,15 @@ namespace Zensano.Tenant
 
             Device.BeginInvokeOnMainThread(async () =>
             {
-                var openStatus = await lookupService.GetLookupAsync<MaintenanceTicketStatusLookup>();
-                this.tcsTicketOpenStatus.TrySetResult(openStatus.FirstOrDefault(s => s.Abrv.Equals("Open", StringComparison.InvariantCultureIgnoreCase)));
+                try
+                {
+                    var openStatus = await lookupService.GetLookupAsync<MaintenanceTicketStatusLookup>();
+                    this.tcsTicketOpenStatus.TrySetResult(openStatus.FirstOrDefault(s => string.Equals(s.Abrv, "Open", StringComparison.InvariantCultureIgnoreCase)));
+                }
+                catch (Exception ex)
+                {
+                    this.tcsTicketOpenStatus.TrySetException(ex);
+                }
             });
         }
 
@@ -204,7 +211,7 @@ namespace Zensano.Tenant
                 ? LocalizedString("YesterdayFirstCapitalized")
                 : days == 0 
                     ? LocalizedString("TodayFirstCapitalized") 
-                    : ticket.DateCreated.ToString("MM/dd/yy");
+                    : ticket.DateCreated.ToLocalTime().ToString("MM/dd/yy");
             Complaint = ticket.Complaint;
 
             AppointmentIsSet = ticket.AppointmentIsSet;
