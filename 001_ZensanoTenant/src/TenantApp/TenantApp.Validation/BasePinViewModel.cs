@@ -78,9 +78,19 @@ namespace Zensano.Tenant
             set
             {
                 SetProperty(ref _pinString, value);
-                Task.Run(async () =>
+                Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PinChanged();
+                    if (value != _pinString)
+                        return;
+
+                    try
+                    {
+                        await PinChanged();
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Diagnostics.Debug.WriteLine(ex);
+                    }
                 });
             }
         }
