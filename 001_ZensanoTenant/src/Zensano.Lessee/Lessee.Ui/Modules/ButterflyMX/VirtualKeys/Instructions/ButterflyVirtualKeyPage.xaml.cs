@@ -16,11 +16,11 @@ namespace Zensano.Tenant
       : base(vm)
     {
       InitializeComponent();
-      WebView_Object.EvaluateJavaScriptAsync(_jsScript);
     }
-    void WebView_Navigated(object sender, WebNavigatedEventArgs e)
+    async void WebView_Navigated(object sender, WebNavigatedEventArgs e)
     {
       ViewModel.IsLoading = false;
+      await WebView_Object.EvaluateJavaScriptAsync(_jsScript);
     }
   }
 }
