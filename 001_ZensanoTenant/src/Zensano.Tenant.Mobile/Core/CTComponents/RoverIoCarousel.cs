@@ -40,7 +40,7 @@ namespace Zensano.Tenant
                                     propertyName: nameof(RoverIoIndicatorView),
                                     returnType: typeof(IndicatorView),
                                     declaringType: typeof(RoverIoCarousel),
-                                    defaultValue: new IndicatorView(),
+                                    defaultValueCreator: bindable => new IndicatorView(),
                                     defaultBindingMode: BindingMode.TwoWay,
                                     validateValue: null,
                                     propertyChanged: RoverIoIndicatorViewPropertyChanged);
@@ -160,11 +160,16 @@ namespace Zensano.Tenant
                     return;
                 }
 
+                if (!Uri.TryCreate(item.WebsiteUrl, UriKind.Absolute, out Uri websiteUri))
+                {
+                    return;
+                }
+
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     await new AsyncCommand(async () =>
                     {
-                        await Xamarin.Essentials.Launcher.OpenAsync(new Uri(item.WebsiteUrl));
+                        await Xamarin.Essentials.Launcher.OpenAsync(websiteUri);
                     }).ExecuteAsync();
                 });
             }
