@@ -78,7 +78,7 @@ namespace Zensano.Tenant.Mobile.Core
         public virtual void ReplaceWith(IEnumerable<T> items)
         {
 #pragma warning disable S1155 // Use 'Count' property instead of Enumerable.Any
-            if (items is null || !items.Any())
+            if (items is null)
 #pragma warning restore S1155
             {
                 return;
@@ -98,7 +98,9 @@ namespace Zensano.Tenant.Mobile.Core
 
             var items2 = items != null ? items.ToList() : new List<T>();
             var olditems = new List<T> { };
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, items2, olditems));
+            OnCollectionChanged(items2.Count == 0
+                ? new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset)
+                : new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, items2, olditems));
         }
     }
 }
