@@ -209,6 +209,12 @@ namespace Zensano.Tenant
                 IsBusy = true;
                 IsNewPaymentRequest = true;
                 var config = await _instantParkService.GetInstantParkConfigAsync();
+                if (config == null)
+                {
+                    IsBusy = false;
+                    await ToastProvider.ShowErrorToastAsync(LocalizedString("LoadingParkingPricesError"));
+                    return;
+                }
                 var startHour = config.StartHour;
                 var newPass = new BindableParkingPass(_selectedVehicles, _selectedStartDate.Value, _selectedEndDate.Value, startHour);
                 ParkingPass = newPass;
