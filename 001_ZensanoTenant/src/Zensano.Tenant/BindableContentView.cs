@@ -131,7 +131,10 @@ namespace Zensano.Tenant
             if (e.PropertyName.Equals("Renderer"))
             {
                 if (alreadyAppeared)
+                {
+                    alreadyAppeared = false;
                     InternalOnDisappearing();
+                }
                 else
                 {
                     alreadyAppeared = true;
