@@ -39,9 +39,14 @@ namespace Zensano.Tenant
 
             _isPoppingModalPage = true;
 
-            await Navigation.PopModalAsync(animated);
-
-            _isPoppingModalPage = false;
+            try
+            {
+                await Navigation.PopModalAsync(animated);
+            }
+            finally
+            {
+                _isPoppingModalPage = false;
+            }
         }
 
         public Page GetCurrentPage()
@@ -86,9 +91,14 @@ namespace Zensano.Tenant
 
             _isPoppingRgModalPage = true;
 
-            await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(animated);
-
-            _isPoppingRgModalPage = false;
+            try
+            {
+                await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(animated);
+            }
+            finally
+            {
+                _isPoppingRgModalPage = false;
+            }
         }
 
         public async Task PopToRootAsync(bool animated = true, bool invalidatePrevious = false)
