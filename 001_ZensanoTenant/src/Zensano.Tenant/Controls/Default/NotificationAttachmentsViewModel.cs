@@ -128,6 +128,10 @@ namespace Zensano.Tenant
             {
                 await _permissionService.DisplayPermissionNotGrantedAsync();
             }
+            catch (Exception)
+            {
+                attachment.IsDownloading = false;
+            }
         }
 
         private async Task HandlePreviewAttachmentAsync(BindableNotificationAttachment attachment)
