@@ -12,7 +12,7 @@ namespace Zensano.Tenant
         {
             _value = value;
 
-            return LocalizedString(value.ToString());
+            return value == null ? null : LocalizedString(value.ToString());
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
