@@ -184,7 +184,7 @@ namespace Zensano.Tenant
 
         public T Resolve<T>(params Autofac.Core.Parameter[] ps)
         {
-            return _instance.Resolve<T>(ps);
+            return Instance.Resolve<T>(ps);
         }
     }
 }
