@@ -10,7 +10,7 @@ namespace Zensano.Tenant
 
         public GuestInitial(Zensano.Data.EventGuest eg)
         {
-            Initials = eg.FirstName.Substring(0, 1) + eg.LastName.Substring(0, 1);
+            Initials = eg.FirstName.Substring(0, Math.Min(1, eg.FirstName.Length)) + eg.LastName.Substring(0, Math.Min(1, eg.LastName.Length));
             HasProfilePic = false;
         }
 
