@@ -122,24 +122,32 @@ namespace Zensano.Tenant
 
             IsBusy = true;
 
-            var result = await _eventsService.GetEventsListAsync(_selectedTab, _pageNumber, _pageSize);
-
-            var dataset = result;
-
-            foreach (var eventDetail in dataset.Records)
+            try
             {
-                EventsList.Add(new BindableEvent(eventDetail, _eventsService));
+                var result = await _eventsService.GetEventsListAsync(_selectedTab, _pageNumber, _pageSize);
+
+                var dataset = result;
+
+                foreach (var eventDetail in dataset.Records)
+                {
+                    EventsList.Add(new BindableEvent(eventDetail, _eventsService));
+                }
+
+                _pageNumber++;
+
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    IsBusy = false;
+
+                    _totalRecordCount = dataset.TotalRecordCount;
+                    RaisePropertyChanged(nameof(EventsList));
+                });
             }
-
-            _pageNumber++;
-
-            Device.BeginInvokeOnMainThread(() =>
+            catch
             {
                 IsBusy = false;
-
-                _totalRecordCount = dataset.TotalRecordCount;
-                RaisePropertyChanged(nameof(EventsList));
-            });
+                throw;
+            }
         }
 
         private async Task HandleTabSelectorCommand(string selector)
