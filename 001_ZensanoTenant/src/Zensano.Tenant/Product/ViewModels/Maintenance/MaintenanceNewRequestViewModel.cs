@@ -393,6 +393,7 @@ namespace Zensano.Tenant
                 PreferredAppointments.ForEach(a => a.IsSelected = false);
                 item.IsSelected = true;
                 SelectedAppointment = item;
+                SelectedAppointmentId = item.Id;
             });
         }
 
@@ -550,6 +551,7 @@ namespace Zensano.Tenant
 
             PreferredAppointments.ForEach(item => item.IsSelected = item.Id == selectedItem?.Id);
             SelectedAppointment = selectedItem;
+            SelectedAppointmentId = selectedItem?.Id;
         }
 
         public void SetSelectedUnit(string unitName)
