@@ -137,6 +137,8 @@ namespace Zensano.Tenant
             }
             catch
             {
+                IsBusy = false;
+                await ToastProvider.ShowGenericErrorToastAsync();
             }
         }
 
