@@ -240,7 +240,7 @@ namespace Zensano.Tenant
 				return;
 			}
 
-			if ((CreditCard.Cvv?.Length ?? 0) != 3)
+			if ((CreditCard.Cvv?.Length ?? 0) != (new CreditCardValidator.CreditCardDetector(creditCardNumber).Brand == CardIssuer.AmericanExpress ? 4 : 3))
 			{
 				_validationError = LocalizedString("SecurityCodeInvalid");
 				await ToastProvider.ShowErrorToastAsync(_validationError);
