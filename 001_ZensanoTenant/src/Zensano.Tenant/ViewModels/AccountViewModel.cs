@@ -152,30 +152,37 @@ namespace Zensano.Tenant
                 LastName = user.LastName;
 
                 UserInitials = !string.IsNullOrWhiteSpace(FirstName)
-                    ? FirstName.Substring(0, 1) + LastName.Substring(0, 1)
-                    : LastName.Substring(0, 2);
+                    ? FirstName.Substring(0, 1) + (string.IsNullOrEmpty(LastName) ? string.Empty : LastName.Substring(0, 1))
+                    : (LastName ?? string.Empty).Substring(0, Math.Min(2, (LastName ?? string.Empty).Length));
 
                 Email = user.Email;
                 MobileNumber = user.CellPhone.FormatPhoneNumber();
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    if (_newImage.Length != 0)
+                    try
                     {
-                        SelectedPhotoSource = ImageSource.FromStream(() => new MemoryStream(_newImage));
-                    }
-                    else
-                    {
-                        var profilePhotoId = await _userService.GetProfilePhotoIdAsync();
-
-                        if (profilePhotoId.HasValue)
+                        if (_newImage.Length != 0)
                         {
-                            if (profilePhotoId != Guid.Empty)
+                            SelectedPhotoSource = ImageSource.FromStream(() => new MemoryStream(_newImage));
+                        }
+                        else
+                        {
+                            var profilePhotoId = await _userService.GetProfilePhotoIdAsync();
+
+                            if (profilePhotoId.HasValue)
                             {
-                                Uri uri = new(_userService.GetTenantUserPhotoUrl(profilePhotoId.Value));
-                                SelectedPhotoSource = ImageSource.FromUri(uri);
+                                if (profilePhotoId != Guid.Empty)
+                                {
+                                    Uri uri = new(_userService.GetTenantUserPhotoUrl(profilePhotoId.Value));
+                                    SelectedPhotoSource = ImageSource.FromUri(uri);
+                                }
                             }
                         }
+                    }
+                    catch
+                    {
+                        await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.LoadingUserProfileError)));
                     }
 
                     RaisePropertyChanged(nameof(IsPhotoSelected));
