@@ -212,8 +212,8 @@ namespace Zensano.Tenant
         {
             UserInfoDto userInfo = _userContext.GetUserInfo();
             UserInitials = string.IsNullOrWhiteSpace(userInfo?.FirstName)
-                ? userInfo?.LastName[..2]
-                : userInfo?.FirstName[..1] + userInfo?.LastName[..1];
+                ? userInfo?.LastName?.Substring(0, Math.Min(2, userInfo.LastName.Length))
+                : userInfo?.FirstName[..1] + userInfo?.LastName?.Substring(0, Math.Min(1, userInfo.LastName.Length));
 
             UserHasMultipleProperties = _lookupPropertyService.GetUserProperties().Count > 1;
             await GetPushNotificationCounts();
@@ -239,13 +239,10 @@ namespace Zensano.Tenant
             base.OnAppearing();
             await InitAsync();
         }
-        public void ReloadData(bool reload = true)
+        public async void ReloadData(bool reload = true)
         {
             if (!reload) return;
-            Task.Run(async () =>
-            {
-                await InitAsync();
-            });
+            await InitAsync();
             Page rootPage = NavPage.GetRootPage();
             if (rootPage is BindableNavigablePage<RootViewModel> model)
             {
@@ -257,10 +254,7 @@ namespace Zensano.Tenant
                     }
                     else if (model.ViewModel.CurrentViewModel is MaintenancePageViewModel maintenancePageViewModel)
                     {
-                        Task.Run(async () =>
-                        {
-                            await maintenancePageViewModel.ReloadUI();
-                        });
+                        await maintenancePageViewModel.ReloadUI();
                     }
                     else if (model.ViewModel.CurrentViewModel is RentViewModel rentViewModel)
                     {
