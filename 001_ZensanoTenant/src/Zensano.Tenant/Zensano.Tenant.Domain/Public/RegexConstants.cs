@@ -2,6 +2,6 @@ namespace Zensano.Tenant
 {
     public static class RegexConstants
     {
-        public const string EmailValidationRegex = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$";
+        public const string EmailValidationRegex = @"^([\w\.\-\+]+)@([\w\-]+)((\.(\w){2,})+)$";
     }
 }
