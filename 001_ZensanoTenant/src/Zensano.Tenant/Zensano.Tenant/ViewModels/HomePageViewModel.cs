@@ -281,15 +281,20 @@ namespace Zensano.Tenant
         {
             LoadingBalance = true;
 
-            var balance = await _rentService.GetTenantBalanceAsync();
+            try
+            {
+                var balance = await _rentService.GetTenantBalanceAsync();
 
-            CurrentDue = balance?.CurrentDue.FormatUSCurrency(false);
-            PastDue = balance?.PastDue.FormatUSCurrency(false);
+                CurrentDue = balance?.CurrentDue.FormatUSCurrency(false);
+                PastDue = balance?.PastDue.FormatUSCurrency(false);
 
-            Balances = $"{CurrentDue} / {PastDue}";
-            RaisePropertyChanged(nameof(BalancesLabel));
-
-            LoadingBalance = false;
+                Balances = $"{CurrentDue} / {PastDue}";
+                RaisePropertyChanged(nameof(BalancesLabel));
+            }
+            finally
+            {
+                LoadingBalance = false;
+            }
         }
 
         public Task GoToTab(TabItemType tabItem)
