@@ -81,6 +81,7 @@ namespace Zensano.Tenant
             }
             catch
             {
+                IsBusy = false;
             }
         }
 
