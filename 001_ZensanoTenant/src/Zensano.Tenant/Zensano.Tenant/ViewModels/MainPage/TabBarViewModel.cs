@@ -44,7 +44,7 @@ namespace Zensano.Tenant
             remove
             {
                 if (_onTabItemClick != null && _onTabItemClick.GetInvocationList().Contains(value))
-                    _onTabItemClick = value;
+                    _onTabItemClick -= value;
             }
         }
 
