@@ -139,7 +139,15 @@ namespace Zensano.Tenant
 
             _ = System.Threading.Tasks.Task.Run(async () =>
             {
-                var rentPaymentUrl = await RentService.GetRentPaymentUrlAsync(RentInfo);
+                string rentPaymentUrl = null;
+                try
+                {
+                    rentPaymentUrl = await RentService.GetRentPaymentUrlAsync(RentInfo);
+                }
+                catch (Exception)
+                {
+                    rentPaymentUrl = null;
+                }
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     if (string.IsNullOrEmpty(rentPaymentUrl))
