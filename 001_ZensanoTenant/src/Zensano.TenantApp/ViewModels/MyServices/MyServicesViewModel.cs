@@ -322,7 +322,14 @@ namespace Zensano.Tenant
         {
             base.OnAppearing();
             IsLoading = true;
-            await InitAsync();
+            try
+            {
+                await InitAsync();
+            }
+            catch (Exception)
+            {
+                IsLoading = false;
+            }
             CarouselAutoSlider();
         }
 
