@@ -41,7 +41,7 @@ namespace Zensano.Tenant.Controls.Compound
             Task.Run(async () =>
             {
                 Thread.Sleep((int)duration.Value.TotalMilliseconds);
-                await Close();
+                await Device.InvokeOnMainThreadAsync(CloseIfShown);
             });
         }
 
@@ -67,6 +67,25 @@ namespace Zensano.Tenant.Controls.Compound
 
             }
            
+        }
+
+        private async Task CloseIfShown()
+        {
+            try
+            {
+                foreach (var page in PopupNavigation.Instance.PopupStack)
+                {
+                    if (page.BindingContext == this)
+                    {
+                        await PopupNavigation.Instance.RemovePageAsync(page, true);
+                        return;
+                    }
+                }
+            }
+            catch
+            {
+
+            }
         }
 
         private Color GetBackgroundColor(ToastType type)
