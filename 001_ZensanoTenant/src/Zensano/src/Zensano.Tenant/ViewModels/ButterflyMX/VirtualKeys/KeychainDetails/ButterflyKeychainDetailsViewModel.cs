@@ -95,6 +95,7 @@ namespace Zensano.Tenant
             }
             catch
             {
+                IsBusy = false;
                 await ToastProvider.ShowErrorToastAsync($"{LocalizedString("KeychainLoadingError")}");
             }
         }
