@@ -20,7 +20,7 @@ namespace Zensano.Tenant.Controls.Compound
 
         private void CancelButton_Clicked(object sender, System.EventArgs e)
         {
-            System.Threading.Tasks.Task.Run(async () =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 await navigation.PopModalAsync(true);
             });
@@ -30,16 +30,16 @@ namespace Zensano.Tenant.Controls.Compound
         {
             if (_userContext.InvalidateLogin())
             {
-                System.Threading.Tasks.Task.Run(async () =>
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     await navigation.PopModalAsync(true);
-                });
 
-                (Application.Current as App).ShowRegistrationFlow();
+                    (Application.Current as App).ShowRegistrationFlow();
+                });
             }
             else
             {
-                System.Threading.Tasks.Task.Run(async () =>
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     await navigation.PopModalAsync(true);
 
