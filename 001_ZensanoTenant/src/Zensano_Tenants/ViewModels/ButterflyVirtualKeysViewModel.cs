@@ -107,6 +107,7 @@ namespace Zensano.Tenant
             }
             catch (Exception e)
             {
+                IsBusy = false;
                 await ToastProvider.ShowErrorToastAsync(LocalizedString(nameof(Global.KeychainLoadingError)));
             }
         }
