@@ -187,7 +187,7 @@ namespace Zensano.Tenant.Domain.Services
             var route = $"{_butterflyApiRoute}v3/me/open_door";
             var response = await _httpService.PostExternalApiAsync<ButterflyOpenDoorResponse>(route, null, jsonObj, AddAuthorizationToken());
 
-            return response?.Data.Data != null;
+            return response?.Data?.Data != null;
         }
 
         /// <summary>
