@@ -159,12 +159,12 @@ namespace Zensano.Tenant.Domain.Services
 
         public async Task DisplayPermissionNotGrantedAsync()
         {
-            await Application.Current?.MainPage?.DisplayAlert("Permission not granted", "Permission for this feature was not granted on this device.", "OK");
+            await (Application.Current?.MainPage?.DisplayAlert("Permission not granted", "Permission for this feature was not granted on this device.", "OK") ?? Task.CompletedTask);
         }
 
         public async Task DisplayFeatureNotSupportedAsync()
         {
-            await Application.Current?.MainPage?.DisplayAlert("Feature not supported", $"Feature is not supported on this device.", "OK");
+            await (Application.Current?.MainPage?.DisplayAlert("Feature not supported", $"Feature is not supported on this device.", "OK") ?? Task.CompletedTask);
         }
     }
 }
