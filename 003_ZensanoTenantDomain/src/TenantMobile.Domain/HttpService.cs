@@ -510,7 +510,7 @@ namespace Zensano.Tenant.Domain
 
         private HttpContent TryPackPayload(object payload, ContentType type, IEnumerable<FileParameter> multipartFiles = null)
         {
-            if (payload is null)
+            if (payload is null && type != ContentType.MultipartFiles)
                 return null;
 
             switch (type)
