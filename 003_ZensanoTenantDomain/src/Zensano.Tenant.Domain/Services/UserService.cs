@@ -86,11 +86,18 @@ namespace Zensano.Tenant.Domain
         public async Task<bool> RemoveProfilePhotoAsync()
         {
             var userInfo = await _accountService.GetUserInfoAsync();
-            userInfo.Image = null;
-            _userContext.TrySetUserInfo(userInfo);
+            if (userInfo == null)
+            {
+                return false;
+            }
 
             var urlPattern = _urlQueryStringService.GetUrlWithCustomParams("deletePhotoById", new Dictionary<string, string> { { "TenantUserId", userInfo.TenantUserId.ToString() } });
             var result = await _httpService.DeleteAsync(CompileFileUrl(urlPattern));
+            if (result.IsSuccessful)
+            {
+                userInfo.Image = null;
+                _userContext.TrySetUserInfo(userInfo);
+            }
 
             return result.IsSuccessful;
         }
@@ -107,12 +114,13 @@ namespace Zensano.Tenant.Domain
                 {
                     userId
                 };
-                await _httpService.PostAsync<TenantImage>(CompileFileUrl("link"), photo, ContentType.MultipartFiles, HttpStatusCode.OK, false, null, parameters);
+                var result = await _httpService.PostAsync<TenantImage>(CompileFileUrl("link"), photo, ContentType.MultipartFiles, HttpStatusCode.OK, false, null, parameters);
+                return result.IsSuccessful;
             }
             catch (Exception)
             {
             }
-            return true;
+            return false;
 
         }
     }
