@@ -33,7 +33,7 @@ namespace Zensano.Tenant.Domain
             var restResult = await _httpService.PostAsync<PaymentServiceHttpResponse<bool>>(url, cardDetails);
             var response = GetResponseData<PaymentServiceHttpResponse<bool>>(restResult);
 
-            await _httpService.HandleTenantHttpResponseErrorMessageAsync(response, response.ResponseType);
+            await _httpService.HandleTenantHttpResponseErrorMessageAsync(response, response?.ResponseType);
 
             return response?.Data ?? false;
         }
