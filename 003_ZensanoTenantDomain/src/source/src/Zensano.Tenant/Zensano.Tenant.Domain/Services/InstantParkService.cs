@@ -130,7 +130,7 @@ namespace Zensano.Tenant.Domain
             var result = await _httpService
                 .GetAsync<TenantVehicleHttpResponse<InstantParkConfig>>(uri);
             var response = GetResponseData(result);
-            await _httpService.HandleTenantHttpResponseErrorMessageAsync(response, response.ResponseType);
+            await _httpService.HandleTenantHttpResponseErrorMessageAsync(response, response?.ResponseType);
             return response?.IsSuccess ?? false ? response.Data : null;
         }
         
@@ -149,7 +149,7 @@ namespace Zensano.Tenant.Domain
                 .GetAsync<TenantVehicleHttpResponse<List<ParkingPass>>>(uri);
             
             var response = GetResponseData(result);
-            await _httpService.HandleTenantHttpResponseErrorMessageAsync(response, response.ResponseType);
+            await _httpService.HandleTenantHttpResponseErrorMessageAsync(response, response?.ResponseType);
 
             if (response?.Data != null)
             {
