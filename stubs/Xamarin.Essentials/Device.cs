@@ -35,6 +35,11 @@ namespace Xamarin.Essentials
         {
         }
 
+        public class BasePlatformPermission : BasePermission
+        {
+            public virtual (string androidPermission, bool isRuntime)[] RequiredPermissions => new (string, bool)[0];
+        }
+
         public class Camera : BasePermission { }
 
         public class LocationAlways : BasePermission { }

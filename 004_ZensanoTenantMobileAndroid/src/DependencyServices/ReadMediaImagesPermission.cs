@@ -6,8 +6,11 @@ using Zensano.Tenant.Domain.Common;
 namespace Zensano.Tenant.Mobile.Droid.DependencyServices
 {
     /// <summary>The READ_MEDIA_IMAGES permission (Android 13 and later), checked and requested through Xamarin.Essentials.</summary>
-    public class ReadMediaImagesPermission : Permissions.BasePermission, IReadMediaImagesPermission
+    public class ReadMediaImagesPermission : Permissions.BasePlatformPermission, IReadMediaImagesPermission
     {
+        public override (string androidPermission, bool isRuntime)[] RequiredPermissions =>
+            new (string, bool)[] { ("android.permission.READ_MEDIA_IMAGES", true) };
+
         public Task<PermissionStatus> CheckStatusAsync() => Permissions.CheckStatusAsync<ReadMediaImagesPermission>();
 
         public Task<PermissionStatus> RequestAsync() => Permissions.RequestAsync<ReadMediaImagesPermission>();
