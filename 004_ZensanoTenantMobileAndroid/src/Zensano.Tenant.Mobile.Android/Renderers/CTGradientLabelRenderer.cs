@@ -16,6 +16,8 @@ namespace Zensano.Tenant.Mobile.Droid.Renderers
 
         private void SetColors()
         {
+            if (!(Element is CTGradientLabel))
+                return;
             var labelTextColor1 = (Element as CTGradientLabel).TextColor1.ToAndroid();
             var labelTextColor2 = (Element as CTGradientLabel).TextColor2.ToAndroid();
 
