@@ -198,8 +198,8 @@ namespace Zensano.Tenant.Tests.Harness
             lock (PutAway)
                 PutAway.Add(Backend);
 
-            // A toast closes itself after a few seconds by popping the popup on top: let it go before the next phone starts.
-            // Two toasts closing at the same moment pop the same one, and the other stays: it is taken away here.
+            // A toast closes itself after a few seconds: let it go before the next phone starts. One that stays (a toast
+            // shown without closing itself) is taken away here.
             try
             {
                 await Until(() => !PopupNavigation.Instance.PopupStack.OfType<Zensano.Tenant.Controls.Compound.CTNotification>().Any(), "the last toast to close");

@@ -52,6 +52,22 @@ namespace Zensano.Tenant.Tests.Jobs
         }
 
         [Fact]
+        public async Task AToastClosedByTheResidentLeavesThePickerOpenedAfterItOnScreen()
+        {
+            await using var phone = await Phone.StartAsync();
+            var park = await OpenParkingAsync(phone);
+            await ChooseDaysAsync(phone, park, 1, 30);
+            var toast = await phone.OnScreen<CTNotificationViewModel>();
+
+            await phone.Tap(toast.CloseCommand);
+            await phone.Tap(park.PickVehiclesCommand);
+            var picker = await phone.OnScreen<VehiclePickingPopupViewModel>();
+            await Task.Delay(TimeSpan.FromSeconds(5));
+
+            Assert.Same(picker, phone.Shown?.BindingContext);
+        }
+
+        [Fact]
         public async Task AReservationOver28DaysIsRefused()
         {
             await using var phone = await Phone.StartAsync();
@@ -195,10 +211,7 @@ namespace Zensano.Tenant.Tests.Jobs
         /// <summary>The backend's record of Maria Rivera.</summary>
         public static ZensanoApi.Resident Maria(this Backend backend) => backend.Store.Seed.Residents[0];
 
-        /// <summary>
-        /// The text of the toast on screen, read until it goes (after about 4 s it pops the top popup, which must not be
-        /// the next test's).
-        /// </summary>
+        /// <summary>The text of the toast on screen, read until it goes (it closes itself after about 4 s).</summary>
         public static async Task<string> ToastText(this Phone phone)
         {
             await phone.OnScreen<CTNotificationViewModel>();

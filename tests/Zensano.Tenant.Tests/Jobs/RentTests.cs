@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -89,6 +90,31 @@ namespace Zensano.Tenant.Tests.Jobs
             Assert.True(payment.IsSuccess);
             Assert.Equal("Payment successful!", payment.MessageBold);
             Assert.Contains(phone.Backend.Store.Seed.Residents[0].Tenancies[0].Ledger, t => t.Description == "Online payment - RentPayment" && t.Payment == decimal.Parse(amount));
+        }
+
+        [Fact]
+        public async Task OnAPhoneWritingDecimalCommasTheFullAmountIsWhatIsPaid()
+        {
+            var culture = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                await using var phone = await Phone.StartAsync();
+                var rent = await OpenRent(phone);
+
+                await phone.Tap(rent.OpenPaymentPopupPageCommand);
+                await phone.PageOnScreen<PaymentPopup>();
+                Assert.Equal("2150,00", rent.AmountToPay);
+                await phone.Tap(rent.PayRentCommand);
+
+                var payment = await phone.OnScreen<RentPaymentViewModel>();
+                await phone.Until(() => payment.RentPaymentUrl != null, "the payment page's address");
+                Assert.Equal(215000, phone.Backend.Store.RentSessions.Single().Value.Cents);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
         }
 
         /// <summary>Opens the payment details from the profile on screen, as the resident does, and waits for the card on file.</summary>

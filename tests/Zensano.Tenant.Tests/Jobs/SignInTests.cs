@@ -59,6 +59,8 @@ namespace Zensano.Tenant.Tests.Jobs
             inputs[2].Text = "maria.rivera@example";
             inputs[4].Text = "Harborview Commons";
             Assert.False(help.FormIsValid);
+            inputs[2].Text = "maria.rivera+home@harborview.homes";
+            Assert.True(help.FormIsValid);
 
             inputs[2].Text = "maria.rivera@example.com";
             await phone.Tap(help.SubmitDataCommand);
