@@ -63,7 +63,7 @@ public static class AccountRoutes
             }
             r.FailedAttempts = 0; st.Issue(c, r);
             return new { Active = true, ConsecutiveInvalidAttemptCount = 0, HasError = false, Locked = false, MaxConsecutiveInvalidAttempts = max,
-                TenantUserId = (Guid?)r.Id, UserName = r.Id.ToString() };
+                TenantUserId = r.Id, UserName = r.Id.ToString() };
         });
 
         IResult SetPin(HttpContext c, PinReq b, bool reset)
@@ -95,7 +95,7 @@ public static class AccountRoutes
             var email = b.MessageRoute.ValueKind == JsonValueKind.Number ? b.MessageRoute.GetInt32() == 1 : string.Equals(b.MessageRoute.ToString(), "Email", StringComparison.OrdinalIgnoreCase);
             if (email && string.IsNullOrEmpty(old.R.Email)) throw new ApiError(400, "No e-mail address on file");
             old.Used = true;
-            return new { VerificationId = (Guid?)st.NewVerification(old.R, email).Id };
+            return new { VerificationId = st.NewVerification(old.R, email).Id };
         });
         g.MapGet("tenant/info", (HttpContext c) => UserInfo(Me(c), Ten(c)));
 

@@ -70,7 +70,7 @@ public static class ChatRoutes
                 await st.Gate.WaitAsync();
                 try { reply = Reply(st, r, t, sent, b.RequireHumanAgent); t.Chat.Add(reply); t.Counts["ChatMessageCount"] = t.Counts.GetValueOrDefault("ChatMessageCount") + 1; }
                 finally { st.Gate.Release(); }
-                await group.SendAsync("OnNewMessage", new { reply.Id, DateCreated = reply.Created, reply.Message, PropertyId = (Guid?)t.PropertyId, TenantId = r.Id,
+                await group.SendAsync("OnNewMessage", new { reply.Id, DateCreated = reply.Created, reply.Message, PropertyId = t.PropertyId, TenantId = r.Id,
                     reply.AdditionalInformation, reply.AskForHumanAgent, reply.SenderDisplayName });
             });
             return Results.Ok();

@@ -107,7 +107,7 @@ public static class ResidentRoutes
         lg.MapGet("active-documents", (HttpContext c, string externalLeaseId) =>
         {
             var docs = ByLease(Me(c), externalLeaseId).Lease.Documents;
-            return new { Item = docs.OrderByDescending(d => d.Created).Select(d => new { DateCreated = (DateTime?)d.Created, d.FileExtension, d.FileName, d.Id, IsReadByUser = d.Read }),
+            return new { Item = docs.OrderByDescending(d => d.Created).Select(d => new { DateCreated = d.Created, d.FileExtension, d.FileName, d.Id, IsReadByUser = d.Read }),
                 Page = 1, RecordsPerPage = docs.Count, TotalRecords = docs.Count };
         });
         lg.MapPut("mark-as-read/{id:guid}", (HttpContext c, Guid id) => { FindDoc(LeaseDocs(Me(c)), id).Read = true; return Results.Ok(); });

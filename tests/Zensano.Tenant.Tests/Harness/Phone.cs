@@ -163,7 +163,7 @@ namespace Zensano.Tenant.Tests.Harness
         public async Task Tap(ICommand command, object parameter = null)
         {
             Action tap = null;
-            await Until(() => (tap = FindTap(command, parameter)) != null, $"something on screen to tap for that command (enabled)");
+            await Until(() => (tap = FindTap(command, parameter)) != null, "something on screen to tap for that command (enabled)");
             tap();
         }
 
@@ -172,7 +172,7 @@ namespace Zensano.Tenant.Tests.Harness
             foreach (var element in OnScreenElements())
             {
                 if (element is Button button && button.Command == command && (parameter == null || Equals(button.CommandParameter, parameter)))
-                    return button.IsEnabled && command.CanExecute(button.CommandParameter) ? button.SendClicked : (Action)null;
+                    return button.IsEnabled && command.CanExecute(button.CommandParameter) ? button.SendClicked : null;
 
                 if (element is View view)
                 {

@@ -205,7 +205,7 @@ namespace Zensano.Tenant.Tests.Jobs
         }
     }
 
-    /// <summary>What a resident's hands do on screen beyond a tap, shared by the P16 job tests.</summary>
+    /// <summary>What a resident's hands do on screen beyond a tap, shared by the job tests.</summary>
     internal static class Hands
     {
         /// <summary>The backend's record of Maria Rivera.</summary>
