@@ -213,8 +213,8 @@ namespace Zensano.Tenant
         {
             if (IsButtonEnabled)
             {
-                var eventsPage = PageResolver.ResolvePage<AttendViewModel>(DIContainer.Instance.Resolve<AttendViewModel>(EventDetailData?.Id.ToDIParameter()));
-                await NavPage.PushPageAsync(eventsPage);
+                var attendPage = PageResolver.ResolvePage<AttendViewModel>(DIContainer.Instance.Resolve<AttendViewModel>(EventDetailData?.Id.ToDIParameter()));
+                await NavPage.PushPageAsync(attendPage);
             }
         }
 

@@ -11,7 +11,7 @@ namespace Zensano.Tenant.Domain.Services
     public class ButterflyMXService : IButterflyMXService
     {
         #region Private functions and declarations
-        private Dictionary<string, string> AddAuthorizationToken()
+        private Dictionary<string, string> GetAuthorizationHeaders()
         {
             var authToken = _getButterflyMXSessionService().GetBmxBearerToken();
             if (string.IsNullOrEmpty(authToken))
@@ -49,7 +49,7 @@ namespace Zensano.Tenant.Domain.Services
         public async Task<ButterflyKeychainCreationResponse> CreateNewOneTimeKeychainAsync(string jsonKeychain)
         {
             var route = $"{_butterflyApiRoute}v3/keychains/one_time";
-            var response = await _httpService.PostExternalApiAsync<ButterflyKeychainCreationResponse>(route, null, jsonKeychain, AddAuthorizationToken());
+            var response = await _httpService.PostExternalApiAsync<ButterflyKeychainCreationResponse>(route, null, jsonKeychain, GetAuthorizationHeaders());
 
             return response.Data;
         }
@@ -62,7 +62,7 @@ namespace Zensano.Tenant.Domain.Services
         public async Task<ButterflyKeychainCreationResponse> CreateNewRecurringKeychainAsync(string jsonKeychain)
         {
             var route = $"{_butterflyApiRoute}v3/keychains/recurring";
-            var response = await _httpService.PostExternalApiAsync<ButterflyKeychainCreationResponse>(route, null, jsonKeychain, AddAuthorizationToken());
+            var response = await _httpService.PostExternalApiAsync<ButterflyKeychainCreationResponse>(route, null, jsonKeychain, GetAuthorizationHeaders());
 
             return response.Data;
         }
@@ -75,7 +75,7 @@ namespace Zensano.Tenant.Domain.Services
         public async Task<bool> DeleteKeychainAsync(string keychainId)
         {
             var route = $"{_butterflyApiRoute}v3/keychains/{keychainId}";
-            var response = await _httpService.DeleteExternalApiAsync<object>(route, AddAuthorizationToken());
+            var response = await _httpService.DeleteExternalApiAsync<object>(route, GetAuthorizationHeaders());
 
             return response.Code == HttpStatusCode.NoContent;
         }
@@ -125,7 +125,7 @@ namespace Zensano.Tenant.Domain.Services
         public async Task<ButterflyTenant> GetButterflyTenantInfo()
         {
             var route = $"{_butterflyApiRoute}v3/me";
-            var response = await _httpService.GetExternalApiAsync<ButterflyTenant>(route, AddAuthorizationToken());
+            var response = await _httpService.GetExternalApiAsync<ButterflyTenant>(route, GetAuthorizationHeaders());
 
             return response.Data;
         }
@@ -137,7 +137,7 @@ namespace Zensano.Tenant.Domain.Services
         public async Task<List<ButterflyDevice>> GetDevices()
         {
             var route = $"{_butterflyApiRoute}v3/devices";
-            var response = await _httpService.GetExternalApiAsync<ButterflyDevicesResponse>(route, AddAuthorizationToken());
+            var response = await _httpService.GetExternalApiAsync<ButterflyDevicesResponse>(route, GetAuthorizationHeaders());
 
             return response.Data.Data;
         }
@@ -149,7 +149,7 @@ namespace Zensano.Tenant.Domain.Services
         public async Task<ButterflyTenanciesDevicesInfo> GetUserTenanciesAndDevices()
         {
             var route = $"{_butterflyApiRoute}v3/me?include=tenants,tenants.devices,tenants.unit";
-            var response = await _httpService.GetExternalApiAsync<ButterflyTenanciesDevicesInfo>(route, AddAuthorizationToken());
+            var response = await _httpService.GetExternalApiAsync<ButterflyTenanciesDevicesInfo>(route, GetAuthorizationHeaders());
 
             return response.Data;
         }
@@ -173,7 +173,7 @@ namespace Zensano.Tenant.Domain.Services
         public async Task<List<ButterflyKeychainData>> GetKeychainsAsync()
         {
             var route = $"{_butterflyApiRoute}v3/keychains";
-            var response = await _httpService.GetExternalApiAsync<ButterflyKeychain>(route, AddAuthorizationToken());
+            var response = await _httpService.GetExternalApiAsync<ButterflyKeychain>(route, GetAuthorizationHeaders());
 
             return response.Data.Data;
         }
@@ -185,7 +185,7 @@ namespace Zensano.Tenant.Domain.Services
         public async Task<bool> OpenTheDoor(string jsonObj)
         {
             var route = $"{_butterflyApiRoute}v3/me/open_door";
-            var response = await _httpService.PostExternalApiAsync<ButterflyOpenDoorResponse>(route, null, jsonObj, AddAuthorizationToken());
+            var response = await _httpService.PostExternalApiAsync<ButterflyOpenDoorResponse>(route, null, jsonObj, GetAuthorizationHeaders());
 
             return response?.Data?.Data != null;
         }
@@ -210,7 +210,7 @@ namespace Zensano.Tenant.Domain.Services
         public async Task<ButterflyDoorRelease> GetButterflyDoorReleaseDataAsync()
         {
             var route = $"{_butterflyApiRoute}v3/me/door_releases";
-            var response = await _httpService.GetExternalApiAsync<ButterflyDoorRelease>(route, AddAuthorizationToken());
+            var response = await _httpService.GetExternalApiAsync<ButterflyDoorRelease>(route, GetAuthorizationHeaders());
 
             return response?.Data;
         }

@@ -311,7 +311,7 @@ namespace Zensano.Tenant.Domain
             {
                 var response = await TryGetResponse(client, relativeUrl, method, payload, type, files);
                 var statusCode = response?.StatusCode ?? 0;
-                var updateDetails = await HasUpdate(response);
+                var updateDetails = await GetUpdateDetailsAsync(response);
 
                 if (updateDetails.HasUpdate)
                 {
@@ -369,7 +369,7 @@ namespace Zensano.Tenant.Domain
             {
                 var response = await TryGetResponse(client, relativeUrl, method, payload, type);
                 var statusCode = response?.StatusCode ?? 0;
-                var updateDetails = await HasUpdate(response);
+                var updateDetails = await GetUpdateDetailsAsync(response);
 
                 if (updateDetails.HasUpdate)
                 {
@@ -414,7 +414,7 @@ namespace Zensano.Tenant.Domain
             {
                 var response = await TryGetResponse(client, relativeUrl, method, payload, type, files, skipDefaultToken, customHeaders, timeoutInSeconds);
                 var statusCode = response?.StatusCode ?? 0;
-                var updateDetails = await HasUpdate(response);
+                var updateDetails = await GetUpdateDetailsAsync(response);
 
                 if (updateDetails.HasUpdate)
                 {
@@ -474,7 +474,7 @@ namespace Zensano.Tenant.Domain
 
                     var code = response.StatusCode;
 
-                    var details = await HasUpdate(response);
+                    var details = await GetUpdateDetailsAsync(response);
 
                     if (details.HasUpdate)
                     {
@@ -658,7 +658,7 @@ namespace Zensano.Tenant.Domain
             return Task.CompletedTask;
         }
 
-        private Task<UpdateDetails> HasUpdate(HttpResponseMessage response)
+        private Task<UpdateDetails> GetUpdateDetailsAsync(HttpResponseMessage response)
         {
             var result = new UpdateDetails();
 

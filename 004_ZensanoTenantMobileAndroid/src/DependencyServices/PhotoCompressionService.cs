@@ -11,15 +11,15 @@ namespace Zensano.Tenant.Mobile.Droid.DependencyServices
 {
     public class PhotoCompressionService : IPhotoCompressionService
     {
-        public Stream compressImage(Stream _image, int _compressAmount)
+        public Stream compressImage(Stream image, int compressAmount)
         {
-            if (_compressAmount < 1 || _compressAmount > 100) { return null; }
-            _image.Position = 0;
-            Bitmap _bitmap = BitmapFactory.DecodeStream(_image);
-            var _result = new MemoryStream();
-            _bitmap.Compress(Bitmap.CompressFormat.Jpeg, _compressAmount, _result);
-            _result.Position = 0;
-            return _result;
+            if (compressAmount < 1 || compressAmount > 100) { return null; }
+            image.Position = 0;
+            Bitmap bitmap = BitmapFactory.DecodeStream(image);
+            var result = new MemoryStream();
+            bitmap.Compress(Bitmap.CompressFormat.Jpeg, compressAmount, result);
+            result.Position = 0;
+            return result;
         }
     }
 }

@@ -11,12 +11,12 @@ namespace Zensano.Tenant.Mobile.Droid.Effects
     {
         private void ConfigureControl()
         {
-            var _platform = (Android.Widget.EditText)Control;
+            var editText = (Android.Widget.EditText)Control;
 
-            _platform.SetPadding(0, 0, 0, 0);
-            _platform.SetCompoundDrawablesRelativeWithIntrinsicBounds(0, 0, Resource.Mipmap.send_btn, 0);
-            _platform.SetOnTouchListener(new OnDrawableTouchListener());
-            _platform.Gravity = Android.Views.GravityFlags.CenterVertical;
+            editText.SetPadding(0, 0, 0, 0);
+            editText.SetCompoundDrawablesRelativeWithIntrinsicBounds(0, 0, Resource.Mipmap.send_btn, 0);
+            editText.SetOnTouchListener(new OnDrawableTouchListener());
+            editText.Gravity = Android.Views.GravityFlags.CenterVertical;
         }
         protected override void OnAttached() => ConfigureControl();
         protected override void OnDetached() { }

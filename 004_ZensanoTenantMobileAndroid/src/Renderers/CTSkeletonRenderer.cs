@@ -22,18 +22,18 @@ namespace Zensano.Tenant.Mobile.Droid.Renderers
             if (!(Element is CTSkeletonView skeletonView))
                 return;
 
-            var radius = SetRadius(skeletonView.CornerMode, skeletonView.CornerRadius);
+            var radius = GetCornerRadii(skeletonView.CornerMode, skeletonView.CornerRadius);
 
             var gradientDrawable = new GradientDrawable();
             gradientDrawable.SetCornerRadii(radius);
             gradientDrawable.SetStroke((int)(1 * Context.Resources.DisplayMetrics.Density), skeletonView.BorderColor.ToAndroid());
-            gradientDrawable.SetColor((int)skeletonView.BackgroundColor.ToAndroid());
+            gradientDrawable.SetColor(skeletonView.BackgroundColor.ToAndroid());
 
             Control.SetBackground(gradientDrawable);
         }
         private void DrawCorners(Canvas canvas, CTSkeletonView frame)
         {
-            var radius = SetRadius(frame.CornerMode, frame.CornerRadius);
+            var radius = GetCornerRadii(frame.CornerMode, frame.CornerRadius);
             
             var sizeRect = new RectF(new Android.Graphics.Rect(0, 0, Control.Width, Control.Height));
             var shapePath = new Path();
@@ -41,7 +41,7 @@ namespace Zensano.Tenant.Mobile.Droid.Renderers
 
             canvas.ClipPath(shapePath);
         }
-        private float[] SetRadius(CornerModeType cornerModeType, float radiusSize)
+        private float[] GetCornerRadii(CornerModeType cornerModeType, float radiusSize)
         {
             var radiusBordes = new float[8];
             var radius = radiusSize * Context.Resources.DisplayMetrics.Density;

@@ -24,7 +24,7 @@ namespace Zensano.Tenant.Mobile.Droid
             RegisterActivityLifecycleCallbacks(this);
             CrossCurrentActivity.Current.Init(this);
 
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 FirebasePushNotificationManager.DefaultNotificationChannelId = "FirebasePushNotificationChannel";
                 FirebasePushNotificationManager.DefaultNotificationChannelName = "General";

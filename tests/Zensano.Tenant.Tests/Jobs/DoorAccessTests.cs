@@ -18,7 +18,7 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Tap(bmx.GoToSwipeToOpenCommand);
             var doors = await phone.OnScreen<ButterflyOpenDoorViewModel>();
             await phone.Until(() => doors.Devices.Count == 3, "the doors");
-            Assert.Equal(("Welcome, Maria!", "Main Entrance, Garage Gate, Lobby Keypad"), (doors.FirstName, string.Join(", ", doors.Devices.Select(d => d.Name))));
+            Assert.Equal(("Welcome, Maria!", "Main Entrance, Garage Gate, Lobby Keypad"), (doors.WelcomeText, string.Join(", ", doors.Devices.Select(d => d.Name))));
 
             await phone.Swipe(doors.Devices[0].TappedCommand);
             Assert.Equal("The door is open", await phone.ToastText());

@@ -321,9 +321,9 @@ namespace Zensano.Tenant
                 }
             }
 
-            if (_pin?.Length > 4)
+            if (_pin?.Length > pinLength)
             {
-                _pin = _pin.Substring(0, 4);
+                _pin = _pin.Substring(0, pinLength);
             }
 
             UpdatePinDotsProperties();

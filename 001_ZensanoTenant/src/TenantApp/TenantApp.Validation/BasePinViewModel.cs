@@ -173,8 +173,8 @@ namespace Zensano.Tenant
             PinString = string.Empty;
             _userContext.InvalidateLogin();
             await NavPage.PopRgPluginsModalAsync(true);
-            var homeViewModel = DIContainer.Instance.Resolve<EnterUserInformationViewModel>(DIContainerExtensions.ToDIParameter(true));
-            var page = PageResolver.ResolvePage<EnterUserInformationViewModel>(homeViewModel);
+            var enterUserInformationViewModel = DIContainer.Instance.Resolve<EnterUserInformationViewModel>(DIContainerExtensions.ToDIParameter(true));
+            var page = PageResolver.ResolvePage<EnterUserInformationViewModel>(enterUserInformationViewModel);
             Application.Current.MainPage = new CTNavigationPage(page);
         }
 
@@ -313,7 +313,7 @@ namespace Zensano.Tenant
 
                 _lookupPropertyService.SetDefaultProperty(userProperty);
 
-                ViewUtil.SetCarouselImagesAsync(userProperty);
+                ViewUtil.SetCarouselImages(userProperty);
 
                 (Application.Current as App).ShowHomePage();
             });

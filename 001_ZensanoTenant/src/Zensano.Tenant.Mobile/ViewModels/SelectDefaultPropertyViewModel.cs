@@ -93,7 +93,7 @@ namespace Zensano.Tenant
             var selectedProperty = PropertyList.Where(p => p.Id == property.Id).FirstOrDefault();
 
             _lookupPropertyService.SetDefaultProperty(selectedProperty);
-            ViewUtil.SetCarouselImagesAsync(selectedProperty);
+            ViewUtil.SetCarouselImages(selectedProperty);
             (Application.Current as App).ShowHomePage();
 
             return Task.CompletedTask;

@@ -71,7 +71,7 @@ namespace Zensano.Tenant
             IsBusy = true;
 
             BaseViewModel viewModel = _locationSettings.IsPermissionLocationWhenInUseSet() ?
-                DIContainer.Instance.Resolve<EnterUserInformationViewModel>(_userContext.IsPinLocked().ToDIParameter()) : (BaseViewModel)DIContainer.Instance.Resolve<PermissionsViewModel>();
+                DIContainer.Instance.Resolve<EnterUserInformationViewModel>(_userContext.IsPinLocked().ToDIParameter()) : DIContainer.Instance.Resolve<PermissionsViewModel>();
 
             var page = this.PageResolver.ResolvePage(viewModel);
             await NavPage.PushPageAsync(page, true);

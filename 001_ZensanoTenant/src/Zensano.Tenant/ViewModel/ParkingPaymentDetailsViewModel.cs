@@ -138,10 +138,9 @@ namespace Zensano.Tenant
 
 			var successfullySaved = await _paymentService.SaveCardInformationAsync(card);
 
-			bool success = successfullySaved;
 			await Device.InvokeOnMainThreadAsync(async () =>
 			{
-				if (success)
+				if (successfullySaved)
 				{
 					CreditCard = new BindableCreditCard(new Zensano.Data.CreditCard
 					{

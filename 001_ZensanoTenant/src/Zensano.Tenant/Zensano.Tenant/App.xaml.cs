@@ -140,15 +140,15 @@ namespace Zensano.Tenant
                                     Device.BeginInvokeOnMainThread(async () =>
                                     {
                                         //Resolve Tenant Ticket Details View
-                                        var ticketDetails = DIContainer.Instance.Resolve<RequestDetailsViewModel>(
+                                        var requestDetailsViewModel = DIContainer.Instance.Resolve<RequestDetailsViewModel>(
                                                 new NamedParameter(
                                                     "ticketId", TicketId
                                                 )
                                             );
 
-                                        var tnavPage = DIContainer.Instance.ResolvePage<RequestDetailsViewModel>(ticketDetails);
+                                        var requestDetailsPage = DIContainer.Instance.ResolvePage<RequestDetailsViewModel>(requestDetailsViewModel);
 
-                                        await page.ViewModel.TabBarViewModel.NavigationPage.PushPageAsync(tnavPage, true);
+                                        await page.ViewModel.TabBarViewModel.NavigationPage.PushPageAsync(requestDetailsPage, true);
                                     });
                                     break;
 
@@ -160,16 +160,16 @@ namespace Zensano.Tenant
 
                                     Device.BeginInvokeOnMainThread(async () =>
                                     {
-                                        EventsPage ticketsPage = new EventsPage(DIContainer.Instance.Resolve<EventsViewModel>(new TypedParameter(typeof(EventType), EventType.ParkingConferenceRequest)));
-                                        await ticketsPage.ViewModel.NavPage.PushPageAsync(ticketsPage, true);
+                                        EventsPage eventsPage = new EventsPage(DIContainer.Instance.Resolve<EventsViewModel>(new TypedParameter(typeof(EventType), EventType.ParkingConferenceRequest)));
+                                        await eventsPage.ViewModel.NavPage.PushPageAsync(eventsPage, true);
                                     });
                                     break;
 
                                 case PushNotificationActionType.PatrolEventNotification:
                                     Device.BeginInvokeOnMainThread(async () =>
                                     {
-                                        EventsPage ticketsPage = new EventsPage(DIContainer.Instance.Resolve<EventsViewModel>(new TypedParameter(typeof(EventType), EventType.Tickets)));
-                                        await ticketsPage.ViewModel.NavPage.PushPageAsync(ticketsPage, true);
+                                        EventsPage eventsPage = new EventsPage(DIContainer.Instance.Resolve<EventsViewModel>(new TypedParameter(typeof(EventType), EventType.Tickets)));
+                                        await eventsPage.ViewModel.NavPage.PushPageAsync(eventsPage, true);
                                     });
                                     break;
 
@@ -421,9 +421,9 @@ namespace Zensano.Tenant
         public void ShowPropertyChoicePage()
         {
             var vm = DIContainer.Instance.Resolve<SelectDefaultPropertyViewModel>();
-            var pinEnterPage = DIContainer.Instance.Resolve<IPageResolver>().ResolvePage<SelectDefaultPropertyViewModel>(vm);
+            var selectDefaultPropertyPage = DIContainer.Instance.Resolve<IPageResolver>().ResolvePage<SelectDefaultPropertyViewModel>(vm);
 
-            MainPage = new CTNavigationPage(pinEnterPage);
+            MainPage = new CTNavigationPage(selectDefaultPropertyPage);
         }
 
         public void ShowRegistrationFlow()

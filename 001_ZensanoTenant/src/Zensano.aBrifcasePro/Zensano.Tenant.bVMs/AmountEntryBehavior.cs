@@ -30,7 +30,7 @@ namespace Zensano.Tenant
 
         private void Entry_check(ref object sender, ref TextChangedEventArgs e)
         {
-            var ce = (CTEntry)sender;
+            var entry = (CTEntry)sender;
             if (e.NewTextValue == "0.00")
                 return;
 
@@ -38,75 +38,75 @@ namespace Zensano.Tenant
             if (_needCursorAdaptation)
             {
                 Device.BeginInvokeOnMainThread(() =>
-                    ce.CursorPosition = _cursorPosition
+                    entry.CursorPosition = _cursorPosition
                 );
                 _needCursorAdaptation = false;
                 return;
             }
             #endregion
 
-            if (string.IsNullOrEmpty(ce.Text))
+            if (string.IsNullOrEmpty(entry.Text))
             {
-                ce.Text = GetFormatedText("");
+                entry.Text = GetFormatedText("");
                 return;
             }
-            var etext = e.NewTextValue ?? "";
-            var leText = e.OldTextValue ?? "";
-            string lefText = GetFormatedText(etext);
-            if (etext == GetFormatedText(leText))
+            var newText = e.NewTextValue ?? "";
+            var oldText = e.OldTextValue ?? "";
+            string formattedText = GetFormatedText(newText);
+            if (newText == GetFormatedText(oldText))
                 return;
-            if (etext.Length > 12 || leText.Length > 12)
+            if (newText.Length > 12 || oldText.Length > 12)
             {
-                if (etext.Length > 12)
+                if (newText.Length > 12)
                 {
-                    ce.Text = leText;
+                    entry.Text = oldText;
                     _cursorPosition =
-                        ce.CursorPosition;
+                        entry.CursorPosition;
                 }
                 return;
             }
 
-            var diff = lefText.Length-leText.Length;
+            var diff = formattedText.Length-oldText.Length;
             _cursorPosition += diff;
-            if (lefText.Length > leText.Length)
+            if (formattedText.Length > oldText.Length)
             {
-                if (ce.CursorPosition + 1 < ce.Text.Length)
+                if (entry.CursorPosition + 1 < entry.Text.Length)
                 {
                     _cursorPosition =
-                        ce.CursorPosition + 1 + (diff-1);
-                    if(lefText != etext)
+                        entry.CursorPosition + 1 + (diff-1);
+                    if(formattedText != newText)
                         _needCursorAdaptation = true;
                 } 
             }
 
-            if (lefText.Length < leText.Length)
+            if (formattedText.Length < oldText.Length)
             {
-                if (ce.CursorPosition < leText.Length)
+                if (entry.CursorPosition < oldText.Length)
                 {
-                    _cursorPosition = ce.CursorPosition + diff;
+                    _cursorPosition = entry.CursorPosition + diff;
                     if (_cursorPosition < 0)
                     {
                         _cursorPosition = 0;
                     }
-                    if (lefText != etext)
+                    if (formattedText != newText)
                         _needCursorAdaptation = true;
 
                 }
             }
-            ce.Text = lefText;
-            ce.CursorPosition = _cursorPosition;
+            entry.Text = formattedText;
+            entry.CursorPosition = _cursorPosition;
         }
 
         private string GetClearText(string amount)
         {
-            var retAmount = "";
+            var digits = "";
             for (var i = 0; i < amount.Length; i++)
             {
                 if (char.IsDigit(amount[i]))
-                    retAmount += amount[i].ToString();
+                    digits += amount[i].ToString();
             }
             long n;
-            long.TryParse(retAmount, out n);
+            long.TryParse(digits, out n);
 
             if (n != 0)
             {
@@ -115,44 +115,44 @@ namespace Zensano.Tenant
             return "";
         }
 
-        private string GetFormatedText(string etext)
+        private string GetFormatedText(string text)
         {
-            var leText = "0.00";
-            string noDigText = GetClearText(etext);
-            if (string.IsNullOrEmpty(noDigText))
+            var formattedText = "0.00";
+            string digits = GetClearText(text);
+            if (string.IsNullOrEmpty(digits))
             {
-                return leText;
+                return formattedText;
             }
 
-            if (noDigText.Length == 1)
+            if (digits.Length == 1)
             {
-                leText = "0.0" + noDigText;
+                formattedText = "0.0" + digits;
             }
-            else if (noDigText.Length == 2)
+            else if (digits.Length == 2)
             {
-                leText = "0." + noDigText;
+                formattedText = "0." + digits;
             }
             else
             {
-                leText = noDigText[..];
-                if (noDigText.Length > 2)
+                formattedText = digits;
+                if (digits.Length > 2)
                 {
-                    leText = leText.Insert(noDigText.Length - 2, ".");
+                    formattedText = formattedText.Insert(digits.Length - 2, ".");
                 }
-                if (noDigText.Length > 5)
+                if (digits.Length > 5)
                 {
-                    leText = leText.Insert(noDigText.Length - 5, ",");
+                    formattedText = formattedText.Insert(digits.Length - 5, ",");
                 }
-                if (noDigText.Length > 8)
+                if (digits.Length > 8)
                 {
-                    leText = leText.Insert(noDigText.Length - 8, ",");
+                    formattedText = formattedText.Insert(digits.Length - 8, ",");
                 }
-                if (noDigText.Length > 11)
+                if (digits.Length > 11)
                 {
-                    leText = leText.Insert(noDigText.Length - 11, ",");
+                    formattedText = formattedText.Insert(digits.Length - 11, ",");
                 }
             }
-            return leText;
+            return formattedText;
         }
 
         protected override void OnAttachedTo(Entry entry)

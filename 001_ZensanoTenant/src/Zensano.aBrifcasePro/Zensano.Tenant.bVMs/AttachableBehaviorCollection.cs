@@ -66,7 +66,7 @@ namespace Zensano.Tenant
 
                     if (newBehavior != null)
                     {
-                        var bindable = (Entry)sourceCollection.AttachedTo;
+                        var bindable = sourceCollection.AttachedTo;
 
                         newBehavior.OnAttachedToExposed(bindable);
                     }

@@ -35,9 +35,9 @@ namespace Zensano.Tenant.Domain
 
             var url = _urlQueryStringService.GetUrlWithCustomParams("mobile/tenant-app/document/", pageNumber: resource.PageNumber, pageSize: resource.PageSize);
 
-            var findDocumentResurResult = await _httpService.GetAsync<FindDocumentResponse>(url, HttpStatusCode.OK);
+            var restResult = await _httpService.GetAsync<FindDocumentResponse>(url, HttpStatusCode.OK);
 
-            var result = GetResponseData(findDocumentResurResult);
+            var result = GetResponseData(restResult);
 
             if (result == null || result.Item?.Any() != true)
             {

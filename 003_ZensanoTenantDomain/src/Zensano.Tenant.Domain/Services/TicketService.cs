@@ -99,11 +99,11 @@ namespace Zensano.Tenant.Domain
 
         public async Task<IEnumerable<Ticket>> GetTickets()
         {
-            var locations = await FindTicketAsync(new FindTicketModel { Open = true, PageSize = 1000 });
+            var ticketResponse = await FindTicketAsync(new FindTicketModel { Open = true, PageSize = 1000 });
 
-            if (locations?.Item?.Any() == true)
+            if (ticketResponse?.Item?.Any() == true)
             {
-                return locations.Item.Select(p => new Ticket
+                return ticketResponse.Item.Select(p => new Ticket
                 {
                     Id = p.Id,
                     Complaint = p.Complaint,
@@ -123,7 +123,7 @@ namespace Zensano.Tenant.Domain
         public async Task MarkTicketAsRead(Guid ticketId)
         {
             string url = $"{_routeTicket}/seen/{ticketId}";
-            await _httpService.PutAsync(url, (object)null);
+            await _httpService.PutAsync(url);
         }
 
         public async Task<MaintenanceRequestResult> PostTicketAsync(MainteananceRequest model, IEnumerable<FileParameter> photos)

@@ -7,7 +7,7 @@ namespace Zensano.Tenant.Domain
 {
     public class WeatherService : IWeatherService
     {
-        static string _appId => ApplicationSettings.WeatherApiKey;
+        static string _apiKey => ApplicationSettings.WeatherApiKey;
         static string _weatherEndpoint => ApplicationSettings.WeatherApiUrl;
 
         const string _weatherForecastDataKey = "WeatherForecastData";
@@ -102,13 +102,13 @@ namespace Zensano.Tenant.Domain
 
         public async Task<WeatherAPIDataDto> GetWeatherByCityNameAsync(string cityName)
         {
-            string query = $"?q={cityName}&key={_appId}";
+            string query = $"?q={cityName}&key={_apiKey}";
             return await ReturnDataByQuery(query);
         }
 
         public async Task<WeatherAPIDataDto> GetWeatherByLocationAsync(double latitude, double longitute)
         {
-            string query = $"?q={latitude},{longitute}&key={_appId}";
+            string query = $"?q={latitude},{longitute}&key={_apiKey}";
             return await ReturnDataByQuery(query);
         }
 

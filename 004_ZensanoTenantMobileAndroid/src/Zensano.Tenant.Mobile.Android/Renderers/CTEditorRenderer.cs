@@ -25,7 +25,7 @@ namespace Zensano.Tenant.Mobile.Droid.Renderers
 					Control.SetBackgroundColor(Android.Graphics.Color.Transparent);
 					Control.Background = new ColorDrawable(Android.Graphics.Color.Transparent);
 
-					Thickness pad = ((CTEditor)editor).Padding;
+					Thickness pad = editor.Padding;
 
 					if (pad == default(Thickness))
 					{

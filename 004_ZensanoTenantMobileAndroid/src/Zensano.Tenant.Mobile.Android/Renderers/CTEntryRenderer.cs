@@ -104,8 +104,8 @@ namespace Zensano.Tenant.Mobile.Droid.Renderers
 		{
 			if (e.Action == KeyEventActions.Down && new[] { Keycode.Del, Keycode.Back }.Contains(e.KeyCode))
 			{
-				var CustomEntry = Element as CTEntry;
-				CustomEntry.OnBackPressed();
+				var entry = Element as CTEntry;
+				entry.OnBackPressed();
 			}
 
 			return base.DispatchKeyEvent(e);

@@ -20,20 +20,20 @@ namespace Zensano.Tenant.Mobile.Droid.Renderers
 			if (frame == null)
 				return;
 
-			var radius = SetRadius(frame.CornerMode, frame.CornerRadius);
+			var radius = GetCornerRadii(frame.CornerMode, frame.CornerRadius);
 
 			var shape = new GradientDrawable();
 
 			shape.SetCornerRadii(radius);
-			shape.SetStroke((int)(1 * Context.Resources.DisplayMetrics.Density), ((Frame)frame).BorderColor.ToAndroid());
-			shape.SetColor((int)frame.BackgroundColor.ToAndroid());
+			shape.SetStroke((int)(1 * Context.Resources.DisplayMetrics.Density), frame.BorderColor.ToAndroid());
+			shape.SetColor(frame.BackgroundColor.ToAndroid());
 
 			Control.SetBackground(shape);
 		}
 
 		private void DrawCorners(Canvas canvas, CTFrame frame)
 		{
-			var radius = SetRadius(frame.CornerMode, frame.CornerRadius);
+			var radius = GetCornerRadii(frame.CornerMode, frame.CornerRadius);
 			var frameRect = new RectF(new Android.Graphics.Rect(0, 0, Control.Width, Control.Height));
 
 			Path clipPath = new Path();
@@ -43,7 +43,7 @@ namespace Zensano.Tenant.Mobile.Droid.Renderers
 			canvas.ClipPath(clipPath);
 		}
 
-		private float[] SetRadius(CornerModeType cornerModeType, float radiusSize)
+		private float[] GetCornerRadii(CornerModeType cornerModeType, float radiusSize)
 		{
 			// set radius for 4 corners (top-left, top-right, bottom right, bottom left)
 			float[] radius = new float[8];

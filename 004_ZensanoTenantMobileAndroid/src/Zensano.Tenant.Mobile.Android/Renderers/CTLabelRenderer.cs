@@ -47,7 +47,7 @@ namespace Zensano.Tenant.Mobile.Droid.Renderers
                         Color grayedOutColor = Color.Gray;
 
                         // Change color value according to SDK level
-                        if ((int)Android.OS.Build.VERSION.SdkInt >= 29)
+                        if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Q)
                         {
                             grayedOutColor = Color.FromHex("#4F5E7B");
                         }

@@ -51,7 +51,7 @@ namespace Zensano.Tenant
         }
 
         // Method to set images for carousel
-        public static void SetCarouselImagesAsync(PropertyDto property)
+        public static void SetCarouselImages(PropertyDto property)
         {
             CarouselImages = new ObservableCollectionFast<ImageSource>();
 

@@ -92,7 +92,7 @@ namespace Zensano.Tenant
 
         #region Private helpers
 
-        private void BaseButterflyMXViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void ButterflyMXViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "AuthenticationCode")
             {
@@ -178,14 +178,14 @@ namespace Zensano.Tenant
                 }
             });
 
-            PropertyChanged += BaseButterflyMXViewModel_PropertyChanged;
+            PropertyChanged += ButterflyMXViewModel_PropertyChanged;
         }
 
         public override void OnDisappearing()
         {
             base.OnDisappearing();
 
-            PropertyChanged -= BaseButterflyMXViewModel_PropertyChanged;
+            PropertyChanged -= ButterflyMXViewModel_PropertyChanged;
         }
 
         #endregion

@@ -114,7 +114,7 @@ namespace Zensano.Tenant
         {
             if (DownloadedBytes is null)
             {
-                var bytes = await DownloadFileAsync((object)FileId);
+                var bytes = await DownloadFileAsync(FileId);
                 if (bytes is null)
                 {
                     await ToastProvider.ShowErrorToastAsync(LocalizedString("NothingToDownload"), true, ToastPosition.Top);

@@ -94,7 +94,7 @@ namespace Zensano.Tenant
                 var currentProperty = PropertyList.Where(x => x.Id == property.Id).FirstOrDefault();
 
                 _lookupPropertyService.SetDefaultProperty(currentProperty);
-                ViewUtil.SetCarouselImagesAsync(currentProperty);
+                ViewUtil.SetCarouselImages(currentProperty);
                 UserProperties?.ForEach(p => p.PropertyIsSelected = false);
                 property.PropertyIsSelected = true;
                 await BroadcastServiceHandler.Reconnect();

@@ -22,7 +22,7 @@ namespace Zensano.Tenant
 		private readonly IButterflyMXService _butterflyMXService;
 		private readonly ILookupPropertyService _lookupPropertyService;
 		private readonly IUserContext _userContext;
-		private string _firstName;
+		private string _welcomeText;
 		private bool _isBusy;
 		private BindableUserProperty _selectedProperty;
 
@@ -46,10 +46,10 @@ namespace Zensano.Tenant
 		public ObservableCollectionFast<BindableButterflyDevice> Devices { get; set; }
 
 		[LocalizedString]
-		public string FirstName
+		public string WelcomeText
 		{
-			get => _firstName;
-			set => SetProperty(ref _firstName, value);
+			get => _welcomeText;
+			set => SetProperty(ref _welcomeText, value);
 		}
 
 		public bool IsBusy
@@ -90,7 +90,7 @@ namespace Zensano.Tenant
 				Devices = new ObservableCollectionFast<BindableButterflyDevice>();
 
 				var userInfo = _userContext.GetUserInfo();
-				FirstName = LocalizedString("Welcome") + ", " + userInfo.FirstName + "!";
+				WelcomeText = LocalizedString("Welcome") + ", " + userInfo.FirstName + "!";
 
 				SelectedProperty = new BindableUserProperty(_lookupPropertyService.GetCurrentProperty());
 

@@ -124,9 +124,7 @@ namespace Zensano.Tenant
 
             try
             {
-                var result = await _eventsService.GetEventsListAsync(_selectedTab, _pageNumber, _pageSize);
-
-                var dataset = result;
+                var dataset = await _eventsService.GetEventsListAsync(_selectedTab, _pageNumber, _pageSize);
 
                 foreach (var eventDetail in dataset.Records)
                 {

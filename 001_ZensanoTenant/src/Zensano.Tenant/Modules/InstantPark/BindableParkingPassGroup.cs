@@ -14,10 +14,10 @@ namespace Zensano.Tenant
 		#endregion
 
 		#region Constructors
-		public BindableParkingPassGroup(string name, List<BindableParkingPass> tickets) : base(tickets)
+		public BindableParkingPassGroup(string name, List<BindableParkingPass> parkingPasses) : base(parkingPasses)
 		{
 			Name = name;
-			Tickets = tickets;
+			ParkingPasses = parkingPasses;
 		}
 		#endregion
 
@@ -30,7 +30,7 @@ namespace Zensano.Tenant
 			set { SetProperty(ref _nameIsVisible, value);}
 		}
 
-		public List<BindableParkingPass> Tickets { get; private set; }
+		public List<BindableParkingPass> ParkingPasses { get; private set; }
 		#endregion
 
 		#region Methods

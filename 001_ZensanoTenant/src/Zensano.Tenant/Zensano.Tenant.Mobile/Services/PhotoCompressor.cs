@@ -19,9 +19,9 @@ namespace Zensano.Tenant.Contracts
             }
         }
 
-        static Lazy<IPhotoCompressionService> Implementation = new Lazy<IPhotoCompressionService>(() => CreateEZCompress1(), System.Threading.LazyThreadSafetyMode.PublicationOnly);
+        static Lazy<IPhotoCompressionService> Implementation = new Lazy<IPhotoCompressionService>(() => CreatePhotoCompressionService(), System.Threading.LazyThreadSafetyMode.PublicationOnly);
 
-        private static IPhotoCompressionService CreateEZCompress1()
+        private static IPhotoCompressionService CreatePhotoCompressionService()
         {
             return DependencyService.Get<IPhotoCompressionService>(DependencyFetchTarget.GlobalInstance);
         }

@@ -163,10 +163,10 @@ namespace Zensano.Tenant
                 });
 
                 Guid userCurrentProperty = _userContext.GetCurrentPropertyId().Value;
-                _allServices = await _myServices.GetServicesAsync((Guid)userCurrentProperty);
+                _allServices = await _myServices.GetServicesAsync(userCurrentProperty);
 
                 // get TenantAppAds
-                List<TenantAppAd> tenantAppAds = await _myServices.GetTenantAppAdsAsync((Guid)userCurrentProperty);
+                List<TenantAppAd> tenantAppAds = await _myServices.GetTenantAppAdsAsync(userCurrentProperty);
                 RoverIoCarouselItems.Clear();
                 foreach (var tenantAppAd1 in tenantAppAds)
                 {

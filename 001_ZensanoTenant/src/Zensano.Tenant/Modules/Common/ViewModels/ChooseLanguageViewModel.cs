@@ -46,8 +46,8 @@ namespace Zensano.Tenant
         public async Task GoToRegistrationPageAsync()
         {
             IsBusy = true;
-            BaseViewModel chooseRegistrationTypeViewModel = DIContainer.Instance.Resolve<RegistrationWelcomeViewModel>();
-            var page = PageResolver.ResolvePage(chooseRegistrationTypeViewModel);
+            BaseViewModel registrationWelcomeViewModel = DIContainer.Instance.Resolve<RegistrationWelcomeViewModel>();
+            var page = PageResolver.ResolvePage(registrationWelcomeViewModel);
             await NavPage.PushPageAsync(page, true);
             IsBusy = false;
         }

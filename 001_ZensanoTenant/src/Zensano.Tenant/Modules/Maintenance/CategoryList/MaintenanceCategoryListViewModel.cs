@@ -29,7 +29,7 @@ namespace Zensano.Tenant
             CloseSubmisionsLimitPopup = new AsyncCommand(async () => await navigation.PopRgPluginsModalAsync(true));
             _submitedInLastTwoHours = BaseMaintenanceListViewModel.CreatedInLastTwoHour;
 
-            LimitPerHours = _submitedInLastTwoHours + "/3";
+            LimitPerHours = _submitedInLastTwoHours + "/" + _allowedSubmissionsInTwoHours;
 
         }
 
@@ -94,8 +94,8 @@ namespace Zensano.Tenant
         {
             if (_submitedInLastTwoHours >= _allowedSubmissionsInTwoHours)
             {
-                var pageResetLimitPopup = new SubmissionsLimitPopup(this);
-                await navigation.PushRgPluginsModalAsync(pageResetLimitPopup, true);
+                var submissionsLimitPopup = new SubmissionsLimitPopup(this);
+                await navigation.PushRgPluginsModalAsync(submissionsLimitPopup, true);
             }
             else
             {

@@ -271,8 +271,7 @@ namespace Zensano.Tenant
             document.IsDownloading = true;
             try
             {
-                var fileBytes = await _leaseService.GetLeaseDocumentAsync(document.Id);
-                byte[] bytes = (fileBytes);
+                var bytes = await _leaseService.GetLeaseDocumentAsync(document.Id);
                 var stream = new System.IO.MemoryStream(bytes);
 
                 await MarkDocumentAsSeen(document);
@@ -289,7 +288,7 @@ namespace Zensano.Tenant
                     previewCTPage.IsPreviewable = false;
                     previewCTPage.FileExtension = document.FileExtension;
                     previewCTPage.FileName = document.Name;
-                    previewCTPage.DownloadedBytes = (bytes);
+                    previewCTPage.DownloadedBytes = bytes;
 
                     var ctPage = new Controls.Compound.CTPreviewPage(previewCTPage);
 

@@ -518,7 +518,7 @@ namespace Zensano.Tenant
         /// <summary>
         /// Font sizes based on length of amount due and this month's balance
         /// </summary>
-        private void GetAmountFontSize()
+        private void UpdateAmountFontSizes()
         {
             try
             {
@@ -613,7 +613,7 @@ namespace Zensano.Tenant
 
                 AmountDue = balance.CurrentDue;
                 AmountDueFormatted = AmountDue.FormatUSCurrency(false);
-                GetAmountFontSize();
+                UpdateAmountFontSizes();
             }
             catch (Exception)
             {
@@ -704,7 +704,7 @@ namespace Zensano.Tenant
             RentInfo = await RentService.GetRentInfoAsync();
 
             RaisePropertyChanged(nameof(IsDisclaimerVisible));
-            GetAmountFontSize();
+            UpdateAmountFontSizes();
         }
 
         public string FormatAmountToString(string amount)

@@ -11,11 +11,11 @@ namespace Zensano.Tenant.Domain
         private const SupportedLanguage DefaultSelectedLanguage = SupportedLanguage.EnglishUS;
         private const string Key_SelectedLanguage = "keysSelanguaSjex_11-";
 
-        private readonly ILocalStorage LocalStorage;
+        private readonly ILocalStorage _localStorage;
 
         public LanguageService(ILocalStorage localStorage)
         {
-            LocalStorage = localStorage;
+            _localStorage = localStorage;
         }
 
         public ICollection<Language> SupportedLanguages
@@ -32,7 +32,7 @@ namespace Zensano.Tenant.Domain
 
         public async Task<bool> PersistNewLangugeChoice(SupportedLanguage languageToPersist)
         {
-            var saveNewLanguage = await LocalStorage
+            var saveNewLanguage = await _localStorage
                     .TrySetSecure(Key_SelectedLanguage, ((int)languageToPersist).ToString());
 
             return saveNewLanguage;
@@ -45,7 +45,7 @@ namespace Zensano.Tenant.Domain
 
         public SupportedLanguage SelectedLanguage()
         {
-            var result = LocalStorage.TryGetSecure<string>(Key_SelectedLanguage).Result;
+            var result = _localStorage.TryGetSecure<string>(Key_SelectedLanguage).Result;
 
             if (!string.IsNullOrWhiteSpace(result.Item2))
             {

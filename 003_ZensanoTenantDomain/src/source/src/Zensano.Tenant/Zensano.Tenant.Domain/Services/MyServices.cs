@@ -21,20 +21,20 @@ namespace Zensano.Tenant.Domain
         {
             var route = _servicesRoute ?? "";
 
-            var owner = await _httpService.GetAsync<TenantAppServiceVendorRest>(route,
+            var response = await _httpService.GetAsync<TenantAppServiceVendorRest>(route,
                 HttpStatusCode.OK);
 
-            return owner.Data.Item;
+            return response.Data.Item;
         }
 
         public async Task<UserInfoDto> DisableServicesDisclaimerAsync()
         {
             var route = $"{_servicesRoute}disable-disclaimer";
 
-            var owner = await _httpService.GetAsync<UserInfoDto>(route,
+            var response = await _httpService.GetAsync<UserInfoDto>(route,
                 HttpStatusCode.OK);
 
-            return owner.Data;
+            return response.Data;
         }
 
 
@@ -46,22 +46,22 @@ namespace Zensano.Tenant.Domain
             var listToPost = new List<System.Guid>();
             listToPost.Add(propertyId);
 
-            var owner = await _httpService.PostAsync<TenantAppAdRest>(route, new
+            var response = await _httpService.PostAsync<TenantAppAdRest>(route, new
             {
                 PropertyIds = listToPost,
                 IsTenantApp = true
             });
 
-            return owner.Data.Item;
+            return response.Data.Item;
         }
 
         public async System.Threading.Tasks.Task<HttpResponseMessage> GetFileEntryAsync(System.Guid fileEntryId)
         {
             var route = $"{_tenantAdsRoute}file/{fileEntryId}";
-            var owner = await _httpService.GetAsync<HttpResponseMessage>(route,
+            var response = await _httpService.GetAsync<HttpResponseMessage>(route,
                 HttpStatusCode.OK);
 
-            return owner.Data;
+            return response.Data;
         }
     }
 }
