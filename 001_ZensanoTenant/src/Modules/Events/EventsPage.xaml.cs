@@ -1,6 +1,0 @@
-namespace Zensano.Tenant
-{
-    public partial class EventsPage : BindableNavigablePage<EventsViewModel>
-    {
-    }
-}

@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-
-namespace Zensano.Tenant
-{
-    public partial class RentView : BindableContentView<RentViewModel>
-    {
-    }
-}
