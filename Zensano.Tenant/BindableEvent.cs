@@ -9,15 +9,15 @@ namespace Zensano.Tenant
     {
         public BindableEvent(EventDetailDto eventData, IEventService eventsService)
         {
-            bool canAttend = eventData.AttendeesLimit == null
+            bool hasNoAttendeeLimit = eventData.AttendeesLimit == null
                 ? (eventData.AttendeesLimit = 0) == 0
                 : eventData.AttendeesLimit == 0;
 
-            string attendeesLimit = canAttend
+            string attendeesLimit = hasNoAttendeeLimit
                 ? "∞"
                 : $"{eventData.AttendeesLimit}";
 
-            int limit = canAttend
+            int limit = hasNoAttendeeLimit
                 ? Int32.MaxValue
                 : (int) eventData.AttendeesLimit;
 

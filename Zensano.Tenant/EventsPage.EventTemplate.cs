@@ -12,7 +12,7 @@ namespace Zensano.Tenant {
     /// </summary>
     public partial class EventsPage : BindableNavigablePage<EventsViewModel> {
         
-        private sealed partial class ip {
+        private sealed partial class EventTemplateLoader {
             
             internal object[] parentValues;
             

@@ -70,13 +70,13 @@ namespace Zensano.Tenant
                 Setters = { new Setter { Property = View.MarginProperty, Value = PlatformValue<Thickness>("0", "0,-530,0,0") } }
             });
 
-            var pickingTemplate = new DataTemplate();
-            ((IDataTemplate)pickingTemplate).LoadTemplate = new PickingTemplateLoader
+            var timeOfDayTemplate = new DataTemplate();
+            ((IDataTemplate)timeOfDayTemplate).LoadTemplate = new TimeOfDayTemplateLoader
             {
-                parentValues = new object[] { pickingTemplate, this },
+                parentValues = new object[] { timeOfDayTemplate, this },
                 root = this
             }.LoadDataTemplate;
-            Resources.Add("PickingTemplate", pickingTemplate);
+            Resources.Add("PickingTemplate", timeOfDayTemplate);
 
             var photoTemplate = new DataTemplate();
             ((IDataTemplate)photoTemplate).LoadTemplate = new PhotoTemplateLoader
@@ -268,7 +268,7 @@ namespace Zensano.Tenant
                 Orientation = StackOrientation.Horizontal,
                 Spacing = 10
             };
-            BindableLayout.SetItemTemplate(appointments, pickingTemplate);
+            BindableLayout.SetItemTemplate(appointments, timeOfDayTemplate);
             appointments.SetBinding(BindableLayout.ItemsSourceProperty, "PreferredAppointments");
             appointments.SetBinding(RadioButtonGroup.SelectedValueProperty, "SelectedAppointmentId");
             var appointmentFrame = new CTFrame
@@ -467,7 +467,7 @@ namespace Zensano.Tenant
             return value;
         }
 
-        private sealed class PickingTemplateLoader
+        private sealed class TimeOfDayTemplateLoader
         {
             internal object[] parentValues;
             internal MaintenanceNewRequestPage root;

@@ -76,24 +76,24 @@ namespace Zensano.Tenant
 
         public RootViewModel(TabBarViewModel tabBarViewModel,
                              NavBarViewModel navBarViewModel,
-                             HomePageViewModel _homePageViewModel,
-                             ChatPageViewModel _chatViewModel,
-                             RentViewModel _rentViewModel,
-                             MyCasaViewModel _myCasaViewModel,
-                             MaintenancePageViewModel _maintenanceViewModel,
+                             HomePageViewModel homePageViewModel,
+                             ChatPageViewModel chatViewModel,
+                             RentViewModel rentViewModel,
+                             MyCasaViewModel myCasaViewModel,
+                             MaintenancePageViewModel maintenanceViewModel,
                              PushNotificationActionType pushNotificationActionType)
         {
             // Set View Models
 
-            HomePageViewModel = _homePageViewModel;
-            MaintenanceViewModel = _maintenanceViewModel;
-            ChatViewModel = _chatViewModel;
-            RentPageViewModel = _rentViewModel;
+            HomePageViewModel = homePageViewModel;
+            MaintenanceViewModel = maintenanceViewModel;
+            ChatViewModel = chatViewModel;
+            RentPageViewModel = rentViewModel;
 
             TabBarViewModel = tabBarViewModel;
             NavBarViewModel = navBarViewModel;
             NavBarViewModel.ShowSearchCommand = MaintenanceViewModel.ToggleSearchCommand;
-            MyCasaViewModel = _myCasaViewModel;
+            MyCasaViewModel = myCasaViewModel;
             HomePageViewModel.GoToTabDelegate = TabBarViewModel.SelectTab;
 
             TabBarViewModel.OnTabItemClick += OnTabItemClick;
