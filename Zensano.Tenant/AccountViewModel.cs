@@ -151,9 +151,7 @@ namespace Zensano.Tenant
                 FirstName = user.FirstName;
                 LastName = user.LastName;
 
-                UserInitials = !string.IsNullOrWhiteSpace(FirstName)
-                    ? FirstName.Substring(0, 1) + (string.IsNullOrEmpty(LastName) ? string.Empty : LastName.Substring(0, 1))
-                    : (LastName ?? string.Empty).Substring(0, Math.Min(2, (LastName ?? string.Empty).Length));
+                UserInitials = user.GetInitials();
 
                 Email = user.Email;
                 MobileNumber = user.CellPhone.FormatPhoneNumber();

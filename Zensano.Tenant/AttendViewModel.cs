@@ -148,8 +148,7 @@ namespace Zensano.Tenant
             try
             {
                 var userInfo = _userContext.GetUserInfo();
-                var lastName = userInfo?.LastName ?? string.Empty;
-                UserInitials = string.IsNullOrWhiteSpace(userInfo?.FirstName) ? lastName.Substring(0, Math.Min(2, lastName.Length)) : (userInfo.FirstName.Substring(0, 1) + lastName.Substring(0, Math.Min(1, lastName.Length)));
+                UserInitials = userInfo?.GetInitials();
 
                 Guid? profilePhotoId = await _userService.GetProfilePhotoIdAsync();
 

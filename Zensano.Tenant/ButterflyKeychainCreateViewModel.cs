@@ -404,7 +404,7 @@ namespace Zensano.Tenant
                         }
                     };
 
-                    var allCreated = true;
+                    var creationResults = new List<bool>();
                     foreach (var tenantId in tenantIds)
                     {
                         var tenantData = new ButterflyOneTimeKeychainTenantData {Id = tenantId, Type = "tenant"};
@@ -417,12 +417,12 @@ namespace Zensano.Tenant
 
                         var creationResult = await _butterflyMXService.PostKeychainDetailsAsync(result);
 
-                        allCreated &= creationResult;
+                        creationResults.Add(creationResult);
                     }
 
-                    if (tenantIds.Any())
+                    if (creationResults.Any())
                     {
-                        await ProcessCreationResult(allCreated);
+                        await ProcessCreationResult(creationResults.All(created => created));
                     }
                 }
 

@@ -211,9 +211,7 @@ namespace Zensano.Tenant
         public async Task InitAsync()
         {
             UserInfoDto userInfo = _userContext.GetUserInfo();
-            UserInitials = string.IsNullOrWhiteSpace(userInfo?.FirstName)
-                ? userInfo?.LastName?.Substring(0, Math.Min(2, userInfo.LastName.Length))
-                : userInfo?.FirstName[..1] + userInfo?.LastName?.Substring(0, Math.Min(1, userInfo.LastName.Length));
+            UserInitials = userInfo?.GetInitials();
 
             UserHasMultipleProperties = _lookupPropertyService.GetUserProperties().Count > 1;
             await GetPushNotificationCounts();

@@ -146,7 +146,6 @@ namespace Zensano.Tenant
                 }
                 catch (Exception)
                 {
-                    rentPaymentUrl = null;
                 }
                 Device.BeginInvokeOnMainThread(() =>
                 {
