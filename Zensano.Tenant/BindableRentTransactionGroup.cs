@@ -14,10 +14,9 @@ namespace Zensano.Tenant
         public BindableRentTransactionGroup(RentTransactionGroup group)
         {
             RentTransactions = new ObservableCollectionFast<BindableRentTransaction>();
+            RentTransactionGroup = group;
             if (group.RentTransactions?.Any() == true)
             {
-                RentTransactionGroup = group;
-
                 RentTransactions.AddRange(group.RentTransactions.Select(p => new BindableRentTransaction(p)));
             }
             if (RentTransactions.Count > 0)
