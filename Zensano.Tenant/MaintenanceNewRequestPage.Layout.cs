@@ -67,7 +67,7 @@ namespace Zensano.Tenant
             Resources.Add(new Style(typeof(Label))
             {
                 Class = "AddPhotosFrameLabel",
-                Setters = { new Setter { Property = View.MarginProperty, Value = PlatformValue<Thickness>("0", "0,-530,0,0") } }
+                Setters = { new Setter { Property = View.MarginProperty, Value = PlatformValue<Thickness>("0", "0,-5,0,0") } }
             });
 
             var timeOfDayTemplate = new DataTemplate();
