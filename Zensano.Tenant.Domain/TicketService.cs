@@ -28,7 +28,7 @@ namespace Zensano.Tenant.Domain
 
         public async Task<FindTicketResponse> FindTicketAsync(FindTicketModel model)
         {
-            string url = $"{_routeTicket}/";
+            string url = $"{_routeTicket}/?{UrlQueryStringService.KnownParams.PageSize}={model.PageSize}";
             var response = await _httpService.GetAsync<FindTicketResponse>(url, HttpStatusCode.OK);
 
             if (IsResponseSuccess(response))

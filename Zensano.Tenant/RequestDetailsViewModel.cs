@@ -200,7 +200,7 @@ namespace Zensano.Tenant
 
                 TicketNumber = ticket.TicketNumber.ToString();
                 CategoryName = LocalizedString($"{"MaintenanceCategoryLookup"}.{ConstructLookupKey(ticket.CategoryAbrv)}");
-                ProcesTicketDetailsImage();
+                ProcesTicketDetailsImage(ticket.CategoryName);
                 UnitName = ticket.UnitName;
                 Subject = ticket.Subject;
                 Complaint = ticket.Complaint;
@@ -235,9 +235,9 @@ namespace Zensano.Tenant
             }
         }
 
-        private void ProcesTicketDetailsImage()
+        private void ProcesTicketDetailsImage(string categoryName)
         {
-            var categoryValue = CategoryName.ToLower();
+            var categoryValue = categoryName.ToLower();
             if (categoryValue.Equals("electrical"))
                 ImageName = Images.ElectricalRequest;
             else if (categoryValue.Equals("air conditioning"))

@@ -43,7 +43,7 @@ public static class ResidentRoutes
         g.MapGet("ticket", (HttpContext c, bool? open) =>
         {
             var t = Ten(c);
-            var list = t.Tickets.Where(k => open == null || (k.Status == "Open") == open).OrderByDescending(k => k.Created).Take(Int(c, "PageSize", 1000)).ToList();
+            var list = t.Tickets.Where(k => open == null || (k.Status == "Open") == open).OrderByDescending(k => k.Created).Take(Int(c, "PageSize", 15)).ToList();
             return new { Item = list.Select(k => Short(k, t)), Page = 1, RecordsPerPage = list.Count, TotalRecords = t.Tickets.Count };
         });
         g.MapGet("ticket/{id:guid}", (HttpContext c, Guid id) => { var (k, t) = FindTicket(Me(c), id); return Full(k, t); });

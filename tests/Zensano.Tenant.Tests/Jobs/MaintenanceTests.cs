@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -77,6 +78,18 @@ namespace Zensano.Tenant.Tests.Jobs
 
             Assert.Equal(new[] { "Leaking kitchen faucet" }, list.BindableTicketGroups.BindableTickets.SelectMany(group => group).Select(ticket => ticket.Subject));
             Assert.False(list.BindableTicketGroups.ClosedTickets.NameIsVisible);
+        }
+
+        [Fact]
+        public async Task EveryRequestIsListedWhenThereAreMoreThanTheBackendsDefaultPage()
+        {
+            await using var phone = await Phone.StartAsync();
+            var root = await phone.SignUpAsMariaAsync();
+            AddRecentRequests(phone, 15);
+            var list = await OpenMaintenanceAsync(phone, root);
+
+            Assert.Equal(18, list.BindableTicketGroups.BindableTickets.Sum(group => group.Count));
+            Assert.Equal(new[] { "Broken window screen" }, Subjects(list.BindableTicketGroups.ClosedTickets));
         }
 
         [Fact]
@@ -200,6 +213,20 @@ namespace Zensano.Tenant.Tests.Jobs
             await phone.Tap(details.PopPageCommand);
             await phone.PageOnScreen<SeenByTenantPage>();
             Assert.Contains(phone.OnScreenElements().OfType<Label>(), label => label.Text == "Your maintenance request has been closed.");
+        }
+
+        [Fact]
+        public async Task InSpanishARequestShowsItsCategoryTranslatedAndItsImage()
+        {
+            await using var phone = await Phone.StartAsync();
+            var list = await OpenMaintenanceAsync(phone, await phone.SignUpAsMariaAsync());
+            ResourceLoader.Instance.SetCultureInfo(new CultureInfo("es"));
+
+            await phone.Tap(list.BindableTicketGroups.OpenTickets[0].TappedCommand);
+            var details = await phone.OnScreen<RequestDetailsViewModel>();
+            await phone.Until(() => details.HasLoadedDetails, "the request details");
+
+            Assert.Equal(("Plomería", Images.PlumbingRequest), (details.CategoryName, details.ImageName));
         }
 
         [Fact]
