@@ -51,7 +51,7 @@ namespace Zensano.Tenant.Domain
         {
             var options = new RestClientOptions(baseUrl)
 			{
-				MaxTimeout = -1,
+				MaxTimeout = RequestTimeoutSeconds * 1000,
 			};
 			using (var client = new RestClient(options))
 			{
@@ -75,7 +75,7 @@ namespace Zensano.Tenant.Domain
         {
             var options = new RestClientOptions(baseUrl)
 			{
-				MaxTimeout = -1,
+				MaxTimeout = RequestTimeoutSeconds * 1000,
 			};
 			using (var client = new RestClient(options))
 			{
@@ -105,7 +105,7 @@ namespace Zensano.Tenant.Domain
         {
             var options = new RestClientOptions(baseUrl)
 			{
-				MaxTimeout = -1,
+				MaxTimeout = RequestTimeoutSeconds * 1000,
 			};
 			using (var client = new RestClient(options))
 			{
@@ -142,7 +142,7 @@ namespace Zensano.Tenant.Domain
             {
                 var client = new RestClient(new RestClientOptions(baseUrl)
 				{
-					MaxTimeout = -1
+					MaxTimeout = RequestTimeoutSeconds * 1000
 				});
 				
 				var request = new RestRequest();

@@ -31,6 +31,29 @@ namespace Zensano.Tenant.Tests.Jobs
         }
 
         [Fact]
+        public async Task DoorsThatButterflyMXDoesNotSendWithinTheRequestTimeEndInAToast()
+        {
+            await using var phone = await Phone.StartAsync();
+            var bmx = await AuthorizeAsync(phone);
+            await phone.Tap(bmx.GoToSwipeToOpenCommand);
+            var doors = await phone.OnScreen<ButterflyOpenDoorViewModel>();
+            await phone.Until(() => doors.Devices.Count == 3, "the doors");
+            await phone.Tap(doors.PopPageCommand);
+
+            phone.Backend.Store.Gate.Wait();
+            try
+            {
+                await phone.Tap(bmx.GoToSwipeToOpenCommand);
+                await Task.Delay(TimeSpan.FromSeconds(45));
+                await phone.ToastSaying("Something went wrong while loading your doors.");
+            }
+            finally
+            {
+                phone.Backend.Store.Gate.Release();
+            }
+        }
+
+        [Fact]
         public async Task DoorActivityListsTheReleasesAndShowsTheVisitorPhoto()
         {
             await using var phone = await Phone.StartAsync();
